@@ -1,4 +1,3 @@
-using BeyBlade;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -39,9 +39,9 @@ public class UserControlVariable {
 			mEaseType = easeType;
 			mDuration = duration;
 			mValue = value;
-			// Immediate types start at full value. The eased types start at 0 and are shaped by
-			// Update.
-			if (easeType == ValueEaseType.IMMEDIATE || easeType == ValueEaseType.IMMEDIATE_WITH_DECAY) {
+			// Immediate types and overrides start at full value. The eased types start at 0 and are
+			// shaped by Update.
+			if (easeType == ValueEaseType.IMMEDIATE || easeType == ValueEaseType.IMMEDIATE_WITH_DECAY || easeType == ValueEaseType.OVERRIDE) {
 				mCurrentValue = value;
 			} else {
 				mCurrentValue = 0f;
