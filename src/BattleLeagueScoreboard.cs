@@ -20,7 +20,7 @@ public class BattleLeagueScoreboard : MonoBehaviour
     /// Rows keep the order of slot.Players. Active players are numbered by position from 1.
     /// Inactive ones follow a "waiting" spacer with rank 0, which the panel shows as "-".
     /// </summary>
-    public void Load(LeagueSlot slot, bool shouldDelay)
+    public void Load(LeagueSlot slot, bool shouldDelay = true)
     {
         foreach (BattleLeagueScoreboardPanel panel in _panels)
         {

@@ -98,7 +98,7 @@ public class BattleSimulator
         return (mState != SimulationState.INACTIVE);
     }
 
-    public void Simulate(SimulationDoneDelegate doneDelegate, BeyBlade blade0, BeyBlade blade1, int numTimes, int updatesPerFrame)
+    public void Simulate(SimulationDoneDelegate doneDelegate, BeyBlade blade0, BeyBlade blade1, int numTimes, int updatesPerFrame = -1)
     {
         // A call made while a batch is running is ignored, so the running batch keeps its
         // delegate, blades and count.

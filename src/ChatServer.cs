@@ -221,7 +221,7 @@ public class ChatServer : MonoBehaviour, IChatClientListener
 
     foreach (Friend friend in PlayerSaveDataManager.Instance.Friends)
     {
-      if (friend.State == Friend.FriendState.CONFIRMED && !_registeredFriends.Contains(friend.UserName))
+      if (friend.State == FriendState.CONFIRMED && !_registeredFriends.Contains(friend.UserName))
       {
         newFriends.Add(friend.UserName);
       }

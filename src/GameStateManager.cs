@@ -211,13 +211,13 @@ public class GameStateManager
     /// Never changes state directly. It only sends STATECHANGE, and the switch is queued when
     /// HandleStateChangeMessage processes that message.
     /// </summary>
-    public void SwitchToState(BaseState.StateType state, int parameter)
+    public void SwitchToState(BaseState.StateType state, int parameter = -1)
     {
-        // BATTLE_MENU and LAUNCH use ReliableOrdered delivery. Every other state uses
-        // SendMessage's default delivery.
+        // Every switch is sent reliably. BATTLE_MENU and LAUNCH asked for ordered delivery, which
+        // SendMessage does not offer, so they go the same way as the others.
         if (state == BaseState.StateType.BATTLE_MENU || state == BaseState.StateType.LAUNCH)
         {
-            NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.STATECHANGE, new StateChangeMessage((int)state, parameter), true, DeliveryMethod.ReliableOrdered);
+            NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.STATECHANGE, new StateChangeMessage((int)state, parameter), true);
         }
         else
         {

@@ -185,21 +185,21 @@ public class GrindScene : MonoBehaviour
         BladePartId id = configuration.Top.GetBladePartId();
         id.VariantId = configuration.Top.CurrentVariant;
         BladeLayer bladeTop = BladeManager.Instance.GetBladeTopObj(id).GetComponent<BladeLayer>();
-        bladeTop.transform.SetLayer(layer);
+        Utility.SetLayer(bladeTop.transform, layer);
         bladeTop.transform.SetParent(container, false);
         bladeTop.gameObject.SetActive(true);
 
         id = configuration.Middle.GetBladePartId();
         id.VariantId = configuration.Middle.CurrentVariant;
         BladeDisk bladeMiddle = BladeManager.Instance.GetBladeMiddleObj(id).GetComponent<BladeDisk>();
-        bladeMiddle.transform.SetLayer(layer);
+        Utility.SetLayer(bladeMiddle.transform, layer);
         bladeMiddle.transform.SetParent(container, false);
         bladeMiddle.gameObject.SetActive(true);
 
         id = configuration.Bottom.GetBladePartId();
         id.VariantId = configuration.Bottom.CurrentVariant;
         BladeDriver bladeBottom = BladeManager.Instance.GetBladeBottomObj(id).GetComponent<BladeDriver>();
-        bladeBottom.transform.SetLayer(layer);
+        Utility.SetLayer(bladeBottom.transform, layer);
         bladeBottom.transform.SetParent(container, false);
         bladeBottom.gameObject.SetActive(true);
 

@@ -26,7 +26,7 @@ public class MatchResultsScreen : MonoBehaviour
 	public MatchResultsBonusPanel2 BeymasterBonusPanel;
 
     [SerializeField]
-    private CurrencyPanel currencyPanel;
+    private StoreUI currencyPanel;
 
 	public float openDelay = 0.75f;
 	public float continueButtonEaseTime = 0.35f;

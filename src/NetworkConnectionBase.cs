@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 // Delegates for callbacks from network subsystems
-public delegate void HandleRecievedMessageDelegate( byte[] data );
+public delegate void HandleRecievedMessageDelegate( byte[] data, int dataSize, bool reliable );
 public delegate void HandleConnectionLostDelegate();
 
 public class NetworkGameDesc{

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class NetworkMessageManager 
+public partial class NetworkMessageManager 
 {
 	public class NetworkMessageHandler
 	{
@@ -290,7 +290,7 @@ public class NetworkMessageManager
 		}
 	}
 
-	public void RegisterMessageHandler ( int messageId, NetworkMessageBase messageInstance, NetworkMessageBase.MessageHandlerDelegate handlerDelegate, NetworkMessageBase.MessageValidationDelegate validateDelegate )
+	public void RegisterMessageHandler ( int messageId, NetworkMessageBase messageInstance, NetworkMessageBase.MessageHandlerDelegate handlerDelegate, NetworkMessageBase.MessageValidationDelegate validateDelegate = null )
 	{
 		NetworkMessageManager.NetworkMessageHandler found = mHandlers;
 		while ( found != null )

@@ -773,7 +773,7 @@ public class PlayerSaveDataManager
 	/// already owned, and otherwise adds a new slot. In every case the affected slot becomes the
 	/// current blade.
 	/// </summary>
-	public void AddBlade(BladeDescription description, bool wasScanned)
+	public void AddBlade(BladeDescription description, bool wasScanned = false)
 	{
 		// A promo contest blade never matches an existing slot, so it always gets a new slot even
 		// if its top is owned.

@@ -42,7 +42,7 @@ public class SnappyButton2 : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 
 	private BasicTween scaleTween;
 
-	private List<SnappyButtonText> texts;
+	private List<TintText> texts;
 	private List<SnappyButtonImage> tintImages;
 	private Dictionary<string, SnappyButtonEvent> eventDictionary;
 
@@ -114,12 +114,12 @@ public class SnappyButton2 : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 
 		eventDictionary = new Dictionary<string, SnappyButtonEvent>();
 
-		texts = new List<SnappyButtonText>();
+		texts = new List<TintText>();
 		if(textFields != null)
 		{
 			foreach(Text t in textFields)
 			{
-				texts.Add(new SnappyButtonText(t, t.color, tintColor, t.GetComponent<Outline>()));
+				texts.Add(new TintText(t, t.color, tintColor, t.GetComponent<Outline>()));
 			}
 		}
 

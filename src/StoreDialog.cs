@@ -17,7 +17,7 @@ public class StoreDialog : DialogController {
     [SerializeField] private GameObject productPanelPrefab = null;
     [SerializeField] private GameObject productContainer = null;
     [SerializeField] private StoreTimerController timer = null;
-    [SerializeField] private CurrencyPanel currencyPanel = null;
+    [SerializeField] private StoreUI currencyPanel = null;
     [SerializeField] private GameObject soldOutText = null;
     [SerializeField] private GameObject storeDebugMenu = null;
 

@@ -4,7 +4,7 @@ public class TournamentResultsState : BaseState
 {
     private TournamentResultsScene trophyScene;
 
-    private MatchResults scene;
+    private MatchResultsScreen scene;
 
     public TournamentResultsState()
     {
@@ -49,7 +49,7 @@ public class TournamentResultsState : BaseState
         MatchResultModel.Instance.Init(false);
         GameObject gameObject = Resources.Load("Scenes/MatchResults") as GameObject;
         GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-        scene = gameObject2.GetComponent<MatchResults>();
+        scene = gameObject2.GetComponent<MatchResultsScreen>();
         MatchResultModel.Instance.results = scene;
         scene.Init();
         scene.Open();

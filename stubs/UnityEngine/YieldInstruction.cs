@@ -60,6 +60,7 @@ namespace UnityEngine
                 bool moved;
                 try { moved = top.MoveNext(); }
                 catch (System.Exception e) { EngineHost.LogException(e); Finish(); return; }
+                if (m_Done) return; // the routine stopped itself (its object was deactivated or destroyed)
                 if (!moved) { m_Stack.Pop(); continue; }
                 object current = top.Current;
                 m_YieldFrame = EngineHost.s_Frame;

@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The one started program the game tests share: a fresh save folder, the example's scene, and
+/// frames stepped until the intro runs.
+/// </summary>
+public class StartedGame
+{
+    public readonly string SaveFolder;
+    public readonly BaseState.StateType StateAtStart;
+    public readonly BeyBlade[] IntroBlades;
+    public readonly bool IntroBladesActive;
+    public readonly Vector3[] IntroBladePositions;
+    public readonly int ErrorsAtStart;
+
+    public StartedGame()
+    {
+        SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(SaveFolder);
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", SaveFolder);
+        GameScene.Build();
+        Frames(2f);
+        StateAtStart = State;
+        IntroBlades = new[] { BladeManager.Instance.GetLocalBlade(), BladeManager.Instance.GetRemoteBlade() };
+        IntroBladesActive = IntroBlades[0].gameObject.activeInHierarchy && IntroBlades[1].gameObject.activeInHierarchy;
+        IntroBladePositions = new[] { IntroBlades[0].transform.position, IntroBlades[1].transform.position };
+        ErrorsAtStart = EngineHost.ErrorCount;
+    }
+
+    public void Frames(float seconds)
+    {
+        EngineHost.Run(seconds, GameScene.FrameTime);
+    }
+
+    public BaseState.StateType State
+    {
+        get { return GameStateManager.Instance.GetCurrentState().Type; }
+    }
+
+    /// <summary>
+    /// Switches as the game's screens do and steps until the switch is applied.
+    /// </summary>
+    public void GoTo(BaseState.StateType state, int parameter = -1)
+    {
+        GameStateManager.Instance.SwitchToState(state, parameter);
+        Frames(1f);
+        Assert.Equal(state, State);
+    }
+}
+
+[CollectionDefinition("game")]
+public class GameCollection : ICollectionFixture<StartedGame>
+{
+}
