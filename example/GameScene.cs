@@ -2,8 +2,9 @@ using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// The engine's part of the start: builds the game's one scene object, which holds the scene
-/// components (GameTuningValues, ChatServer, Main), and steps its frames.
+/// The engine's part of the start: builds the game's one scene, its main camera (the battle view,
+/// which CameraManager moves) and the object that holds the scene components (GameTuningValues,
+/// ChatServer, Main), and steps its frames.
 /// </summary>
 public static class GameScene
 {
@@ -11,6 +12,7 @@ public static class GameScene
 
     public static GameObject Build()
     {
+        new GameObject("Main Camera").AddComponent<Camera>();
         GameObject scene = new GameObject("Main");
         scene.AddComponent<GameTuningValues>();
         scene.AddComponent<ChatServer>();

@@ -4,12 +4,21 @@ using UnityEngine;
 /// Runs the decisions of a battle while a match is on. Every MinEncounterTime plus up to
 /// EncounterVarianceTime seconds the blades meet: each heads for the other, and makes it a fast
 /// attack run with a chance up to MaxChance that grows with its share of attack (always when the
-/// other blade's hit points are under ForcedAttackThreshold). Blades no player controls also use
-/// their ability, spirit attack and sling shock as soon as each is charged: the opponent in a single
-/// player battle, and both blades in the title screen's demo and in the battle simulator.
+/// other blade's hit points are under ForcedAttackThreshold); each such move goes out as a
+/// StartAIScenarioMessage. Blades no player controls also use their abilities, spirit attack and
+/// sling shock (through BattleActionManager, as the player's battle screen does) as soon as each is
+/// charged: the opponent in a single player battle, and both blades in the title screen's demo and
+/// in the battle simulator.
 /// </summary>
 public class AIBrain
 {
+    /// <summary>
+    /// The scenarios of StartAIScenarioMessage: the blade heads for the other, or makes an attack
+    /// run at it.
+    /// </summary>
+    private const int k_ScenarioApproach = 0;
+    private const int k_ScenarioAttack = 1;
+
     private static AIBrain s_Instance;
 
     private bool mRunning;
@@ -33,6 +42,7 @@ public class AIBrain
     {
         mRunning = false;
         mEndRound = false;
+        NetworkMessageManager.Instance.RegisterMessageHandler((int)NetworkMessageType.START_AI_SCENARIO, new StartAIScenarioMessage(), HandleStartAIScenarioMessage);
     }
 
     public void StartMatch()
@@ -103,14 +113,27 @@ public class AIBrain
         float total = Mathf.Max(0.0001f, stats.Attack + stats.Defense + stats.Stamina);
         float chance = tuning.MaxChance * Mathf.Clamp01(2.0f * stats.Attack / total);
         bool attack = other.Attributes.GetHitPoints() < tuning.ForcedAttackThreshold || Random.value < chance;
-        blade.MoveComponent.Charge(other, attack ? MoveComponent.kChargeSpeedFactor : 1.0f);
+        NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.START_AI_SCENARIO,
+            new StartAIScenarioMessage(blade.Id, other.Id, attack ? k_ScenarioAttack : k_ScenarioApproach), true);
     }
 
+    private static void HandleStartAIScenarioMessage(NetworkMessageBase message)
+    {
+        StartAIScenarioMessage scenarioMsg = (StartAIScenarioMessage)message;
+        BeyBlade blade = BladeManager.Instance.GetBladeById(scenarioMsg.mBlade0);
+        BeyBlade other = BladeManager.Instance.GetBladeById(scenarioMsg.mBlade1);
+        blade.MoveComponent.Charge(other, scenarioMsg.mScenario == k_ScenarioAttack ? MoveComponent.kChargeSpeedFactor : 1.0f);
+    }
+
+    /// <summary>
+    /// The same actions the player's battle screen offers.
+    /// </summary>
     private static void UseCharges(BeyBlade blade)
     {
-        blade.UseAbility();
-        blade.UseSpirit();
-        blade.UseSlingShock();
+        BattleActionManager.Instance.UseLayerAbility(blade);
+        BattleActionManager.Instance.UseDriverAbility(blade);
+        BattleActionManager.Instance.UseSpirit(blade);
+        BattleActionManager.Instance.UseSlingShock(blade);
     }
 
     /// <summary>

@@ -26,7 +26,7 @@ public class Attributes
     private float mSlingShock;
     private float mLayerAbilityCharge;
     private float mDriverAbilityCharge;
-    private float mAbilityBoost;
+    private Ability.AbilityType mAbilityType;
     private float mSpiritDamage;
     private float mAbilityTime;
 
@@ -44,7 +44,6 @@ public class Attributes
         mSlingShock = 0;
         mLayerAbilityCharge = 0;
         mDriverAbilityCharge = 0;
-        mAbilityBoost = 0;
         mSpiritDamage = 0;
         mAbilityTime = 0;
     }
@@ -81,7 +80,7 @@ public class Attributes
 
     public float GetAbilityCharge()
     {
-        return Mathf.Clamp01((mLayerAbilityCharge + mDriverAbilityCharge) * 0.5f + mAbilityBoost);
+        return (mLayerAbilityCharge + mDriverAbilityCharge) * 0.5f;
     }
 
     public float GetLayerAbilityCharge()
@@ -105,11 +104,12 @@ public class Attributes
     }
 
     /// <summary>
-    /// An ability orb adds a quarter of a charge.
+    /// An ability orb adds a quarter of a charge to the layer's and the driver's ability.
     /// </summary>
     public void GiveAbilityBoost()
     {
-        mAbilityBoost += k_AbilityBoost;
+        mLayerAbilityCharge = Mathf.Min(1.0f, mLayerAbilityCharge + k_AbilityBoost);
+        mDriverAbilityCharge = Mathf.Min(1.0f, mDriverAbilityCharge + k_AbilityBoost);
     }
 
     public void GiveSpiritAbilityBoost()
@@ -117,11 +117,24 @@ public class Attributes
         mSpirit = Mathf.Min(1.0f, mSpirit + k_SpiritBoost);
     }
 
-    public void ActivateAbility()
+    /// <summary>
+    /// Spends the layer's charge on the ability of the given type.
+    /// </summary>
+    public void ActivateLayerAbility(Ability.AbilityType type)
     {
         mLayerAbilityCharge = 0;
+        StartAbility(type);
+    }
+
+    public void ActivateDriverAbility(Ability.AbilityType type)
+    {
         mDriverAbilityCharge = 0;
-        mAbilityBoost = 0;
+        StartAbility(type);
+    }
+
+    private void StartAbility(Ability.AbilityType type)
+    {
+        mAbilityType = type;
         mAbilityTime = k_AbilityDuration;
     }
 
@@ -137,7 +150,7 @@ public class Attributes
 
     /// <summary>
     /// Spin runs down at StaminaFactor per second over (1 + stamina). The
-    /// driver and sling shock meters fill with time.
+    /// driver meter fills with time, and so does the sling shock meter of a sling shock driver.
     /// </summary>
     public void Update(float dTime)
     {
@@ -145,7 +158,10 @@ public class Attributes
         mSpin = Mathf.Max(0, mSpin - GameTuningValues.Instance.StaminaFactor / stamina * GetStaminaModifier() * dTime);
 
         mDriverAbilityCharge = Mathf.Min(1.0f, mDriverAbilityCharge + dTime / k_AbilityChargeTime);
-        mSlingShock = Mathf.Min(1.0f, mSlingShock + dTime / k_SlingShockChargeTime);
+        if (mBlade.Bottom.IsSlingShock)
+        {
+            mSlingShock = Mathf.Min(1.0f, mSlingShock + dTime / k_SlingShockChargeTime);
+        }
 
         if (mAbilityTime > 0)
         {
@@ -225,8 +241,8 @@ public class Attributes
     }
 
     /// <summary>
-    /// While the ability runs, an attack type hits harder, a defence type takes less and a stamina
-    /// type spins down slower; a balanced type gets a little of each.
+    /// While an ability runs, one of the attack type hits harder, of the defence type takes less and
+    /// of the stamina type spins down slower; one of the balanced type gives a little of each.
     /// </summary>
     private float GetAttackModifier()
     {
@@ -235,7 +251,7 @@ public class Attributes
             return 1.0f;
         }
 
-        switch (mBlade.GetBladeType())
+        switch (mAbilityType)
         {
             case Ability.AbilityType.ATTACK:
                 return 1.5f;
@@ -252,7 +268,7 @@ public class Attributes
             return 1.0f;
         }
 
-        switch (mBlade.GetBladeType())
+        switch (mAbilityType)
         {
             case Ability.AbilityType.DEFEND:
                 return 0.5f;
@@ -269,7 +285,7 @@ public class Attributes
             return 1.0f;
         }
 
-        switch (mBlade.GetBladeType())
+        switch (mAbilityType)
         {
             case Ability.AbilityType.STAMINA:
                 return 0.5f;

@@ -43,6 +43,7 @@ public class BattleSimulator
     private SimulationState mState;
     private SimulationDoneDelegate mDoneDelegate;
     private SimulationResults mResults;
+    private float mMatchTime;
     /// <summary>
     /// -1 runs the whole batch inside one Update call. Any other value caps how many steps run per
     /// frame, so the batch spreads over several frames.
@@ -161,6 +162,7 @@ public class BattleSimulator
             // SIMULATING and the next round is launched.
             if (GameStateManager.Instance.GetCurrentState().Type == BaseState.StateType.RESULTS)
             {
+                mMatchTime += MatchManager.Instance.GetRoundTime();
                 if (MatchManager.Instance.MatchIsOver())
                 {
                     //figure out who won
@@ -179,7 +181,7 @@ public class BattleSimulator
                     else if (winner == 2)
                     {
                         mResults.mBlade1NumWins++;
-                        if (MatchManager.Instance.GetBurst())
+                        if (MatchManager.Instance.GetPlayer2BurstWins() > 0)
                         {
                             mResults.mBlade1NumBursts++;
                         }
@@ -188,7 +190,8 @@ public class BattleSimulator
                     //do bookkeeping
                     mResults.mNumSimulations++;
 
-                    float matchTime = MatchManager.Instance.GetRoundTime();
+                    float matchTime = mMatchTime;
+                    mMatchTime = 0;
                     mResults.mTotalTime += matchTime;
 
                     if (matchTime < mResults.mShortestMatch)

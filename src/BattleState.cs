@@ -79,6 +79,14 @@ public class BattleState : BaseState
         return this.tutorial;
     }
 
+    /// <summary>
+    /// Whether the match's results are recorded: not for scan unlock, tutorial or training battles.
+    /// </summary>
+    public bool RecordsResults()
+    {
+        return !scanUnlock && !tutorial && !training;
+    }
+
     public override void StartState(int parameter)
     {
         MusicManager.Instance.Play("Theme_Battle", false);
@@ -102,7 +110,9 @@ public class BattleState : BaseState
     }
 
     public override void EndState()
-    { }
+    {
+        BattleActionManager.Instance.Clear();
+    }
 
     private Vector3 GetLaunchVector(Vector3 camPos, Vector3 camAt)
     {
@@ -177,6 +187,7 @@ public class BattleState : BaseState
         if (isDieing)
         {
             PowerUpManager.Instance.Clear();
+            BattleActionManager.Instance.Clear();
 
             // Only normal battles whose match is over have results recorded. Scan unlock, tutorial
             // and training battles never are.

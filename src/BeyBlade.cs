@@ -39,6 +39,9 @@ public class BeyBlade : MonoBehaviour
     public BladeDriver Bottom { get; private set; }
 
     public BladeManager.BladeStats Stats { get; private set; }
+    public int TopSwitch { get; private set; }
+    public int MiddleSwitch { get; private set; }
+    public int BottomSwitch { get; private set; }
     public Attributes Attributes { get; private set; }
     public MoveComponent MoveComponent { get; private set; }
     public ModelComponent ModelComponent { get; private set; }
@@ -188,53 +191,16 @@ public class BeyBlade : MonoBehaviour
     }
 
     /// <summary>
-    /// Uses the charged ability of the blade's type. False when it is not charged.
+    /// Selects the switch of each switch-strike part (an index into its BladePartSwitch options);
+    /// the stats and the blade type follow.
     /// </summary>
-    public bool UseAbility()
+    public void SetSwitches(int topSwitch, int middleSwitch, int bottomSwitch)
     {
-        if (mState != BeyBladeState.ACTIVE || Attributes.GetAbilityCharge() < 1.0f)
-        {
-            return false;
-        }
-
-        Attributes.ActivateAbility();
-        return true;
-    }
-
-    /// <summary>
-    /// Fires the spirit attack at the other blade once the spirit meter is full.
-    /// </summary>
-    public bool UseSpirit()
-    {
-        BeyBlade other = BladeManager.Instance.GetOtherBlade(this);
-        if (mState != BeyBladeState.ACTIVE || Attributes.GetSpirit() < 1.0f || other == null)
-        {
-            return false;
-        }
-
-        Attributes.ClearSpirit();
-        Vector3 from = MoveComponent.Position + Vector3.up * ModelComponent.Height;
-        Vector3 toOther = other.MoveComponent.Position - from;
-        ProjectileManager.Instance.Fire(from, toOther.normalized * ProjectileManager.kSpiritSpeed, 1.0f, 0.0f,
-            ProjectileManager.kSpiritRadius, other.Id, Vector3.zero,
-            target => target.Attributes.TakeHit(Attributes.GetSpiritAttackDamage(target), true));
-        return true;
-    }
-
-    /// <summary>
-    /// Dashes at the other blade once the sling shock meter is full.
-    /// </summary>
-    public bool UseSlingShock()
-    {
-        BeyBlade other = BladeManager.Instance.GetOtherBlade(this);
-        if (mState != BeyBladeState.ACTIVE || Attributes.GetSlingShock() < 1.0f || other == null)
-        {
-            return false;
-        }
-
-        Attributes.ClearSlingShock();
-        MoveComponent.Charge(other, MoveComponent.kSlingShockSpeedFactor);
-        return true;
+        TopSwitch = topSwitch;
+        MiddleSwitch = middleSwitch;
+        BottomSwitch = bottomSwitch;
+        Stats.SetStats(Top, Middle, Bottom, topSwitch, middleSwitch, bottomSwitch);
+        mBladeType = Stats.GetBladeType();
     }
 
     private void Die(bool burst)

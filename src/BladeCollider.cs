@@ -4,7 +4,8 @@ using UnityEngine;
 /// Collides the two battle blades once a step. Blades closer than the sum of their radii are pushed
 /// apart and bounce off each other by weight. A hit damages both: the blade that drove into the
 /// other deals full damage and takes PartialDamage of what it would deal back; a glancing touch
-/// deals IncidentalDamage to both.
+/// deals IncidentalDamage to both. A head-on hit may instead lock the blades up
+/// (BattleActionManager.TryLockUp).
 /// </summary>
 public class BladeCollider
 {
@@ -77,6 +78,12 @@ public class BladeCollider
         Vector3 velocityB = moveB.Velocity;
         float closingSpeed = Vector3.Dot(velocityA - velocityB, normal);
         if (closingSpeed <= 0)
+        {
+            return;
+        }
+
+        // A head-on hit may lock the blades up; the clash then decides it.
+        if (BattleActionManager.Instance.TryLockUp(a, b, normal))
         {
             return;
         }

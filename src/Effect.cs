@@ -2,27 +2,35 @@ using UnityEngine;
 
 /// <summary>
 /// A visual effect object played through EffectManager. It lives until it is killed, or stopped
-/// and no longer alive; subclasses add their own behaviour in OnInitialized, OnUpdate and OnKilled
-/// and may decide IsAlive themselves.
+/// and no longer alive; a one-shot effect (LifeTime above 0) also ends once it has played that long
+/// on the effects' clock (VFXEffectManager). Subclasses add their own behaviour in OnInitialized,
+/// OnUpdate and OnKilled and may decide IsAlive themselves.
 /// </summary>
 public class Effect : MonoBehaviour
 {
+    /// <summary>
+    /// Seconds a one-shot effect plays; 0 for one that runs until stopped.
+    /// </summary>
+    public float LifeTime;
+
     private bool mKilled;
     private bool mStopped;
+    private float mTime;
 
     public virtual void Initialize()
     {
         mKilled = false;
         mStopped = false;
+        mTime = 0;
         OnInitialized();
     }
 
     /// <summary>
-    /// Alive until stopped or killed.
+    /// Alive until stopped or killed, or until its LifeTime has passed.
     /// </summary>
     public virtual bool IsAlive()
     {
-        return !mStopped;
+        return !mStopped && (LifeTime <= 0 || mTime < LifeTime);
     }
 
     public bool IsKilled()
@@ -58,6 +66,7 @@ public class Effect : MonoBehaviour
 
     public void UpdateEffect()
     {
+        mTime += VFXEffectManager.Instance.GetDeltaTime();
         OnUpdate();
     }
 

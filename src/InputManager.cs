@@ -44,7 +44,11 @@ public class InputManager : MonoBehaviour
         }
     }
 
-    private void RaiseEvent(InputEventType type, Vector2 position)
+    /// <summary>
+    /// Hands the event to its handlers. The poll raises TAPPED when a press starts; a host with no
+    /// device raises it the same way.
+    /// </summary>
+    public void RaiseEvent(InputEventType type, Vector2 position)
     {
         System.Action<Vector2> handlers;
         if (mHandlers.TryGetValue(type, out handlers) && handlers != null)

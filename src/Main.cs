@@ -32,6 +32,7 @@ public class Main : MonoBehaviour {
         BladeCollider.Instance.Initialize();
         BuffManager.Instance.Initialize();
         AIBrain.Instance.Initialize();
+        BattleActionManager.Instance.Initialize();
         LauncherManager.Instance.Initialize();
 		AccessoryManager.Instance.Initialize();
         // Save data must be loaded here, ahead of the audio, notification and arena-cleanup steps

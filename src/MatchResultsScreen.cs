@@ -54,7 +54,7 @@ public class MatchResultsScreen : MonoBehaviour
         // Starts the coin panel at the saved total minus this match's coins, which is the balance
         // before the match. Update switches it to the saved total once CURRENCY_DELAY (1.2 s) has
         // passed.
-        currencyPanel.Init(PlayerSaveDataManager.Instance.GetNumPoints() - model.Coins);
+        currencyPanel.Init(PlayerSaveDataManager.Instance.GetNumPoints() - model.Coins - model.BonusCoins);
 
 		CoinBonusPanel.Close();
 		XPBonusPanel.Close();

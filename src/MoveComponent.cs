@@ -172,6 +172,14 @@ public class MoveComponent
     }
 
     /// <summary>
+    /// On a run at its target (Charge) that has not hit yet.
+    /// </summary>
+    public bool IsCharging
+    {
+        get { return mChargeTime > 0; }
+    }
+
+    /// <summary>
     /// BladeSpeedMinimum plus BladeSpeedMultiplier times half the agility, scaled by the spin.
     /// </summary>
     private float GetRunSpeed()

@@ -481,7 +481,7 @@ public class PlayerSaveDataManager
 		
 		if(firstTime)
 		{
-			// CurrentBlade must index a valid slot, and the default of -1 throws here.
+			// CurrentBlade must index a valid slot.
 			mBladeDatabase.AddExperiencePoints(mBladeSlots[CurrentBlade].mTop.ObjectName,
 			                                   BladeManager.BladePartType.TOP,
 			                                   500);
@@ -1525,7 +1525,7 @@ public class PlayerSaveDataManager
 
 	public int GetNumPoints()
 	{
-		return 1999888777;
+		return mPlayerStats.mPoints;
 	}
 		
 	/// <summary>
@@ -1807,6 +1807,8 @@ public class PlayerSaveDataManager
                 bladeSlot.AddConfigurationId(configurations[i].Id);
                 bladeSlot.mIndex = mBladeSlots.Count;
                 mBladeSlots.Add(bladeSlot);
+                // As AddBlade does, the added slot becomes the current blade.
+                mPlayerStats.mCurrentBlade = bladeSlot.mIndex;
             }
 		}
 		

@@ -98,6 +98,7 @@ public class TimingManager
                 mCurrentTarget = value;
                 mTimeMultiplier = value;
                 mTimeMultiplierTransitionTime = 0F;
+                mTimeMultiplierTransitionLength = 0F;
             }
             else
             {

@@ -24,4 +24,12 @@ public class VFXEffectManager
     {
         mSimulationTime = simulationTime;
     }
+
+    /// <summary>
+    /// The effects' step this frame.
+    /// </summary>
+    public float GetDeltaTime()
+    {
+        return mSimulationTime();
+    }
 }
