@@ -1,14 +1,10 @@
 /// <summary>
-/// The ambient sound bed under the music. There is no audio device here, so it keeps the bed asked
-/// for, the volume and the mute flag; nothing sounds.
+/// The ambient sound bed under the music. There is no audio device here, so it keeps the volume and
+/// the mute flag; nothing sounds.
 /// </summary>
 public class AmbientAudioManager
 {
     private static AmbientAudioManager s_Instance;
-
-    private string mCurrentAmbience;
-    private bool mLoop;
-    private bool mPlaying;
 
     public bool Mute;
 
@@ -32,9 +28,6 @@ public class AmbientAudioManager
 
     public void Play(string ambience, bool loop)
     {
-        mCurrentAmbience = ambience;
-        mLoop = loop;
-        mPlaying = true;
     }
 
     /// <summary>
@@ -42,6 +35,5 @@ public class AmbientAudioManager
     /// </summary>
     public void Stop(bool fade)
     {
-        mPlaying = false;
     }
 }

@@ -16,7 +16,6 @@ public class ArenaManager
     private int mCurrentArenaId;
     private GameObject mArenaRoot;
     private GameObject mWBBALogo;
-    private float mIntroAnimTime;
 
     public static ArenaManager Instance
     {
@@ -99,11 +98,10 @@ public class ArenaManager
     }
 
     /// <summary>
-    /// Keeps the length of the arena's entrance animation; nothing is drawn.
+    /// The arena's entrance animation; nothing is drawn here.
     /// </summary>
     public void PlayIntroAnim(float time)
     {
-        mIntroAnimTime = time;
     }
 
     public float GetArenaRadius()

@@ -1,24 +1,15 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// Plays sound cues by path. There is no audio device here, so it keeps what a player would need:
-/// the volume of each cue type, the pitch, and the cues started (each gets an id); nothing sounds.
+/// Plays sound cues by path. There is no audio device here, so it only hands each cue started an
+/// id; nothing sounds.
 /// </summary>
 public class AudioManager
 {
     private static AudioManager s_Instance;
 
-    private Dictionary<AudioCue.CueType, float> mVolumes = new Dictionary<AudioCue.CueType, float>();
-    private float mPitch = 1f;
     private int mNextCueId;
-    private string mLastCuePath;
 
     public AudioManager()
     {
-        mVolumes[AudioCue.CueType.Music] = 1f;
-        mVolumes[AudioCue.CueType.Effect] = 1f;
-        mVolumes[AudioCue.CueType.PitchEffect] = 1f;
-        mVolumes[AudioCue.CueType.UI] = 1f;
     }
 
     public static AudioManager Instance
@@ -35,7 +26,6 @@ public class AudioManager
 
     public void SetVolume(AudioCue.CueType type, float volume)
     {
-        mVolumes[type] = volume;
     }
 
     /// <summary>
@@ -43,7 +33,6 @@ public class AudioManager
     /// </summary>
     public void SetPitch(float pitch)
     {
-        mPitch = pitch;
     }
 
     /// <summary>
@@ -53,7 +42,6 @@ public class AudioManager
     public int PlayCue(string path, int delayMs = 0, bool oneShot = false)
     {
         mNextCueId++;
-        mLastCuePath = path;
         return mNextCueId;
     }
 }

@@ -24,7 +24,6 @@ public class AvatarResultsMeter : MonoBehaviour {
 	private BladePart _bladePart;
 	private EventDispatcher _dispatch;
 
-	private int _startExperience;
 	private int _endExperience;
 	private float _currentExperience;
 	private int _level;
@@ -53,7 +52,6 @@ public class AvatarResultsMeter : MonoBehaviour {
 	/// </summary>
 	public void Init (BladePart part, int gainedExperience, int currentExperience) {
 		_bladePart = part;
-		_startExperience = currentExperience;
 		_endExperience = currentExperience + gainedExperience;
 		_currentExperience = currentExperience;
 		_level = PlayerSaveDataManager.GetLevelFromExpPoints(currentExperience);

@@ -1,14 +1,10 @@
-using System.Collections.Generic;
-
 /// <summary>
-/// The back buttons currently on screen, newest last. A SnappyButton2 marked isBackButton
-/// registers while it is enabled.
+/// The back buttons currently on screen. A SnappyButton2 marked isBackButton registers while it is
+/// enabled. There is no device back key here to press the newest one, so none is kept.
 /// </summary>
 public class BackButtonManager
 {
     private static BackButtonManager s_Instance;
-
-    private List<SnappyButton2> mButtons = new List<SnappyButton2>();
 
     public BackButtonManager()
     {
@@ -28,12 +24,9 @@ public class BackButtonManager
 
     public void RegisterButton(SnappyButton2 button)
     {
-        mButtons.Remove(button);
-        mButtons.Add(button);
     }
 
     public void UnRegister(SnappyButton2 button)
     {
-        mButtons.Remove(button);
     }
 }

@@ -32,7 +32,6 @@ public class BeyBlade : MonoBehaviour
     private Ability.AbilityType mBladeType;
 
     public int Id { get; private set; }
-    public bool IsLocal { get; private set; }
 
     public BladeLayer Top { get; private set; }
     public BladeDisk Middle { get; private set; }
@@ -65,7 +64,6 @@ public class BeyBlade : MonoBehaviour
     public void Initialize(int id, bool isLocal, BladeDescription description)
     {
         Id = id;
-        IsLocal = isLocal;
 
         if (TiltTransform == null)
         {

@@ -57,9 +57,9 @@ public class BeymasterManager
     public void Initialize()
     {
         mUnlocks.Clear();
-        mUnlocks.Add(new BeymasterLevelUnlock(3, BeymasterLevelUnlock.UnlockType.IconSet, 4, 25, 26));
-        mUnlocks.Add(new BeymasterLevelUnlock(5, BeymasterLevelUnlock.UnlockType.BladeSkin, 3));
-        mUnlocks.Add(new BeymasterLevelUnlock(7, BeymasterLevelUnlock.UnlockType.Arena, 1));
+        mUnlocks.Add(new BeymasterLevelUnlock(3, 4, 25, 26)); // profile icons
+        mUnlocks.Add(new BeymasterLevelUnlock(5, 3));         // blade skin (configuration)
+        mUnlocks.Add(new BeymasterLevelUnlock(7, 1));         // arena
     }
 
     /// <summary>

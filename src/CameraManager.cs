@@ -15,7 +15,6 @@ public class CameraManager
     private Vector3 mLookAt = Vector3.zero;
     private Vector3 mPrevPosition;
     private Vector3 mPrevLookAt;
-    private bool mUILighting;
 
     public static CameraManager Instance
     {
@@ -105,7 +104,6 @@ public class CameraManager
 
     public void SetUILighting(bool uiLighting)
     {
-        mUILighting = uiLighting;
     }
 
     public void StartUpdate()

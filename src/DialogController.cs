@@ -21,7 +21,6 @@ public class DialogController : MonoBehaviour
     /// </summary>
     public int Parameter = -1;
 
-    private string mName;
     private bool mIsExiting;
     private bool mTerminateOnExit;
 
@@ -32,7 +31,6 @@ public class DialogController : MonoBehaviour
 
     public virtual bool Initialize(string name)
     {
-        mName = name;
         return true;
     }
 

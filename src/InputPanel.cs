@@ -35,9 +35,6 @@ public class InputPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 	}
 
 	public bool SwipingEnabled {
-		get {
-			return _swipingEnabled;
-		}
 		set {
 			_swipingEnabled = value;
 		}

@@ -1,14 +1,10 @@
 /// <summary>
-/// The music track. There is no audio device here, so it keeps the track asked for, whether it
-/// loops, the volume and the mute flag; nothing sounds.
+/// The music track. There is no audio device here, so it keeps the volume and the mute flag;
+/// nothing sounds.
 /// </summary>
 public class MusicManager
 {
     private static MusicManager s_Instance;
-
-    private string mCurrentTrack;
-    private bool mLoop;
-    private bool mPlaying;
 
     public bool Mute;
 
@@ -32,13 +28,9 @@ public class MusicManager
 
     public void Play(string track, bool loop = true)
     {
-        mCurrentTrack = track;
-        mLoop = loop;
-        mPlaying = true;
     }
 
     public void Stop()
     {
-        mPlaying = false;
     }
 }

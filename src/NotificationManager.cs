@@ -1,21 +1,12 @@
 using System;
-using System.Collections.Generic;
 
 /// <summary>
 /// Local notifications of the device. There is no device here, so it keeps whether notifications
-/// are allowed and the ones scheduled; none is shown.
+/// are allowed; none is scheduled or shown.
 /// </summary>
 public class NotificationManager
 {
-    private struct ScheduledNotification
-    {
-        public string mMessage;
-        public DateTime mTime;
-    }
-
     private static NotificationManager s_Instance;
-
-    private List<ScheduledNotification> mScheduled = new List<ScheduledNotification>();
 
     public NotificationManager()
     {
@@ -41,14 +32,12 @@ public class NotificationManager
     public void Initialize()
     {
         NotificationsEnabled = true;
-        mScheduled.Clear();
     }
 
     /// <summary>
-    /// Schedules `message` for `time`; notifications from before are kept.
+    /// Schedules `message` for `time` on the device; there is none here, so nothing is kept.
     /// </summary>
     public void SendLocalNotification(string message, DateTime time)
     {
-        mScheduled.Add(new ScheduledNotification { mMessage = message, mTime = time });
     }
 }

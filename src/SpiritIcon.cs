@@ -9,14 +9,10 @@ public class SpiritIcon : MonoBehaviour
 {
     public Image icon;
 
-    private string mIconName;
-
     public string iconName
     {
-        get { return mIconName; }
         set
         {
-            mIconName = value;
             var image = Resources.Load<Image>("UI/SpiritThumbs/" + value);
             icon.sprite = image == null ? null : image.sprite;
         }

@@ -9,14 +9,10 @@ public class SpriteSheet : MonoBehaviour
     [SerializeField]
     private Image image;
 
-    private Color mColor = Color.white;
-
     public Color color
     {
-        get { return mColor; }
         set
         {
-            mColor = value;
             image.color = value;
         }
     }

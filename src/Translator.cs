@@ -15,7 +15,6 @@ public class Translator
 
     private static Translator s_Instance;
 
-    private SystemLanguage mLanguage = SystemLanguage.English;
     private Dictionary<string, string> mStrings;
 
     public Translator()
@@ -36,7 +35,6 @@ public class Translator
 
     public void SetLanguage(SystemLanguage language)
     {
-        mLanguage = language;
         mStrings = null;
     }
 

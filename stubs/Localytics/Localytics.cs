@@ -28,9 +28,6 @@ namespace LocalyticsUnity
         /// <summary>The profile attributes by scope and name: a long or a string.</summary>
         public static readonly Dictionary<ProfileScope, Dictionary<string, object>> ProfileAttributes = new Dictionary<ProfileScope, Dictionary<string, object>>();
 
-        /// <summary>How many times Upload was called.</summary>
-        public static int UploadCount { get; private set; }
-
         static bool s_LoggingEnabled;
         static string s_CustomerId;
 
@@ -84,10 +81,9 @@ namespace LocalyticsUnity
             Debug.Log("Localytics: profile " + scope + " " + attributeName + " += " + attributeValue + " (" + total + ")");
         }
 
-        /// <summary>Would send what was recorded; here it counts and logs.</summary>
+        /// <summary>Would send what was recorded; here it logs.</summary>
         public static void Upload()
         {
-            UploadCount++;
             Debug.Log("Localytics: upload (" + Events.Count + " events recorded)");
         }
 

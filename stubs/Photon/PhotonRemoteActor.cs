@@ -64,17 +64,6 @@ public class PhotonRemoteActor
         return true;
     }
 
-    /// <summary>Leaves the room; the room closes when nobody is left in it.</summary>
-    public void Leave()
-    {
-        if (Room != null)
-        {
-            Room.mRemoteActors.Remove(this);
-            PhotonNetwork.CloseIfEmpty(Room);
-            Room = null;
-        }
-    }
-
     internal void Receive(byte eventCode, object content, int senderId)
     {
         mReceivedEvents.Add(new ReceivedEvent { Code = eventCode, Content = content, SenderId = senderId });

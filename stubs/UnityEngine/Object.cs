@@ -38,8 +38,6 @@ namespace UnityEngine
             return copy;
         }
 
-        public override string ToString() => name + " (" + GetType().FullName + ")";
-
         /// <summary>Queues the object for destruction at the end of the frame.</summary>
         public static void Destroy(Object obj) => EngineHost.QueueDestroy(obj);
 

@@ -83,8 +83,6 @@ namespace UnityEngine
                 (xz - wy) * p.x + (yz + wx) * p.y + (1f - (xx + yy)) * p.z);
         }
 
-        public override string ToString() => string.Format("({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
-
         // Builds the rotation whose matrix has the columns r, u, f.
         static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
         {

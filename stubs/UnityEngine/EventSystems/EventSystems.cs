@@ -32,9 +32,6 @@ namespace UnityEngine.EventSystems
     /// <summary>A pointer event; the handlers read none of its details.</summary>
     public class PointerEventData
     {
-        public PointerEventData()
-        {
-        }
     }
 
     /// <summary>A component that forwards pointer events to configured callbacks (none are configured here).</summary>

@@ -16,8 +16,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) => m_Listeners.Add(call);
 
-        public void RemoveListener(UnityAction call) => m_Listeners.Remove(call);
-
         public void Invoke()
         {
             foreach (UnityAction call in m_Listeners.ToArray()) call();
