@@ -3742,8 +3742,7 @@ public class PlayerSaveDataManager
 		}
 		
 		/// <summary>
-		/// Appends to the current list, so ids unlocked by Initialize are added again after
-		/// loading.
+		/// Adds the saved ids to those Initialize unlocked, each id once.
 		/// </summary>
 		public void Load(int version)
 		{
@@ -3764,7 +3763,7 @@ public class PlayerSaveDataManager
 					{
 						for (int i = 0; i < count; ++i)
 						{
-							mUnlockedArenaIds.Add(reader.ReadInt32());
+							UnlockArena(reader.ReadInt32());
 						}
 					}
 				}

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -59,6 +60,12 @@ public class StartTests
         SaveLoadManager.SaveLoadRecord stats = new SaveLoadManager().GetSaveLoadFile().GetSaveLoadRecord("PlayerStats", false);
         Assert.Equal(5, stats.GetSaveLoadField("NameTumbler1", false).Integer);
         Assert.Equal(7, stats.GetSaveLoadField("NameTumbler2", false).Integer);
+        // The arenas unlocked at start are saved once each, however often the game starts.
+        using (BinaryReader arenas = new SaveLoadManager().GetSaveLoadFile().GetSaveLoadRecord("Arenas", false).GetSaveLoadField("Ids", false).BeginStreamRead())
+        {
+            int[] ids = Enumerable.Range(0, arenas.ReadByte()).Select(i => arenas.ReadInt32()).ToArray();
+            Assert.Equal(ids.Distinct().Count(), ids.Length);
+        }
     }
 
     [Fact]
