@@ -1,6 +1,8 @@
 // Stands in for the Unity engine's Resources: loads assets by path from Resources/<path>.json beside the
 // program (format: DESIGN.md "Resources"). A prefab or data asset is a template GameObject that is an
-// asset: it never wakes or updates; Instantiate makes live copies of it.
+// asset: it never wakes or updates; Instantiate makes live copies of it. A reference that starts with
+// '#' names an object inside the same prefab by its path from the root ("#" alone is the root), as a
+// prefab's own references do in the engine; Instantiate points such references at the copies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -67,11 +69,16 @@ namespace UnityEngine
             // Cached before it is built, so references back to this path find it.
             template = new GameObject(Path.GetFileName(path)) { m_IsAsset = true };
             s_Templates[path] = template;
-            Build(template, doc.RootElement, path);
+            // Members are set once the whole tree exists, so they may name objects inside it.
+            var members = new List<(Component, JsonElement)>();
+            Build(template, doc.RootElement, path, members);
+            foreach ((Component c, JsonElement entry) in members)
+                foreach (JsonProperty p in entry.EnumerateObject())
+                    if (p.Name != "type") SetMember(c, p.Name, p.Value, path, template);
             return template;
         }
 
-        static void Build(GameObject go, JsonElement e, string path)
+        static void Build(GameObject go, JsonElement e, string path, List<(Component, JsonElement)> members)
         {
             var made = new HashSet<Component>(ReferenceEqualityComparer.Instance);
             JsonElement components = default, children = default;
@@ -103,8 +110,7 @@ namespace UnityEngine
                     Component c = go.FindComponent(type);
                     if (c == null || c.GetType() != type || made.Contains(c)) c = go.AddComponent(type);
                     made.Add(c);
-                    foreach (JsonProperty p in entry.EnumerateObject())
-                        if (p.Name != "type") SetMember(c, p.Name, p.Value, path);
+                    members.Add((c, entry));
                 }
             }
             if (children.ValueKind == JsonValueKind.Array)
@@ -114,23 +120,23 @@ namespace UnityEngine
                     var child = new GameObject("GameObject") { m_IsAsset = true };
                     child.m_Transform.m_Parent = go.m_Transform;
                     go.m_Transform.m_Children.Add(child.m_Transform);
-                    Build(child, childElement, path);
+                    Build(child, childElement, path, members);
                 }
             }
         }
 
         /// <summary>Sets a serialized field by name (for the engine's own classes, a settable property too).</summary>
-        static void SetMember(object target, string name, JsonElement value, string path)
+        static void SetMember(object target, string name, JsonElement value, string path, GameObject root)
         {
             Type type = target.GetType();
             FieldInfo f = Serialization.FindField(type, name);
-            if (f != null) { f.SetValue(target, Convert(value, f.FieldType, path)); return; }
+            if (f != null) { f.SetValue(target, Convert(value, f.FieldType, path, root)); return; }
             PropertyInfo p = Serialization.IsGameType(type) ? null : type.GetProperty(name, BindingFlags.Instance | BindingFlags.Public);
-            if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType, path)); return; }
+            if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType, path, root)); return; }
             Debug.LogError("Resources/" + path + ": " + type.Name + " has no serialized field '" + name + "'");
         }
 
-        static object Convert(JsonElement v, Type t, string path)
+        static object Convert(JsonElement v, Type t, string path, GameObject root = null)
         {
             if (v.ValueKind == JsonValueKind.Null) return t.IsValueType ? Activator.CreateInstance(t) : null;
             if (t == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
@@ -140,6 +146,13 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(t))
             {
                 string assetPath = v.GetString();
+                if (root != null && assetPath.StartsWith("#", StringComparison.Ordinal))
+                {
+                    Transform inside = assetPath.Length == 1 ? root.m_Transform : root.m_Transform.Find(assetPath.Substring(1));
+                    Object found = inside == null ? null : t == typeof(GameObject) ? inside.m_GameObject : t == typeof(Object) ? (Object)inside.m_GameObject : inside.m_GameObject.FindComponent(t);
+                    if (found == null) Debug.LogError("Resources/" + path + ": no " + t.Name + " at '" + assetPath + "'");
+                    return found;
+                }
                 Object asset = LoadAs(assetPath, t);
                 // Art the data names but that is not shipped is a blank placeholder.
                 if (asset == null && t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t))
@@ -151,7 +164,7 @@ namespace UnityEngine
             {
                 Type element = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
                 var items = new List<object>();
-                foreach (JsonElement item in v.EnumerateArray()) items.Add(Convert(item, element, path));
+                foreach (JsonElement item in v.EnumerateArray()) items.Add(Convert(item, element, path, root));
                 if (t.IsArray)
                 {
                     Array array = Array.CreateInstance(element, items.Count);
@@ -177,7 +190,7 @@ namespace UnityEngine
             else if (v.ValueKind == JsonValueKind.Object)
             {
                 object instance = Serialization.CreateInstance(t);
-                foreach (JsonProperty p in v.EnumerateObject()) SetMember(instance, p.Name, p.Value, path);
+                foreach (JsonProperty p in v.EnumerateObject()) SetMember(instance, p.Name, p.Value, path, root);
                 return instance;
             }
             Debug.LogError("Resources/" + path + ": cannot read " + v.GetRawText() + " as a " + t.Name);
