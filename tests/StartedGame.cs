@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -33,6 +34,25 @@ public class StartedGame
     public void Frames(float seconds)
     {
         EngineHost.Run(seconds, GameScene.FrameTime);
+    }
+
+    /// <summary>
+    /// Steps frames until `done` holds (at most `limit` seconds of game time) and returns the states
+    /// passed through, the current one first.
+    /// </summary>
+    public List<BaseState.StateType> Until(Func<bool> done, float limit)
+    {
+        List<BaseState.StateType> states = new List<BaseState.StateType> { State };
+        for (float time = 0; time < limit && !done(); time += GameScene.FrameTime)
+        {
+            EngineHost.Step(GameScene.FrameTime);
+            if (State != states[states.Count - 1])
+            {
+                states.Add(State);
+            }
+        }
+        Assert.True(done(), string.Join(" ", states));
+        return states;
     }
 
     public BaseState.StateType State
