@@ -3,9 +3,10 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Counts the player's deeds (battle wins, tournaments, orbs, digital unlocks) toward four active
-/// achievements and one weekly achievement, and pays each one's Beymaster points when it is
-/// complete. Completed achievements are replaced by the next kinds not yet given at the current
-/// tier; when every kind has been given, the tier rises and the targets grow.
+/// achievements and one weekly achievement. A completed one pays its Beymaster points when the
+/// player collects them on the achievements screen; collected ones are replaced by the next kinds
+/// not yet given at the current tier; when every kind has been given, the tier rises and the
+/// targets grow.
 /// </summary>
 public class AchievementManager
 {
@@ -150,7 +151,7 @@ public class AchievementManager
     }
 
     /// <summary>
-    /// Replaces the achievements that are complete and paid with new ones, and saves.
+    /// Replaces the achievements that are complete and collected with new ones, and saves.
     /// </summary>
     public void SyncAchievements()
     {
@@ -159,40 +160,51 @@ public class AchievementManager
     }
 
     /// <summary>
-    /// Counts one deed toward every active achievement of its kind, pays the ones it completes
-    /// and saves.
+    /// Pays a completed achievement's Beymaster points, once. False when it is not complete or was
+    /// already collected.
+    /// </summary>
+    public bool Collect(BaseAchievement achievement)
+    {
+        if (!achievement.IsComplete || achievement.Rewarded)
+        {
+            return false;
+        }
+
+        achievement.Rewarded = true;
+        Save();
+
+        TimeSpan time = DateTime.Now - achievement.Started;
+        AnalyticsManager.Instance.RecordAchievementComplete(achievement.Type.ToString(), achievement.Reward, achievement.Target,
+                                                            PlayerSaveDataManager.Instance.CurrentAchievementTier,
+                                                            (int)time.TotalMinutes, time.ToString(@"d\.hh\:mm"));
+        BeymasterManager.Instance.AddPoints(achievement.Reward);
+        return true;
+    }
+
+    /// <summary>
+    /// Counts one deed toward every active achievement of its kind and saves.
     /// </summary>
     private void AddProgress(AchievementType type)
     {
-        int reward = 0;
-
         for (int i = 0; i < kNumAchievements; ++i)
         {
-            reward += AddProgress(mAchievements[i], type);
+            AddProgress(mAchievements[i], type);
         }
 
         if (IsWeeklyCurrent())
         {
-            reward += AddProgress(mWeeklyAchievement, type);
+            AddProgress(mWeeklyAchievement, type);
         }
 
         Save();
-
-        if (reward > 0)
-        {
-            BeymasterManager.Instance.AddPoints(reward);
-        }
     }
 
-    private int AddProgress(BaseAchievement achievement, AchievementType type)
+    private void AddProgress(BaseAchievement achievement, AchievementType type)
     {
-        if (achievement == null || achievement.Type != type || !achievement.AddProgress(1))
+        if (achievement != null && achievement.Type == type)
         {
-            return 0;
+            achievement.AddProgress(1);
         }
-
-        achievement.Rewarded = true;
-        return achievement.Reward;
     }
 
     private void ReplaceFinishedAchievements()

@@ -4,7 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The achievements screen: lists the four active achievements and the weekly one with their
-/// progress, and leaves through AchievementsState.
+/// progress; a completed one shows its Beymaster points to collect (OnCollect), and a level reached
+/// that way shows the level-up notice. Leaves through AchievementsState.
 /// </summary>
 public class AchievementsDialog : DialogController
 {
@@ -21,14 +22,35 @@ public class AchievementsDialog : DialogController
         AchievementManager.Instance.SyncAchievements();
         AchievementsText.text = BuildList();
         ResortFXLayers();
+        BeymasterManager.Instance.OnBeymasterLevelUp += OnBeymasterLevelUp;
 
         Entered();
     }
 
     public override void Exit(bool terminate)
     {
+        BeymasterManager.Instance.OnBeymasterLevelUp -= OnBeymasterLevelUp;
         base.Exit(terminate);
         Exited();
+    }
+
+    /// <summary>
+    /// Collects the points of a completed achievement: index 0 to 3 for the active ones, 4 for the
+    /// weekly one.
+    /// </summary>
+    public void OnCollect(int index)
+    {
+        AchievementManager manager = AchievementManager.Instance;
+        BaseAchievement achievement = index < AchievementManager.kNumAchievements ? manager.Achievements[index] : manager.WeeklyAchievement;
+        if (manager.Collect(achievement))
+        {
+            AchievementsText.text = BuildList();
+        }
+    }
+
+    private void OnBeymasterLevelUp()
+    {
+        DialogManager.Instance.Show("BeymasterLevelUpDialog", null, -1);
     }
 
     /// <summary>
@@ -57,7 +79,7 @@ public class AchievementsDialog : DialogController
             AppendLine(builder, achievement);
         }
 
-        builder.Append("Weekly: ");
+        builder.Append(Translator.Instance.Token("achievements_weekly"));
         AppendLine(builder, AchievementManager.Instance.WeeklyAchievement);
 
         return builder.ToString();
@@ -65,30 +87,41 @@ public class AchievementsDialog : DialogController
 
     private static void AppendLine(StringBuilder builder, BaseAchievement achievement)
     {
-        builder.Append(GetDescription(achievement.Type, achievement.Target));
+        builder.Append(string.Format(Translator.Instance.Token(GetDescriptionKey(achievement.Type)), achievement.Target));
         builder.Append("  ");
-        builder.Append(achievement.Count);
-        builder.Append("/");
-        builder.Append(achievement.Target);
+        if (achievement.Rewarded)
+        {
+            builder.Append(Translator.Instance.Token("achievements_collected"));
+        }
+        else if (achievement.IsComplete)
+        {
+            builder.Append(string.Format(Translator.Instance.Token("achievements_collect"), achievement.Reward));
+        }
+        else
+        {
+            builder.Append(achievement.Count);
+            builder.Append("/");
+            builder.Append(achievement.Target);
+        }
         builder.AppendLine();
     }
 
-    private static string GetDescription(AchievementManager.AchievementType type, int target)
+    private static string GetDescriptionKey(AchievementManager.AchievementType type)
     {
         switch (type)
         {
         case AchievementManager.AchievementType.WinBattles:
-            return "Win " + target + " battles";
+            return "achievement_win_battles";
         case AchievementManager.AchievementType.CompleteTournaments:
-            return "Complete " + target + " tournaments";
+            return "achievement_complete_tournaments";
         case AchievementManager.AchievementType.CollectBasicOrbs:
-            return "Collect " + target + " orbs";
+            return "achievement_collect_orbs";
         case AchievementManager.AchievementType.CollectAvatarAttackOrbs:
-            return "Collect " + target + " avatar attack orbs";
+            return "achievement_collect_avatar_attack_orbs";
         case AchievementManager.AchievementType.UnlockDigitalArenas:
-            return "Unlock " + target + " digital arenas";
+            return "achievement_unlock_digital_arenas";
         case AchievementManager.AchievementType.UnlockDigitalSkins:
-            return "Unlock " + target + " digital skins";
+            return "achievement_unlock_digital_skins";
         }
         return string.Empty;
     }

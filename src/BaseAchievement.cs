@@ -13,6 +13,7 @@ public class BaseAchievement
     private int mReward;
     private bool mRewarded;
     private DateTime mExpires;
+    private DateTime mStarted;
 
     public BaseAchievement(AchievementManager.AchievementType type, int target, int reward, DateTime expires)
     {
@@ -20,6 +21,7 @@ public class BaseAchievement
         mTarget = target;
         mReward = reward;
         mExpires = expires;
+        mStarted = DateTime.Now;
     }
 
     public BaseAchievement(SaveLoadManager.SaveLoadRecord record)
@@ -30,6 +32,7 @@ public class BaseAchievement
         mReward = record.GetSaveLoadField("Reward", true).Integer;
         mRewarded = record.GetSaveLoadField("Rewarded", true).Boolean;
         mExpires = record.GetSaveLoadField("Expires", true).Date;
+        mStarted = record.GetSaveLoadField("Started", true).Date;
     }
 
     public AchievementManager.AchievementType Type
@@ -55,6 +58,14 @@ public class BaseAchievement
     public bool IsComplete
     {
         get { return mCount >= mTarget; }
+    }
+
+    /// <summary>
+    /// When the achievement was given to the player.
+    /// </summary>
+    public DateTime Started
+    {
+        get { return mStarted; }
     }
 
     /// <summary>
@@ -93,5 +104,6 @@ public class BaseAchievement
         record.GetSaveLoadField("Reward", true).Integer = mReward;
         record.GetSaveLoadField("Rewarded", true).Boolean = mRewarded;
         record.GetSaveLoadField("Expires", true).Date = mExpires;
+        record.GetSaveLoadField("Started", true).Date = mStarted;
     }
 }

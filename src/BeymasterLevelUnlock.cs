@@ -6,18 +6,32 @@ using System.Collections.Generic;
 /// </summary>
 public class BeymasterLevelUnlock
 {
+    public enum UnlockType
+    {
+        Arena,
+        BladeSkin,
+        IconSet
+    }
+
     private int mLevel;
+    private UnlockType mType;
     private List<int> mUnlockIdList;
 
-    public BeymasterLevelUnlock(int level, params int[] unlockIds)
+    public BeymasterLevelUnlock(int level, UnlockType type, params int[] unlockIds)
     {
         mLevel = level;
+        mType = type;
         mUnlockIdList = new List<int>(unlockIds);
     }
 
     public int Level
     {
         get { return mLevel; }
+    }
+
+    public UnlockType Type
+    {
+        get { return mType; }
     }
 
     public List<int> UnlockIdList

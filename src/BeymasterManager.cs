@@ -13,10 +13,9 @@ public class BeymasterManager
     public static readonly int[] kLevelPoints = { 0, 500, 1500, 3000, 5000, 8000, 12000, 17000, 23000, 30000 };
 
     /// <summary>
-    /// The blader title of each level, entry n for level n + 1.
+    /// The text key of each level's blader title: "beymaster_level_" and the level.
     /// </summary>
-    public static readonly string[] kLevelNames = { "Rookie", "Novice", "Challenger", "Contender", "Fighter",
-                                                    "Veteran", "Expert", "Master", "Grand Master", "Legend" };
+    public const string kLevelNameKey = "beymaster_level_";
 
     public const int kBattlePointsWin = 100;
     public const int kBattlePointsLoss = 25;
@@ -57,9 +56,9 @@ public class BeymasterManager
     public void Initialize()
     {
         mUnlocks.Clear();
-        mUnlocks.Add(new BeymasterLevelUnlock(3, 4, 25, 26)); // profile icons
-        mUnlocks.Add(new BeymasterLevelUnlock(5, 3));         // blade skin (configuration)
-        mUnlocks.Add(new BeymasterLevelUnlock(7, 1));         // arena
+        mUnlocks.Add(new BeymasterLevelUnlock(3, BeymasterLevelUnlock.UnlockType.IconSet, 4, 25, 26));
+        mUnlocks.Add(new BeymasterLevelUnlock(5, BeymasterLevelUnlock.UnlockType.BladeSkin, 3)); // a configuration
+        mUnlocks.Add(new BeymasterLevelUnlock(7, BeymasterLevelUnlock.UnlockType.Arena, 1));
     }
 
     /// <summary>
@@ -104,7 +103,7 @@ public class BeymasterManager
 
     public string GetBladerLevelName()
     {
-        return kLevelNames[Level - 1];
+        return Translator.Instance.Token(kLevelNameKey + Level);
     }
 
     public bool IsUnlockOnLevel(int level)

@@ -4,8 +4,8 @@ using System.Linq;
 using Backend;
 
 /// <summary>
-/// The game's client of its own server: friends, leagues, league scores, simulated avatar-track
-/// battles and save backups. Each request is a coroutine the caller runs (yield return or
+/// The game's client of its own server: registration, friends, leagues, league scores, simulated
+/// avatar-track battles and save backups. Each request is a coroutine the caller runs (yield return or
 /// StartCoroutine); the league requests are nested classes with Run() and Error. Friend and league
 /// requests are made as the local player (NetworkUserName, with the current profile) and fail (Error,
 /// or no change) while the player has no user name; the battle simulation needs no account.
@@ -184,6 +184,28 @@ public class DataManager
         public bool Error { get; protected set; }
 
         public abstract IEnumerator Run();
+    }
+
+    /// <summary>
+    /// Registers the player's name words with the server, which answers with the suffix that makes
+    /// the network name unique, the login token and the transfer code; all three are saved.
+    /// </summary>
+    public class RegisterUser : Request
+    {
+        public override IEnumerator Run()
+        {
+            PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+            if (!save.HasUserName())
+            {
+                Error = true;
+                yield break;
+            }
+
+            Registration registration = GameServer.Instance.RegisterUser(save.BaseName);
+            save.InitializeUser(registration.Token, registration.Suffix, registration.TransferCode);
+            save.SavePlayerData(false);
+            SignIn();
+        }
     }
 
     /// <summary>

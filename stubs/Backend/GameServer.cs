@@ -24,6 +24,14 @@ namespace Backend
         public int Bursts;
     }
 
+    /// <summary>The server's answer to a registration: what makes the player's network name and logins.</summary>
+    public class Registration
+    {
+        public string Token;
+        public int Suffix;
+        public string TransferCode;
+    }
+
     /// <summary>The one server of the process (Instance); every request names its caller by user name.</summary>
     public class GameServer
     {
@@ -63,6 +71,31 @@ namespace Backend
             user.Profile = profile;
             user.AcceptsInvites = acceptsInvites;
             return user;
+        }
+
+        /// <summary>
+        /// Opens an account for a base name (the two packed name words): the suffix is the lowest
+        /// one no account of that base name has, so "base#suffix" is unique; the login token and the
+        /// transfer code are new.
+        /// </summary>
+        public Registration RegisterUser(string baseName)
+        {
+            int suffix = 1;
+            while (FindUser(baseName + "#" + suffix) != null)
+            {
+                suffix++;
+            }
+            const string codeLetters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+            char[] code = new char[8];
+            for (int i = 0; i < code.Length; i++)
+            {
+                code[i] = codeLetters[mRandom.Next(codeLetters.Length)];
+            }
+
+            ServerUser user = PutUser(baseName + "#" + suffix, null, true);
+            user.Token = Guid.NewGuid().ToString("N");
+            user.TransferCode = new string(code);
+            return new Registration { Token = user.Token, Suffix = suffix, TransferCode = user.TransferCode };
         }
 
         public ServerUser FindUser(string userName)

@@ -25,6 +25,10 @@ namespace Backend
         /// <summary>This user's side of each friendship, by the other user's name.</summary>
         public Dictionary<string, ServerFriend> Friends { get; private set; }
 
+        /// <summary>The login token and the account transfer code handed out at registration.</summary>
+        public string Token { get; set; }
+        public string TransferCode { get; set; }
+
         /// <summary>The last save backup uploaded, or null.</summary>
         public byte[] SaveBackup { get; set; }
     }
