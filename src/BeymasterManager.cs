@@ -15,7 +15,7 @@ public class BeymasterManager
     /// <summary>
     /// The text key of each level's blader title: "beymaster_level_" and the level.
     /// </summary>
-    public const string kLevelNameKey = "beymaster_level_";
+    private const string kLevelNameKey = "beymaster_level_";
 
     public const int kBattlePointsWin = 100;
     public const int kBattlePointsLoss = 25;

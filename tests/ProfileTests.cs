@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using Backend;
 using UnityEngine;
@@ -158,6 +159,72 @@ public class ProfileTests
         Back(videos);
         SaveLoadManager.SaveLoadRecord stats = new SaveLoadManager().GetSaveLoadFile().GetSaveLoadRecord("PlayerStats", false);
         Assert.False(stats.GetSaveLoadField("NewVideosAvailable", false).Boolean);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void NameIsTheTwoWordsWithTheSuffixTheServerGives()
+    {
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        int[] words = { save.NameTumbler1, save.NameTumbler2, save.NameSuffix };
+        string token = save.UserToken, code = save.TransferCode;
+
+        // Another player registered the same two words first.
+        string baseName = (3 | 70 << 16).ToString();
+        int taken = GameServer.Instance.RegisterUser(baseName).Suffix;
+        save.SetUserName(3, 70);
+        IEnumerator register = new DataManager.RegisterUser().Run();
+        while (register.MoveNext())
+        {
+        }
+
+        Assert.NotEqual(taken, save.NameSuffix);
+        Assert.Equal(NameGeneratorUtility.GetFirstName(3) + NameGeneratorUtility.GetSecondName(70) + save.NameSuffix, save.UserName);
+        Assert.Equal(baseName + "#" + save.NameSuffix, save.NetworkUserName);
+        Assert.Equal(save.NetworkUserName, save.ChatAuthValues.UserId);
+        // Others read the name from the profile the server holds.
+        ProfileInfo seen = new ProfileInfo();
+        seen.SetBase64Data(GameServer.Instance.FindUser(save.NetworkUserName).Profile);
+        Assert.Equal(save.UserName, seen.GetReadableName());
+        Assert.Equal(save.NetworkUserName, seen.BuildUserName());
+
+        save.SetUserName(words[0], words[1]);
+        save.InitializeUser(token, words[2], code);
+        save.SavePlayerData();
+    }
+
+    [Fact]
+    public void LevelRewardIsUnlockedOnceAndAnAchievementCollectedOnce()
+    {
+        int errors = EngineHost.ErrorCount;
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        BaseAchievement achievement = CompleteAnAchievement(out int index);
+        // Just short of level 3, whose reward is the icons 4, 25 and 26.
+        save.BeymasterPoints = BeymasterManager.kLevelPoints[2] - achievement.Reward;
+        AchievementsDialog screen = Open<AchievementsDialog>(BaseState.StateType.ACHIEVEMENTS, "AchievementsDialog");
+        int events = LocalyticsUnity.Localytics.Events.Count;
+        screen.OnCollect(index);
+        ((BeymasterLevelUpDialog)DialogManager.Instance.GetDialog("BeymasterLevelUpDialog")).OnConfirm();
+        RewardUnlockDialog reward = (RewardUnlockDialog)DialogManager.Instance.GetDialog("RewardUnlockDialog");
+        Assert.True(reward.IconSetPanel.gameObject.activeSelf);
+        reward.OnConfirm();
+
+        // Collected again: nothing is paid. Another achievement within the level: no notice.
+        int points = save.BeymasterPoints;
+        screen.OnCollect(index);
+        Assert.Equal(points, save.BeymasterPoints);
+        BaseAchievement next = CompleteAnAchievement(out int nextIndex);
+        screen.OnCollect(nextIndex);
+        Assert.Equal(points + next.Reward, save.BeymasterPoints);
+        Assert.Equal(3, BeymasterManager.Instance.Level);
+        Assert.Null(DialogManager.Instance.GetDialog("BeymasterLevelUpDialog"));
+        Assert.Equal(2, LocalyticsUnity.Localytics.Events.Skip(events).Count(e => e.Name == "AchievementComplete"));
+
+        // The icons are saved, each once.
+        SaveLoadManager.SaveLoadRecord stats = new SaveLoadManager().GetSaveLoadFile().GetSaveLoadRecord("PlayerStats", false);
+        int[] icons = Enumerable.Range(0, 100).Select(i => stats.GetSaveLoadField("UnlockedPlayerIconId" + i, false)).TakeWhile(f => f != null).Select(f => f.Integer).ToArray();
+        Assert.Equal(new[] { 1, 1, 1 }, new[] { 4, 25, 26 }.Select(id => icons.Count(i => i == id)));
+        Back(screen);
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
 
