@@ -101,11 +101,27 @@ public class BattleResultsState : BaseState
     }
 
     /// <summary>
-    /// Leaves the match summary for the title screen.
+    /// Leaves the match summary: a league match for the league's results of it, an exhibition for
+    /// the exhibition menu, any other battle for the title screen.
     /// </summary>
     public void Continue()
     {
-        NextState(BaseState.StateType.INTRO, -1);
+        switch (BattleMenuModel.Instance.Mode)
+        {
+            case BattleMenuModel.BattleMode.LEAGUE_EXHIBITION:
+            case BattleMenuModel.BattleMode.LEAGUE_CHALLENGED:
+            case BattleMenuModel.BattleMode.LEAGUE_CHALLENGER:
+                NextState(BaseState.StateType.BATTLE_LEAGUE, (int)BattleLeagueDialog.State.DigitalResults);
+                break;
+            case BattleMenuModel.BattleMode.EXHIBITION_CUSTOM:
+            case BattleMenuModel.BattleMode.EXHIBITION_RANDOM:
+            case BattleMenuModel.BattleMode.EXHIBITION_RECENT:
+                NextState(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_EXHIBITION);
+                break;
+            default:
+                NextState(BaseState.StateType.INTRO, -1);
+                break;
+        }
     }
 
     private void ShowSummary()

@@ -14,6 +14,8 @@ public class IntroState : BaseState
         // Reset on every entry. Only InstantBattle sets it, which stops EndState from clearing the
         // blades built for that battle.
         IsInstantBattle = false;
+        // No battle menu mode is chosen on the title, so a battle started from here is none of them.
+        BattleMenuModel.Instance.Mode = BattleMenuModel.BattleMode.NONE;
 
         Resources.UnloadUnusedAssets();
 		AIBrain.Instance.StopMatch();

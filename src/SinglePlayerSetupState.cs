@@ -56,11 +56,12 @@ public class SinglePlayerSetupState : BaseState
         BladePartId randomMiddleId = new BladePartId();
         BladePartId randomBottomId = new BladePartId();
         BladeManager.Instance.GetRandomParts(ref randomTopId, ref randomMiddleId, ref randomBottomId);
-        BeyBlade blade = BladeManager.Instance.GetLocalBlade();
+        // The title has cleared its blades, so the levels come from the saved current blade.
+        BladeDescription blade = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
         // Opponent part levels start from the local blade's own part levels.
-        int num = blade.Top.Level;
-        int num2 = blade.Middle.Level;
-        int num3 = blade.Bottom.Level;
+        int num = blade.TopLevel;
+        int num2 = blade.MiddleLevel;
+        int num3 = blade.BottomLevel;
         // Each part is rolled on its own: 0.9 or more adds 2 (10%), 0.75 to 0.9 adds 1 (15%),
         // otherwise unchanged. Example: local level 3 gives 3, 4 or 5 at 75/15/10%. No upper cap
         // is applied here.
@@ -102,8 +103,10 @@ public class SinglePlayerSetupState : BaseState
         }
         Resources.UnloadUnusedAssets();
         System.GC.Collect();
-        // The opponent is sent as blade slot 1. Unlike the other callbacks, no state switch
-        // happens here.
+        // The player's blade is sent as slot 0 and the opponent as slot 1; BladeManager starts the
+        // battle once both exist, so no state switch happens here.
+        MatchManager.Instance.SetLocalPlayerBladeSlot(PlayerSaveDataManager.Instance.CurrentBlade);
+        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, blade), true);
         NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, randomTopId, randomMiddleId, randomBottomId, num, num2, num3), true);
     }
 

@@ -92,15 +92,10 @@ public class BattleTests
     {
         int errors = EngineHost.ErrorCount;
         BackToIntro();
-        mGame.GoTo(BaseState.StateType.SINGLEPLAYERSETUP);
-        // As the blade select screen before this one does: a new match and the player's blade in slot 0.
-        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
-        MatchManager.Instance.NewMatch();
-        MatchManager.Instance.SetLocalPlayerBladeSlot(save.CurrentBlade);
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, save.GetBladeDescription(save.CurrentBlade)), true);
-        mGame.Frames(0.1f);
+        ((IntroDialog)DialogManager.Instance.GetDialog("Intro")).OnSinglePlayer();
+        mGame.Until(() => mGame.State == BaseState.StateType.SINGLEPLAYERSETUP, 2f);
 
-        ((SinglePlayerSetupState)GameStateManager.Instance.GetCurrentState()).RandomOpponent();
+        ((SinglePlayerDialog)DialogManager.Instance.GetDialog("SinglePlayerDialog")).OnRandomOpponent();
         List<BaseState.StateType> states = Play(SummaryIsOpen, 400f);
         Assert.Equal(new[] { BaseState.StateType.SINGLEPLAYERSETUP, BaseState.StateType.BATTLEINTRO, BaseState.StateType.LAUNCH, BaseState.StateType.BATTLE, BaseState.StateType.RESULTS }, states.Take(5));
         Assert.True(MatchManager.Instance.MatchIsOver());

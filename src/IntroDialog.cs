@@ -1,0 +1,58 @@
+/// <summary>
+/// The title screen's menu, shown by IntroState over the demo battle. Each exit leaves through
+/// IntroState's own fade (the store is the player panel's coin button).
+/// </summary>
+public class IntroDialog : DialogController
+{
+    public override void Enter()
+    {
+        base.Enter();
+        Entered();
+    }
+
+    public override void Exit(bool terminate)
+    {
+        base.Exit(terminate);
+        Exited();
+    }
+
+    public void OnBattle()
+    {
+        State.NextState(BaseState.StateType.BATTLE_MENU, -1);
+    }
+
+    public void OnInstantBattle()
+    {
+        State.InstantBattle();
+    }
+
+    public void OnBladeRoom()
+    {
+        State.NextState(BaseState.StateType.CHOOSEBLADE, -1);
+    }
+
+    public void OnProfile()
+    {
+        State.NextState(BaseState.StateType.PLAYER_PROFILE, -1);
+    }
+
+    public void OnAchievements()
+    {
+        State.NextState(BaseState.StateType.ACHIEVEMENTS, -1);
+    }
+
+    public void OnVideos()
+    {
+        State.NextState(BaseState.StateType.VIDEOS, -1);
+    }
+
+    public void OnSinglePlayer()
+    {
+        State.NextState(BaseState.StateType.SINGLEPLAYERSETUP, -1);
+    }
+
+    private IntroState State
+    {
+        get { return (IntroState)GameStateManager.Instance.GetCurrentState(); }
+    }
+}

@@ -1,0 +1,227 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The title's exits, the battle menu with its exhibition and training sub-menus, a battle's summary
+/// and its continue, and training's second try, each from the title through the handlers the
+/// screens' buttons call. Then the rules they rest on: back from each menu, the summary's continue
+/// per mode. (The single-player setup's random opponent is played in BattleTests.)
+/// </summary>
+[Collection("game")]
+public class MenuTests
+{
+    readonly StartedGame mGame;
+
+    public MenuTests(StartedGame game)
+    {
+        mGame = game;
+    }
+
+    [Fact]
+    public void EachTitleExitLeadsToItsScreenAndThatScreensBackToTheTitle()
+    {
+        int errors = EngineHost.ErrorCount;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        var exits = new (Action<IntroDialog> press, BaseState.StateType state, string dialog, Action back)[]
+        {
+            (d => d.OnBattle(), BaseState.StateType.BATTLE_MENU, "BattleMenuDialog", () => Dialog<BattleMenuDialog>("BattleMenuDialog").Back()),
+            // The store is the player panel's coin button.
+            (d => d.GetComponentInChildren<PlayerPanel>().OnStoreButtonClick(), BaseState.StateType.STORE, "StoreDialog", () => State<StoreState>().GoBack()),
+            (d => d.OnProfile(), BaseState.StateType.PLAYER_PROFILE, "PlayerProfileDialog", () => State<PlayerProfileState>().GoBack()),
+            (d => d.OnAchievements(), BaseState.StateType.ACHIEVEMENTS, "AchievementsDialog", () => State<AchievementsState>().GoBack()),
+            (d => d.OnVideos(), BaseState.StateType.VIDEOS, "VideosDialog", () => State<VideosState>().GoBack()),
+            (d => d.OnSinglePlayer(), BaseState.StateType.SINGLEPLAYERSETUP, "SinglePlayerDialog", () => Dialog<SinglePlayerDialog>("SinglePlayerDialog").Back()),
+        };
+        foreach (var exit in exits)
+        {
+            exit.press(Dialog<IntroDialog>("Intro"));
+            mGame.Until(() => mGame.State == exit.state, 2f);
+            Assert.Null(DialogManager.Instance.GetDialog("Intro"));
+            Assert.NotNull(DialogManager.Instance.GetDialog(exit.dialog));
+            exit.back();
+            mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
+            Assert.Null(DialogManager.Instance.GetDialog(exit.dialog));
+            Assert.NotNull(DialogManager.Instance.GetDialog("Intro"));
+        }
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void BattleMenuOpensExhibitionWhoseRandomOpponentGoesToBladeSelect()
+    {
+        mGame.GoTo(BaseState.StateType.INTRO);
+        // No exhibition fought yet.
+        BattleMenuModel.Instance.OpponentBladeDescription = null;
+        BattleMenuDialog menu = OpenBattleMenu();
+        Assert.Equal("Battle", menu.HeadlineText.text);
+
+        Click(menu.GetComponentInChildren<BattleMenuMain>(), "exhibition");
+        Assert.Equal(BattleMenuModel.MenuType.MENU_EXHIBITION, BattleMenuModel.Instance.Menu);
+        Assert.Equal("Exhibition", menu.HeadlineText.text);
+        Assert.Null(menu.GetComponentInChildren<BattleMenuMain>());
+        BattleMenuExhibition exhibition = menu.GetComponentInChildren<BattleMenuExhibition>();
+        Assert.False(exhibition.RecentPanel.activeSelf);
+
+        Click(exhibition, "random");
+        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
+        Assert.Equal(BattleMenuModel.BattleMode.EXHIBITION_RANDOM, BattleMenuModel.Instance.Mode);
+        mGame.GoTo(BaseState.StateType.INTRO);
+    }
+
+    [Fact]
+    public void RecentOpponentIsOfferedOnceThereIsOneAndCustomGoesToChooseOpponent()
+    {
+        mGame.GoTo(BaseState.StateType.INTRO);
+        // As the random opponent's blade select leaves it.
+        BattleMenuModel.Instance.OpponentBladeDescription = BladeManager.Instance.GetRandomBlade(1);
+        BattleMenuDialog menu = OpenBattleMenu();
+        Click(menu.GetComponentInChildren<BattleMenuMain>(), "exhibition");
+        BattleMenuExhibition exhibition = menu.GetComponentInChildren<BattleMenuExhibition>();
+        Assert.True(exhibition.RecentPanel.activeSelf);
+        Click(exhibition, "recent");
+        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
+        Assert.Equal(BattleMenuModel.BattleMode.EXHIBITION_RECENT, BattleMenuModel.Instance.Mode);
+
+        mGame.GoTo(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_EXHIBITION);
+        int errors = EngineHost.ErrorCount;
+        Click(Dialog<BattleMenuDialog>("BattleMenuDialog").GetComponentInChildren<BattleMenuExhibition>(), "custom");
+        mGame.Until(() => mGame.State == BaseState.StateType.CHOOSEOPPONENT, 2f);
+        Assert.Equal(BattleMenuModel.BattleMode.EXHIBITION_CUSTOM, BattleMenuModel.Instance.Mode);
+        mGame.GoTo(BaseState.StateType.INTRO);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void InstantBattleSummaryContinuesToTheTitleOnceItsContinueShows()
+    {
+        int errors = EngineHost.ErrorCount;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        Dialog<IntroDialog>("Intro").OnInstantBattle();
+        mGame.Until(() => MatchResultModel.Instance.results != null && MatchResultModel.Instance.results.IsOpen, 400f);
+        MatchResultsScreen summary = MatchResultModel.Instance.results;
+        GameObject continueButton = summary.transform.Find("continueButton").gameObject;
+        mGame.Until(() => continueButton.activeSelf, 30f);
+
+        Dialog<MatchResultsDialog>("MatchResultsDialog").Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
+        Assert.Null(DialogManager.Instance.GetDialog("MatchResultsDialog"));
+        Assert.True(summary == null);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void TrainingTypeGoesToBladeSelectAndTrainingFightsToASecondTry()
+    {
+        mGame.GoTo(BaseState.StateType.INTRO);
+        BattleMenuDialog menu = OpenBattleMenu();
+        Click(menu.GetComponentInChildren<BattleMenuMain>(), "training");
+        Assert.Equal("Training", menu.HeadlineText.text);
+        Click(menu.GetComponentInChildren<BattleMenuTraining>(), "defend");
+        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
+        Assert.Equal(BattleMenuModel.BattleMode.TRAINING, BattleMenuModel.Instance.Mode);
+        Assert.Equal(Ability.AbilityType.DEFEND, BattleMenuModel.Instance.AbilityTypeRequirement);
+
+        // As blade select's training branch goes on.
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        BattleMenuModel.Instance.PlayerBladeDescription = save.GetBladeDescription(save.CurrentBlade);
+        TrainingState.CurrentType = BattleMenuModel.Instance.AbilityTypeRequirement;
+        mGame.GoTo(BaseState.StateType.TRAINING, 0);
+        int errors = EngineHost.ErrorCount;
+        Dialog<TrainingDialog>("TrainingDialog").OnBattle();
+        mGame.Frames(0.1f);
+        Assert.Equal("Valkyrie", BladeManager.Instance.GetRemoteBlade().Top.PartName);
+        mGame.Until(() => mGame.State == BaseState.StateType.TRAINING, 400f);
+        Assert.True(State<TrainingState>().IsSecondTry());
+
+        Dialog<TrainingDialog>("TrainingDialog").Back();
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
+        Assert.Equal(BattleMenuModel.MenuType.MENU_TRAINING, BattleMenuModel.Instance.Menu);
+        Assert.NotNull(Dialog<BattleMenuDialog>("BattleMenuDialog").GetComponentInChildren<BattleMenuTraining>());
+        mGame.GoTo(BaseState.StateType.INTRO);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void BackFromASubMenuGoesToMainAndFromMainToTheTitle()
+    {
+        int errors = EngineHost.ErrorCount;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        BattleMenuDialog menu = OpenBattleMenu();
+        foreach (string id in new[] { "exhibition", "training", "challenges", "headToHead" })
+        {
+            Click(menu.GetComponentInChildren<BattleMenuMain>(), id);
+            Assert.NotEqual(BattleMenuModel.MenuType.MENU_MAIN, BattleMenuModel.Instance.Menu);
+            mGame.Frames(0.6f);
+            menu.Back();
+            Assert.Equal(BattleMenuModel.MenuType.MENU_MAIN, BattleMenuModel.Instance.Menu);
+            Assert.NotNull(menu.GetComponentInChildren<BattleMenuMain>());
+            Assert.Equal("Battle", menu.HeadlineText.text);
+        }
+        // Entered on a sub-menu, as a battle's continue does: back twice.
+        menu.Back();
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
+        mGame.GoTo(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_EXHIBITION);
+        menu = Dialog<BattleMenuDialog>("BattleMenuDialog");
+        Assert.NotNull(menu.GetComponentInChildren<BattleMenuExhibition>());
+        menu.Back();
+        Assert.NotNull(menu.GetComponentInChildren<BattleMenuMain>());
+        menu.Back();
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
+        Assert.Null(DialogManager.Instance.GetDialog("BattleMenuDialog"));
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void SummaryContinueLeadsToTheModesScreen()
+    {
+        int errors = EngineHost.ErrorCount;
+        // An exhibition goes back to the exhibition menu.
+        mGame.GoTo(BaseState.StateType.INTRO);
+        BattleMenuModel.Instance.Mode = BattleMenuModel.BattleMode.EXHIBITION_RANDOM;
+        ContinueFromResults(BaseState.StateType.BATTLE_MENU);
+        Assert.Equal(BattleMenuModel.MenuType.MENU_EXHIBITION, BattleMenuModel.Instance.Menu);
+
+        // A league match goes to the league's results of the match.
+        BattleMenuModel.Instance.Mode = BattleMenuModel.BattleMode.LEAGUE_EXHIBITION;
+        ContinueFromResults(BaseState.StateType.BATTLE_LEAGUE);
+        BattleLeagueDigitalResults results = Dialog<BattleLeagueDialog>("BattleLeagueDialog").GetComponentInChildren<BattleLeagueDigitalResults>();
+        Assert.Contains(results.TotalPoints, new[] { 300, 60, 150 });
+
+        // The title chooses no mode, so a battle begun there (after an exhibition) goes back to it.
+        BattleMenuModel.Instance.Mode = BattleMenuModel.BattleMode.EXHIBITION_RECENT;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        ContinueFromResults(BaseState.StateType.INTRO);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    void ContinueFromResults(BaseState.StateType expected)
+    {
+        mGame.GoTo(BaseState.StateType.RESULTS);
+        State<BattleResultsState>().Continue();
+        mGame.Until(() => mGame.State == expected, 2f);
+    }
+
+    BattleMenuDialog OpenBattleMenu()
+    {
+        Dialog<IntroDialog>("Intro").OnBattle();
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
+        return Dialog<BattleMenuDialog>("BattleMenuDialog");
+    }
+
+    static void Click(Component menu, string id)
+    {
+        menu.GetComponentsInChildren<SnappyButton2>().Single(b => b.id == id).OnPointerClick(null);
+    }
+
+    static T Dialog<T>(string name) where T : DialogController
+    {
+        return (T)DialogManager.Instance.GetDialog(name);
+    }
+
+    static T State<T>() where T : BaseState
+    {
+        return (T)GameStateManager.Instance.GetCurrentState();
+    }
+}
