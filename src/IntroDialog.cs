@@ -1,6 +1,6 @@
 /// <summary>
 /// The title screen's menu, shown by IntroState over the demo battle. Each exit leaves through
-/// IntroState's own fade (the store is the player panel's coin button).
+/// IntroState's own fade (the player panel's coin button leads to the store too).
 /// </summary>
 public class IntroDialog : DialogController
 {
@@ -29,6 +29,11 @@ public class IntroDialog : DialogController
     public void OnBladeRoom()
     {
         State.NextState(BaseState.StateType.CHOOSEBLADE, -1);
+    }
+
+    public void OnStore()
+    {
+        State.NextState(BaseState.StateType.STORE, -1);
     }
 
     public void OnProfile()

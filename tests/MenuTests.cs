@@ -27,7 +27,7 @@ public class MenuTests
         var exits = new (Action<IntroDialog> press, BaseState.StateType state, string dialog, Action back)[]
         {
             (d => d.OnBattle(), BaseState.StateType.BATTLE_MENU, "BattleMenuDialog", () => Dialog<BattleMenuDialog>("BattleMenuDialog").Back()),
-            // The store is the player panel's coin button.
+            (d => d.OnStore(), BaseState.StateType.STORE, "StoreDialog", () => State<StoreState>().GoBack()),
             (d => d.GetComponentInChildren<PlayerPanel>().OnStoreButtonClick(), BaseState.StateType.STORE, "StoreDialog", () => State<StoreState>().GoBack()),
             (d => d.OnProfile(), BaseState.StateType.PLAYER_PROFILE, "PlayerProfileDialog", () => State<PlayerProfileState>().GoBack()),
             (d => d.OnAchievements(), BaseState.StateType.ACHIEVEMENTS, "AchievementsDialog", () => State<AchievementsState>().GoBack()),
@@ -49,8 +49,9 @@ public class MenuTests
     }
 
     [Fact]
-    public void BattleMenuOpensExhibitionWhoseRandomOpponentGoesToBladeSelect()
+    public void ExhibitionRandomThenRecentOpponentPlayToTheSummaryAndBackToTheExhibitionMenu()
     {
+        int errors = EngineHost.ErrorCount;
         mGame.GoTo(BaseState.StateType.INTRO);
         // No exhibition fought yet.
         BattleMenuModel.Instance.OpponentBladeDescription = null;
@@ -61,36 +62,50 @@ public class MenuTests
         Assert.Equal(BattleMenuModel.MenuType.MENU_EXHIBITION, BattleMenuModel.Instance.Menu);
         Assert.Equal("Exhibition", menu.HeadlineText.text);
         Assert.Null(menu.GetComponentInChildren<BattleMenuMain>());
-        BattleMenuExhibition exhibition = menu.GetComponentInChildren<BattleMenuExhibition>();
-        Assert.False(exhibition.RecentPanel.activeSelf);
+        Assert.False(menu.GetComponentInChildren<BattleMenuExhibition>().RecentPanel.activeSelf);
 
-        Click(exhibition, "random");
-        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
-        Assert.Equal(BattleMenuModel.BattleMode.EXHIBITION_RANDOM, BattleMenuModel.Instance.Mode);
-        mGame.GoTo(BaseState.StateType.INTRO);
-    }
+        BeyBlade random = PlayExhibition(menu, "random", BattleMenuModel.BattleMode.EXHIBITION_RANDOM);
+        BladeDescription player = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
+        Assert.InRange(random.Top.Level - player.TopLevel, 0, 2);
 
-    [Fact]
-    public void RecentOpponentIsOfferedOnceThereIsOneAndCustomGoesToChooseOpponent()
-    {
-        mGame.GoTo(BaseState.StateType.INTRO);
-        // As the random opponent's blade select leaves it.
-        BattleMenuModel.Instance.OpponentBladeDescription = BladeManager.Instance.GetRandomBlade(1);
-        BattleMenuDialog menu = OpenBattleMenu();
-        Click(menu.GetComponentInChildren<BattleMenuMain>(), "exhibition");
-        BattleMenuExhibition exhibition = menu.GetComponentInChildren<BattleMenuExhibition>();
-        Assert.True(exhibition.RecentPanel.activeSelf);
-        Click(exhibition, "recent");
-        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
-        Assert.Equal(BattleMenuModel.BattleMode.EXHIBITION_RECENT, BattleMenuModel.Instance.Mode);
+        // Back on the exhibition menu, the last opponent is offered again.
+        menu = Dialog<BattleMenuDialog>("BattleMenuDialog");
+        Assert.True(menu.GetComponentInChildren<BattleMenuExhibition>().RecentPanel.activeSelf);
+        BeyBlade recent = PlayExhibition(menu, "recent", BattleMenuModel.BattleMode.EXHIBITION_RECENT);
+        Assert.Equal(new[] { random.Top.PartName, random.Middle.PartName, random.Bottom.PartName, random.Top.Level.ToString() },
+            new[] { recent.Top.PartName, recent.Middle.PartName, recent.Bottom.PartName, recent.Top.Level.ToString() });
 
-        mGame.GoTo(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_EXHIBITION);
-        int errors = EngineHost.ErrorCount;
+        // The custom opponent is built on its own screen (SelectTests plays it on).
         Click(Dialog<BattleMenuDialog>("BattleMenuDialog").GetComponentInChildren<BattleMenuExhibition>(), "custom");
         mGame.Until(() => mGame.State == BaseState.StateType.CHOOSEOPPONENT, 2f);
         Assert.Equal(BattleMenuModel.BattleMode.EXHIBITION_CUSTOM, BattleMenuModel.Instance.Mode);
         mGame.GoTo(BaseState.StateType.INTRO);
         Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    /// <summary>
+    /// Presses an exhibition choice, selects the current blade and the arena shown, plays the match
+    /// to its summary and continues; returns the opponent fought.
+    /// </summary>
+    BeyBlade PlayExhibition(BattleMenuDialog menu, string choice, BattleMenuModel.BattleMode mode)
+    {
+        Click(menu.GetComponentInChildren<BattleMenuExhibition>(), choice);
+        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
+        Assert.Equal(mode, BattleMenuModel.Instance.Mode);
+        mGame.Frames(0.5f);
+        Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
+        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_ARENA, 2f);
+        Dialog<ArenaSelectDialog>("ArenaSelectDialog").Menu.OnConfirmClick();
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLEINTRO, 2f);
+        BeyBlade opponent = BladeManager.Instance.GetRemoteBlade();
+
+        mGame.Until(() => MatchResultModel.Instance.results != null && MatchResultModel.Instance.results.IsOpen, 400f);
+        GameObject continueButton = MatchResultModel.Instance.results.transform.Find("continueButton").gameObject;
+        mGame.Until(() => continueButton.activeSelf, 30f);
+        Dialog<MatchResultsDialog>("MatchResultsDialog").Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
+        Assert.Equal(BattleMenuModel.MenuType.MENU_EXHIBITION, BattleMenuModel.Instance.Menu);
+        return opponent;
     }
 
     [Fact]
@@ -114,6 +129,7 @@ public class MenuTests
     [Fact]
     public void TrainingTypeGoesToBladeSelectAndTrainingFightsToASecondTry()
     {
+        int errors = EngineHost.ErrorCount;
         mGame.GoTo(BaseState.StateType.INTRO);
         BattleMenuDialog menu = OpenBattleMenu();
         Click(menu.GetComponentInChildren<BattleMenuMain>(), "training");
@@ -123,12 +139,10 @@ public class MenuTests
         Assert.Equal(BattleMenuModel.BattleMode.TRAINING, BattleMenuModel.Instance.Mode);
         Assert.Equal(Ability.AbilityType.DEFEND, BattleMenuModel.Instance.AbilityTypeRequirement);
 
-        // As blade select's training branch goes on.
-        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
-        BattleMenuModel.Instance.PlayerBladeDescription = save.GetBladeDescription(save.CurrentBlade);
-        TrainingState.CurrentType = BattleMenuModel.Instance.AbilityTypeRequirement;
-        mGame.GoTo(BaseState.StateType.TRAINING, 0);
-        int errors = EngineHost.ErrorCount;
+        mGame.Frames(0.5f);
+        Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
+        mGame.Until(() => mGame.State == BaseState.StateType.TRAINING, 2f);
+        Assert.Equal(Ability.AbilityType.DEFEND, TrainingState.CurrentType);
         Dialog<TrainingDialog>("TrainingDialog").OnBattle();
         mGame.Frames(0.1f);
         Assert.Equal("Valkyrie", BladeManager.Instance.GetRemoteBlade().Top.PartName);
@@ -177,12 +191,8 @@ public class MenuTests
     public void SummaryContinueLeadsToTheModesScreen()
     {
         int errors = EngineHost.ErrorCount;
-        // An exhibition goes back to the exhibition menu.
+        // (An exhibition goes back to the exhibition menu: see the exhibition test.)
         mGame.GoTo(BaseState.StateType.INTRO);
-        BattleMenuModel.Instance.Mode = BattleMenuModel.BattleMode.EXHIBITION_RANDOM;
-        ContinueFromResults(BaseState.StateType.BATTLE_MENU);
-        Assert.Equal(BattleMenuModel.MenuType.MENU_EXHIBITION, BattleMenuModel.Instance.Menu);
-
         // A league match goes to the league's results of the match.
         BattleMenuModel.Instance.Mode = BattleMenuModel.BattleMode.LEAGUE_EXHIBITION;
         ContinueFromResults(BaseState.StateType.BATTLE_LEAGUE);

@@ -98,7 +98,7 @@ public class SelectTests
     }
 
     [Fact]
-    public void ARandomExhibitionGoesThroughArenaSelectToTheBattleAndItsSummary()
+    public void ArenaSelectOffersTheUnlockedArenasAndThePickedOneStartsTheBattle()
     {
         int errors = EngineHost.ErrorCount;
         mGame.GoTo(BaseState.StateType.INTRO);
@@ -129,10 +129,6 @@ public class SelectTests
         {
             Assert.InRange(lift, 0, 2);
         }
-
-        List<BaseState.StateType> states = mGame.Until(SummaryIsOpen, 400f);
-        Assert.Equal(new[] { BaseState.StateType.BATTLEINTRO, BaseState.StateType.LAUNCH, BaseState.StateType.BATTLE, BaseState.StateType.RESULTS }, states.Take(4));
-        Assert.True(MatchManager.Instance.MatchIsOver());
 
         save.CurrentArena = arenaAtStart;
         mGame.GoTo(BaseState.StateType.INTRO);
@@ -323,11 +319,5 @@ public class SelectTests
     static T Field<T>(object target, string name)
     {
         return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-    }
-
-    static bool SummaryIsOpen()
-    {
-        MatchResultsScreen summary = MatchResultModel.Instance.results;
-        return summary != null && summary.IsOpen;
     }
 }
