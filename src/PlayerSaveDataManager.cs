@@ -938,12 +938,12 @@ public class PlayerSaveDataManager
 
 	public bool IsConfigurationUnlocked(int id)
 	{
-		return true;
+		return mBladeSlots.Exists(slot => slot.mConfigurationIds.Contains(id));
 	}
 
 	public bool IsPartUnlocked(BladePartId id)
 	{
-		return true;
+		return mBladeDatabase.IsVariantUnlocked(id);
 	}
 
 	/// <summary>
@@ -983,7 +983,7 @@ public class PlayerSaveDataManager
 
 	public bool IsArenaUnlocked(int id)
 	{
-		return true;
+		return mArenas.IsArenaUnlocked(id);
 	}
 
 	public void UnlockArena(int id)
@@ -1001,7 +1001,7 @@ public class PlayerSaveDataManager
 
 	public bool IsPlayerIconUnlocked(int id)
 	{
-		return true;
+		return mPlayerStats.mUnlockedPlayerIcons != null && mPlayerStats.mUnlockedPlayerIcons.Contains(id);
 	}
 
 	public bool HasPlayerLoadedVideo(string videoId)
@@ -1176,7 +1176,7 @@ public class PlayerSaveDataManager
 
 	public bool IsAccessoryUnlocked(int id)
 	{
-		return true;
+		return mPlayerStats.mUnlockedAccessories != null && mPlayerStats.mUnlockedAccessories.Contains(id);
 	}
 
 	public void UnlockAccessory(int id)
@@ -1805,6 +1805,10 @@ public class PlayerSaveDataManager
             {
                 BladeSlot bladeSlot = new BladeSlot(configurations[i].GetTopPartId(), configurations[i].GetMiddlePartId(), configurations[i].GetBottomPartId(), mBladeSlots.Count);
                 bladeSlot.AddConfigurationId(configurations[i].Id);
+                // As AddBlade does, the new player owns the parts of the blades they start with.
+                mBladeDatabase.AddVariant(bladeSlot.mTop);
+                mBladeDatabase.AddVariant(bladeSlot.mMiddle);
+                mBladeDatabase.AddVariant(bladeSlot.mBottom);
                 bladeSlot.mIndex = mBladeSlots.Count;
                 mBladeSlots.Add(bladeSlot);
                 // As AddBlade does, the added slot becomes the current blade.

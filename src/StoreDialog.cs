@@ -91,10 +91,11 @@ public class StoreDialog : DialogController {
         }
 
         // After a sold-out visit the list is rebuilt on every entry, so purchases show up at once.
-        // TimeSaleStart is left as it was and no reminder is scheduled.
+        // The sale starts again now and no reminder is scheduled.
         if(PlayerSaveDataManager.Instance.StoreSoldOut == true) {
             storeList.ClearList();
             CreateNewStoreList(storeList);
+            storeList.TimeSaleStart = currentTime;
         } else {
             // For example, with a window that starts Monday 10:00, the list is replaced on any
             // entry from the next Monday 10:00 onward.
@@ -129,8 +130,8 @@ public class StoreDialog : DialogController {
 
         timer.SoldOut = soldOut;
         if(soldOut == false) {
-            // This flag is still true only if the previous visit was sold out. That branch never
-            // moved TimeSaleStart, so the timer counts from now.
+            // This flag is still true only if the previous visit was sold out. That branch
+            // restarted the sale now, so the timer counts from now.
             if(PlayerSaveDataManager.Instance.StoreSoldOut == true) {
                 timer.Init(currentTime);
             } else {
