@@ -2009,7 +2009,8 @@ public class PlayerSaveDataManager
 		}
 		
 		/// <summary>
-		/// Appends to the in-memory lists, so loading twice duplicates every entry.
+		/// Appends to the in-memory experience list, so loading twice duplicates its entries. Each
+		/// saved variant is added once to those Initialize recorded for the starter blades.
 		/// </summary>
 		public void Load(int version)
 		{
@@ -2057,7 +2058,7 @@ public class PlayerSaveDataManager
 						
 						BladeManager.BladePartType partType = (BladeManager.BladePartType)reader.ReadByte();
 						
-						mVariants.Add(new BladePartId(name, variant, partType));
+						AddVariant(new BladePartId(name, variant, partType));
 					}
 				}
 			}

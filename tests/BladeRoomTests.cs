@@ -236,6 +236,8 @@ public class BladeRoomTests
         {
             game.GoTo(BaseState.StateType.INTRO);
         }
+        // The last visit closed the room.
+        Assert.Null(DialogManager.Instance.GetDialog("ChooseBladeDialog"));
         game.GoTo(BaseState.StateType.CHOOSEBLADE);
         return (ChooseBladeDialog)DialogManager.Instance.GetDialog("ChooseBladeDialog");
     }
