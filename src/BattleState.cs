@@ -199,9 +199,9 @@ public class BattleState : BaseState
                 }
             }
 
-            // A burst waits in state 2, with the timer restarted, for k_ExplodeTime (3.5 s) before
-            // leaving. Otherwise it leaves now.
-            if (localBlade.IsExploding || remoteBlade.IsExploding)
+            // A burst, or any end of the tutorial's battle, waits in state 2, with the timer
+            // restarted, for k_ExplodeTime (3.5 s) before leaving. Otherwise it leaves now.
+            if (localBlade.IsExploding || remoteBlade.IsExploding || tutorial)
             {
                 mState = 2;
 

@@ -52,8 +52,10 @@ public class BladeRoomTests
     {
         int errors = EngineHost.ErrorCount;
         PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
-        // As on a new player's save.
+        // As on a new player's save; the other screens' tutorial parts are kept.
+        TutorialFlags[] others = Enum.GetValues<TutorialFlags>().Where(part => part != TutorialFlags.FirstBattle && part != TutorialFlags.ContinueAfterBattle && save.HasCompletedTutorialPart(part)).ToArray();
         save.ResetTutorial();
+        Array.ForEach(others, save.CompletedTutorialPart);
         ChooseBladeDialog room = EnterRoom(mGame, false);
         foreach (string page in kTutorialPages)
         {
@@ -62,9 +64,11 @@ public class BladeRoomTests
             room.NextTutorialPage();
         }
 
-        // The last page starts the first battle, which comes back to the room.
-        Assert.Equal(BaseState.StateType.LAUNCH, mGame.Until(() => mGame.State == BaseState.StateType.LAUNCH, 2f).Last());
-        mGame.Until(() => mGame.State == BaseState.StateType.CHOOSEBLADE && DialogManager.Instance.GetDialog("ChooseBladeDialog") != null, 300f);
+        // The last page starts the first battle, which comes back to the room however it ends,
+        // here by the opponent spinning out.
+        Assert.Contains(BaseState.StateType.LAUNCH, mGame.Until(() => mGame.State == BaseState.StateType.BATTLE, 30f));
+        BladeManager.Instance.GetRemoteBlade().Attributes.SetSpin(0f);
+        Assert.DoesNotContain(BaseState.StateType.RESULTS, mGame.Until(() => mGame.State == BaseState.StateType.CHOOSEBLADE && DialogManager.Instance.GetDialog("ChooseBladeDialog") != null, 10f));
         Assert.True(save.HasCompletedTutorialPart(TutorialFlags.FirstBattle));
         room = (ChooseBladeDialog)DialogManager.Instance.GetDialog("ChooseBladeDialog");
         Assert.Equal(2, room.Parameter);

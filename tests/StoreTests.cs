@@ -163,6 +163,8 @@ public class StoreTests
         Assert.Equal(arena.arenaDesc.Id, save.CurrentArena);
         Assert.Equal(coins - part.price - arena.price, save.GetNumPoints());
         Leave(store);
+        // The title shows the new arena.
+        Assert.Equal(arena.arenaDesc.Id, ArenaManager.Instance.GetCurrentArenaId());
 
         // A second start keeps both, each part variant saved once.
         BladeRoomTests.SecondStart(mGame);
