@@ -101,11 +101,18 @@ public class BattleResultsState : BaseState
     }
 
     /// <summary>
-    /// Leaves the match summary: a league match for the league's results of it, an exhibition for
-    /// the exhibition menu, any other battle for the title screen.
+    /// Leaves the match summary: a WBBA battle for its run's overview (or the run's results once it
+    /// is over), a league match for the league's results of it, an exhibition for the exhibition
+    /// menu, any other battle for the title screen.
     /// </summary>
     public void Continue()
     {
+        if (MatchManager.Instance.IsWBBA)
+        {
+            NextState(WBBATournamentManager.Instance.ActiveTournament.Complete ? BaseState.StateType.WBBA_RESULTS : BaseState.StateType.BATTLE_MENU,
+                (int)BattleMenuModel.MenuType.MENU_WBBA_OVERVIEW);
+            return;
+        }
         switch (BattleMenuModel.Instance.Mode)
         {
             case BattleMenuModel.BattleMode.LEAGUE_EXHIBITION:

@@ -344,6 +344,9 @@ public class MatchManager
 
         if (MatchIsOver())
         {
+            // A WBBA battle pays no coins or XP, so the summary's last results are cleared (as a
+            // repeated training's are).
+            PlayerSaveDataManager.Instance.TrainingDone(false);
             if (matchWin != null && matchWin == 1)
             {
                 // The burst bonus depends only on player 1 having at least one burst win.

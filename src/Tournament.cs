@@ -296,7 +296,7 @@ public class Tournament
         nameVariant = record.GetSaveLoadField("NameVariant", true).Integer;
         restriction = (TournamentManager.RestrictionType)(byte)record.GetSaveLoadField("Restriction", true).Integer;
         requiredType = (Ability.AbilityType)record.GetSaveLoadField("RequiredType", true).Integer;
-        // A stored 0 is read back as BALANCED. GenerateTournament can pick 0 for requiredType.
+        // A stored 0 is read back as BALANCED.
         if ((int)requiredType == 0)
         {
             requiredType = Ability.AbilityType.BALANCED;

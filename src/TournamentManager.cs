@@ -119,7 +119,7 @@ public class TournamentManager
                 tournament.requiredLevel = num2;
                 break;
             case RestrictionType.BladeType:
-                tournament.requiredType = (Ability.AbilityType)UnityEngine.Random.Range(0, 4);
+                tournament.requiredType = (Ability.AbilityType)UnityEngine.Random.Range(1, 5);
                 break;
             case RestrictionType.Spirit:
                 // An unavailable spirit challenge names a spirit the player does not own, falling

@@ -17,6 +17,7 @@ public class TournamentResultsState : BaseState
         AchievementManager.Instance.CompleteTournament(BladeManager.Instance.GetLocalBlade());
         AnalyticsManager.Instance.RecordTournament(PlayerSaveDataManager.Instance.CurrentBlade, MatchManager.Instance.GetCurrentTournament(), MatchManager.Instance.GetTournamentPlace());
         PlayerSaveDataManager.Instance.CommitTournamentCompletion(PlayerSaveDataManager.Instance.CurrentBlade, MatchManager.Instance.GetCurrentTournament(), MatchManager.Instance.GetTournamentPlace());
+        TournamentManager.Instance.MarkTournamentComplete(MatchManager.Instance.GetCurrentTournament().id);
         PlayerSaveDataManager.Instance.SavePlayerData(true);
         NetworkConnectionManager.Instance.Disconnect();
         // The remote blade is shut off. The local blade is reset upright in exhibit mode with 0.05
@@ -77,7 +78,11 @@ public class TournamentResultsState : BaseState
         if (scene != null)
         {
             scene.Close();
+            UnityEngine.Object.Destroy(scene.gameObject);
+            scene = null;
         }
+        // The tournament is over, so a later battle is an ordinary one.
+        MatchManager.Instance.StartTournament(null);
     }
 
     public override void NextState(StateType nextState, int nextStateParameter)

@@ -22,11 +22,12 @@ public class WBBAResultsState : BaseState {
   public override void EndState() {
     // This relies on StartState having run; otherwise backgroundScene is null.
     backgroundScene.Close();
+    DialogManager.Instance.Hide("WBBAResultsDialog");
   }
 
   public override void NextState(StateType nextState, int nextStateParameter) {
     UIManager.Instance.FadeOut(true, true, 0.25f, delegate {
-        // No dialog is hidden here during the transition.
+        // The dialog is hidden by EndState, during the switch.
         GameStateManager.Instance.SwitchToState(nextState, nextStateParameter);
         UIManager.Instance.FadeIn(true, true, 0.25f);
     });

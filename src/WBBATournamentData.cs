@@ -6,6 +6,7 @@ using System;
 /// </summary>
 public class WBBATournamentData
 {
+    private WBBATournamentType mType;
     private DateTime mEndTime;
     private int mMaxBattles;
     private int mPoints;
@@ -19,6 +20,7 @@ public class WBBATournamentData
     /// </summary>
     public WBBATournamentData(SaveLoadManager.SaveLoadRecord record)
     {
+        mType = (WBBATournamentType)record.GetSaveLoadField("Type", true).Integer;
         mEndTime = record.GetSaveLoadField("EndTime", true).Date;
         mMaxBattles = record.GetSaveLoadField("MaxBattles", true).Integer;
         mPoints = record.GetSaveLoadField("Points", true).Integer;
@@ -27,7 +29,47 @@ public class WBBATournamentData
         mDraws = record.GetSaveLoadField("Draws", true).Integer;
     }
 
-    private int BattlesPlayed
+    /// <summary>
+    /// A new run of an event, ending at endTime, with maxBattles battles allowed.
+    /// </summary>
+    public WBBATournamentData(WBBATournamentType type, DateTime endTime, int maxBattles)
+    {
+        mType = type;
+        mEndTime = endTime;
+        mMaxBattles = maxBattles;
+    }
+
+    public WBBATournamentType Type
+    {
+        get { return mType; }
+    }
+
+    public int MaxBattles
+    {
+        get { return mMaxBattles; }
+    }
+
+    public int Points
+    {
+        get { return mPoints; }
+    }
+
+    public int Wins
+    {
+        get { return mWins; }
+    }
+
+    public int Losses
+    {
+        get { return mLosses; }
+    }
+
+    public int Draws
+    {
+        get { return mDraws; }
+    }
+
+    public int BattlesPlayed
     {
         get { return mWins + mLosses + mDraws; }
     }
@@ -66,6 +108,7 @@ public class WBBATournamentData
 
     public void Save(SaveLoadManager.SaveLoadRecord record)
     {
+        record.GetSaveLoadField("Type", true).Integer = (int)mType;
         record.GetSaveLoadField("EndTime", true).Date = mEndTime;
         record.GetSaveLoadField("MaxBattles", true).Integer = mMaxBattles;
         record.GetSaveLoadField("Points", true).Integer = mPoints;

@@ -20,6 +20,12 @@ public class WBBATournamentManager
     public static readonly int[] kWinPoints = { 0, 100, 200, 300 };
     public const int kBurstBonus = 50;
 
+    /// <summary>
+    /// Battles allowed and days a run lasts, by event type (None, Daily, Weekly).
+    /// </summary>
+    public static readonly int[] kMaxBattles = { 0, 5, 20 };
+    public static readonly int[] kDays = { 0, 1, 7 };
+
     private static WBBATournamentManager s_Instance;
 
     private WBBATournamentData mActiveTournament;
@@ -56,6 +62,32 @@ public class WBBATournamentManager
         {
             mActiveTournament = PlayerSaveDataManager.Instance.LoadWBBATournament(kRecordName);
         }
+    }
+
+    /// <summary>
+    /// Starts a run of the event with the blade entered, saved at once.
+    /// </summary>
+    public void EnterTournament(WBBATournamentType type, BladeDescription blade)
+    {
+        mActiveTournament = new WBBATournamentData(type, System.DateTime.Now.AddDays(kDays[(int)type]), kMaxBattles[(int)type]);
+        PlayerSaveDataManager.Instance.HasActiveWBBATournament = true;
+        PlayerSaveDataManager.Instance.SaveWBBATournament(kRecordName, mActiveTournament);
+        AnalyticsManager.Instance.RecordWBBAEventEntered(type.ToString(), blade);
+    }
+
+    /// <summary>
+    /// Ends the run once its results have been seen. It pays no reward, and the position reported
+    /// is the saved WBBA rank.
+    /// </summary>
+    public void EndTournament()
+    {
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        WBBATournamentData run = mActiveTournament;
+        AnalyticsManager.Instance.RecordWBBAEventComplete(run.Type.ToString(), save.WBBARank, save.GetBladeDescription(save.CurrentBlade),
+            run.BattlesPlayed >= run.MaxBattles, run.Points, run.BattlesPlayed, 0, 0);
+        mActiveTournament = null;
+        save.HasActiveWBBATournament = false;
+        save.SavePlayerData(false);
     }
 
     /// <summary>
