@@ -98,6 +98,254 @@ public class TournamentTests
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
 
+    [Fact]
+    public void ANewBladeTypeChallengeIsMetByABladeOfTheTypeItNames()
+    {
+        int errors = EngineHost.ErrorCount;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        save.CurrentBlade = 0;
+        BattleMenuDialog menu = OpenBattleMenu();
+        string balance = Translator.Instance.Token("tournament_requirement_balance");
+        BattleMenuChallenges list = null;
+        // Challenge 1 completed each time, so the list makes a new one in its place, until it is one
+        // of balance types.
+        for (int i = 0; i < 200 && (list == null || list.RequirementTexts[1].text != balance); i++)
+        {
+            if (list != null)
+            {
+                menu.Back();
+            }
+            TournamentManager.Instance.MarkTournamentComplete(1);
+            Click(menu.GetComponentInChildren<BattleMenuMain>(), "challenges");
+            list = menu.GetComponentInChildren<BattleMenuChallenges>();
+        }
+        Assert.Equal(balance, list.RequirementTexts[1].text);
+
+        Click(list, "1");
+        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
+        Assert.Equal(Ability.AbilityType.BALANCED, BattleMenuModel.Instance.AbilityTypeRequirement);
+        Assert.Equal(Ability.AbilityType.BALANCED, save.LoadTournament("Challenge1").requiredType);
+        BladeSelectDialog dialog = Dialog<BladeSelectDialog>("BladeSelectDialog");
+        BladeSelectPanel[] panels = Panels(dialog);
+        Assert.Equal(panels.Select(p => p.BladeAbility == Ability.AbilityType.BALANCED), panels.Select(p => p.IsCompatible));
+        Assert.Contains(panels, p => p.IsCompatible);
+        Assert.True(dialog.SelectButtonSlide.IsOpen);
+
+        dialog.OnBackClick();
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
+        Assert.Equal(BattleMenuModel.MenuType.MENU_CHALLENGES, BattleMenuModel.Instance.Menu);
+        mGame.GoTo(BaseState.StateType.INTRO);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void AWBBARunIsEnteredFromTheBattleMenuAndItsBattleScored()
+    {
+        int errors = EngineHost.ErrorCount;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        save.CurrentBlade = 0;
+        // As an earlier battle's win leaves the last results.
+        typeof(PlayerSaveDataManager).GetField("mLastPoints", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(save, 500);
+        int coins = save.GetNumPoints();
+        BattleMenuDialog menu = OpenBattleMenu();
+        Click(menu.GetComponentInChildren<BattleMenuMain>(), "wbba");
+        Assert.Equal(BattleMenuModel.MenuType.MENU_WBBA, BattleMenuModel.Instance.Menu);
+        Assert.Equal("WBBA Tournaments", menu.HeadlineText.text);
+        Click(menu.GetComponentInChildren<BattleMenuWBBA>(), "daily");
+        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
+        Assert.Equal(BattleMenuModel.BattleMode.WBBA, BattleMenuModel.Instance.Mode);
+
+        mGame.Frames(0.5f);
+        Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
+        EnterWBBATournamentDialog enter = Dialog<EnterWBBATournamentDialog>("EnterWBBATournamentDialog");
+        Assert.Equal(new[] { "DAILY", "5", "1" }, new[] { enter.TypeText.text, enter.BattlesText.text, enter.DaysText.text });
+        enter.OnConfirmClick();
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
+        Assert.Equal(BattleMenuModel.MenuType.MENU_WBBA_OVERVIEW, BattleMenuModel.Instance.Menu);
+        Assert.Null(DialogManager.Instance.GetDialog("EnterWBBATournamentDialog"));
+        Assert.True(save.HasActiveWBBATournament);
+        Assert.Equal(5, new SaveLoadManager().GetSaveLoadFile().GetSaveLoadRecord("WBBATournament", false).GetSaveLoadField("MaxBattles", false).Integer);
+        Assert.Equal("Daily", Localytics.Events.Last(e => e.Name == "WBBAEventEntered").Attributes["EventType"]);
+        BattleMenuWBBAOverview overview = Dialog<BattleMenuDialog>("BattleMenuDialog").GetComponentInChildren<BattleMenuWBBAOverview>();
+        Assert.Equal(new[] { "0", "0/5" }, new[] { overview.PointsText.text, overview.BattlesText.text });
+
+        // A hard opponent, two levels above the player's first-level blade, beaten by bursts.
+        Click(overview, "hard");
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLEINTRO, 2f);
+        Assert.True(MatchManager.Instance.IsWBBA);
+        Assert.Equal(WBBATournamentManager.WBBAOpponentDifficulty.HARD, MatchManager.Instance.GetWBBAOpponentDifficulty());
+        Assert.NotNull(BattleMenuModel.Instance.WBBAOpponentProfile);
+        Assert.Equal(3, BladeManager.Instance.GetRemoteBlade().Top.Level);
+        Play(SummaryIsOpen, 400f, true);
+        WBBATournamentData run = WBBATournamentManager.Instance.ActiveTournament;
+        Assert.Equal(new[] { 1, 350 }, new[] { run.Wins, run.Points });
+        MatchResultsScreen summary = MatchResultModel.Instance.results;
+        Assert.Equal("+0", summary.CoinBonusPanel.valueText.text);
+        Assert.Equal(coins, save.GetNumPoints());
+
+        GameObject continueButton = summary.transform.Find("continueButton").gameObject;
+        mGame.Until(() => continueButton.activeSelf, 30f);
+        Dialog<MatchResultsDialog>("MatchResultsDialog").Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
+        overview = Dialog<BattleMenuDialog>("BattleMenuDialog").GetComponentInChildren<BattleMenuWBBAOverview>();
+        Assert.Equal(new[] { "350", "1/5" }, new[] { overview.PointsText.text, overview.BattlesText.text });
+        Assert.False(MatchManager.Instance.IsWBBA);
+
+        WBBATournamentManager.Instance.EndTournament();
+        mGame.GoTo(BaseState.StateType.INTRO);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void ALostRunPaysTheLastPlaceOnceAndALaterBattleIsOrdinary()
+    {
+        int errors = EngineHost.ErrorCount;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        save.CurrentBlade = 0;
+        save.ModifyPoints(1500);
+        Tournament challenge = SaveChallenge(3, TournamentManager.RestrictionType.Spirit, true);
+        EnterChallenge(challenge);
+        mGame.GoTo(BaseState.StateType.SELECT_BLADE);
+        mGame.Frames(0.5f);
+        Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
+        BladeDescription blade = save.GetBladeDescription(save.CurrentBlade);
+        int coins = save.GetNumPoints();
+        int[] xp = PartXP(blade);
+
+        // Out in the first match: last place of five.
+        List<BaseState.StateType> states = Play(() => mGame.State == BaseState.StateType.TOURNAMENTRESULTS, 300f, false);
+        Assert.Equal(1, states.Count(s => s == BaseState.StateType.BATTLEINTRO));
+        TournamentResultsDialog results = Dialog<TournamentResultsDialog>("TournamentResultsDialog");
+        Assert.Equal(new[] { "5", "+240", "+800" }, new[] { results.PlaceText.text, results.CoinsText.text, results.XPText.text });
+        Assert.Equal(coins + 240, save.GetNumPoints());
+        Assert.Equal(xp.Select(x => x + 800), PartXP(blade));
+        results.OnContinueClick();
+        mGame.Until(SummaryIsOpen, 2f);
+        Dialog<MatchResultsDialog>("MatchResultsDialog").Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
+
+        // A battle from the title after it is an ordinary one, with an ordinary win's coins.
+        mGame.GoTo(BaseState.StateType.INTRO);
+        coins = save.GetNumPoints();
+        State<IntroState>().InstantBattle();
+        states = Play(SummaryIsOpen, 400f, true);
+        Assert.DoesNotContain(BaseState.StateType.TOURNAMENTRESULTS, states);
+        Assert.DoesNotContain(BaseState.StateType.TOURNAMENTPROGRESS, states);
+        Assert.Equal(BaseState.StateType.RESULTS, mGame.State);
+        Assert.Equal(PlayerSaveDataManager.kPointsPerWin + PlayerSaveDataManager.kPointBonusForBurst, save.GetNumPoints() - coins);
+        State<BattleResultsState>().Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
+
+        RestoreXP(blade, xp);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void OnlyATournamentABladeMeetsAndThatIsNotCompletedCanBeEntered()
+    {
+        int errors = EngineHost.ErrorCount;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        int coins = save.GetNumPoints();
+        // As the results of a weekly tournament leave it.
+        TournamentManager.Instance.GetWeeklyTournament();
+        TournamentManager.Instance.MarkTournamentComplete(0);
+        BattleMenuDialog menu = OpenBattleMenu();
+        Click(menu.GetComponentInChildren<BattleMenuMain>(), "challenges");
+        BattleMenuChallenges list = menu.GetComponentInChildren<BattleMenuChallenges>();
+        Assert.True(list.CompletedMarks[0].activeSelf);
+        BattleMenuModel.Instance.Mode = BattleMenuModel.BattleMode.NONE;
+        Click(list, "0");
+        mGame.Frames(1f);
+        Assert.Equal(BaseState.StateType.BATTLE_MENU, mGame.State);
+        Assert.Equal(BattleMenuModel.BattleMode.NONE, BattleMenuModel.Instance.Mode);
+
+        // Challenge 4 names a spirit the player lacks, challenge 5 a level above the best blade's:
+        // no blade is selectable, so nothing is paid.
+        foreach (string id in new[] { "4", "5" })
+        {
+            Click(Dialog<BattleMenuDialog>("BattleMenuDialog").GetComponentInChildren<BattleMenuChallenges>(), id);
+            mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
+            BladeSelectDialog dialog = Dialog<BladeSelectDialog>("BladeSelectDialog");
+            Assert.All(Panels(dialog), p => Assert.False(p.IsCompatible));
+            Assert.False(dialog.SelectButtonSlide.IsOpen);
+            dialog.OnBackClick();
+            mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
+        }
+        Assert.Equal(coins, save.GetNumPoints());
+        mGame.GoTo(BaseState.StateType.INTRO);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void AWBBAWinWithoutABurstScoresItsDifficultyAndTheLastBattleEndsTheRun()
+    {
+        int errors = EngineHost.ErrorCount;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        save.CurrentBlade = 0;
+        // As the enter dialog starts a run; four of its five battles drawn.
+        WBBATournamentManager manager = WBBATournamentManager.Instance;
+        manager.EnterTournament(WBBATournamentType.Daily, save.GetBladeDescription(0));
+        for (int i = 0; i < 4; i++)
+        {
+            manager.AddPlayerDraw();
+        }
+        mGame.GoTo(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_WBBA_OVERVIEW);
+        Click(Dialog<BattleMenuDialog>("BattleMenuDialog").GetComponentInChildren<BattleMenuWBBAOverview>(), "easy");
+        Play(SummaryIsOpen, 400f, true, false);
+        Assert.Equal(0, MatchManager.Instance.GetPlayer1BurstWins());
+        Assert.Equal(100, manager.ActiveTournament.Points);
+        Assert.True(manager.ActiveTournament.Complete);
+
+        // The run is over: its results, then the battle menu, where a new run can be entered.
+        MatchResultsScreen summary = MatchResultModel.Instance.results;
+        GameObject continueButton = summary.transform.Find("continueButton").gameObject;
+        mGame.Until(() => continueButton.activeSelf, 30f);
+        Dialog<MatchResultsDialog>("MatchResultsDialog").Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.WBBA_RESULTS, 2f);
+        WBBAResultsDialog results = Dialog<WBBAResultsDialog>("WBBAResultsDialog");
+        Assert.Equal(new[] { "100", "1", "0", "4" }, new[] { results.PointsText.text, results.WinsText.text, results.LossesText.text, results.DrawsText.text });
+        results.OnContinueClick();
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
+        Assert.Null(DialogManager.Instance.GetDialog("WBBAResultsDialog"));
+        Assert.Null(manager.ActiveTournament);
+        Assert.False(new SaveLoadManager().GetSaveLoadFile().GetSaveLoadRecord("PlayerStats", false).GetSaveLoadField("HasActiveWBBATournament", false).Boolean);
+        Dictionary<string, string> complete = Localytics.Events.Last(e => e.Name == "WBBAEventComplete").Attributes;
+        Assert.Equal(new[] { "100", "5" }, new[] { complete["PointsScored"], complete["MatchesPlayed"] });
+        BattleMenuDialog menu = Dialog<BattleMenuDialog>("BattleMenuDialog");
+        Click(menu.GetComponentInChildren<BattleMenuMain>(), "wbba");
+        Assert.Equal(BattleMenuModel.MenuType.MENU_WBBA, BattleMenuModel.Instance.Menu);
+        mGame.GoTo(BaseState.StateType.INTRO);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    /// <summary>
+    /// As the challenge list does for a tournament.
+    /// </summary>
+    static void EnterChallenge(Tournament tournament)
+    {
+        BattleMenuModel model = BattleMenuModel.Instance;
+        model.Mode = BattleMenuModel.BattleMode.CHALLENGE;
+        model.SelectedChallenge = tournament;
+        model.ChallengeRestrictionType = tournament.restriction;
+        model.LevelRequirement = tournament.requiredLevel;
+        model.AbilityTypeRequirement = tournament.requiredType;
+        model.RequiredBlade = tournament.requiredSpirit;
+    }
+
+    /// <summary>
+    /// The panels once the list is laid out (after the end of the first frame).
+    /// </summary>
+    BladeSelectPanel[] Panels(BladeSelectDialog dialog)
+    {
+        mGame.Frames(0.5f);
+        return dialog.BladeContainer.GetComponentsInChildren<BladeSelectPanel>(true);
+    }
+
     /// <summary>
     /// Generates a challenge of three opponents as the challenge list does and saves it in its slot.
     /// </summary>
