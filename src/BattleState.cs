@@ -211,6 +211,7 @@ public class BattleState : BaseState
             {
                 if (scanUnlock)
                 {
+                    DialogManager.Instance.Hide("ScanTutorialDialog", null);
                     GameStateManager.Instance.SwitchToState(BaseState.StateType.SCAN_UNLOCK, rcUnlock ? 1 : 0);
                 }
                 else

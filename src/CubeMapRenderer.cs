@@ -3,8 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Renders the camera's surroundings once into a 128-pixel RGB cubemap and writes each face as a
-/// PNG under persistentDataPath/CubeMaps. That folder must already exist, since nothing here
-/// creates it.
+/// PNG under persistentDataPath/CubeMaps.
 /// </summary>
 public class CubeMapRenderer : MonoBehaviour
 {
@@ -41,6 +40,7 @@ public class CubeMapRenderer : MonoBehaviour
     {
         if (mRenderReady)
         {
+            Directory.CreateDirectory(Application.persistentDataPath + "/CubeMaps");
             // One face-sized texture is reused for all six faces.
             Texture2D texture = new Texture2D(mCubemap.width, mCubemap.height, TextureFormat.RGB24, false);
             texture.SetPixels(mCubemap.GetPixels(CubemapFace.PositiveX));

@@ -89,11 +89,12 @@ public class DialogManager
     }
 
     /// <summary>
-    /// The device's back button goes to the newest active dialog.
+    /// The device's back button presses the newest back button on screen, else goes to the newest
+    /// active dialog.
     /// </summary>
     public void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape) && mShowOrder.Count > 0)
+        if (Input.GetKeyDown(KeyCode.Escape) && !BackButtonManager.Instance.Back() && mShowOrder.Count > 0)
         {
             mActiveDialogs[mShowOrder[mShowOrder.Count - 1]].Back();
         }

@@ -39,6 +39,7 @@ public class Main : MonoBehaviour {
         // below that read it.
         PlayerSaveDataManager.Instance.Initialize();
         PlayerSaveDataManager.Instance.LoadPlayerData();
+        AnalyticsManager.Instance.Initialize(PlayerSaveDataManager.Instance.UserName);
         NetworkConnectionManager.Instance.Initialize();
 
         GameStateManager.Instance.SwitchToState(BaseState.StateType.INTRO, 0);
@@ -182,6 +183,14 @@ public class Main : MonoBehaviour {
 		}
 
 		return isDirty;
+	}
+
+	/// <summary>
+	/// Profile attributes changed since the last event go out before the game closes.
+	/// </summary>
+	void OnApplicationQuit()
+	{
+		AnalyticsManager.Instance.UploadData();
 	}
 
 	// Update is called once per frame

@@ -320,7 +320,7 @@ public class MatchManager
                                                    player2Wins,
                                                    player1BurstWins,
                                                    player2BurstWins,
-                                                   currentRound+1,
+                                                   currentRound,
                                                    spiritUses,
                                                    slingShockUses,
                                                    abilityUses,

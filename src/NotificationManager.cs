@@ -1,8 +1,7 @@
 using System;
 
 /// <summary>
-/// Local notifications of the device. There is no device here, so it keeps whether notifications
-/// are allowed; none is scheduled or shown.
+/// Local notifications of the device: whether the user allows them, and scheduling one.
 /// </summary>
 public class NotificationManager
 {
@@ -25,19 +24,20 @@ public class NotificationManager
     }
 
     /// <summary>
-    /// Whether the device lets the game post notifications. The stand-in device allows them.
+    /// Whether the device lets the game post notifications.
     /// </summary>
     public bool NotificationsEnabled { get; private set; }
 
     public void Initialize()
     {
-        NotificationsEnabled = true;
+        NotificationsEnabled = Devices.LocalNotifications.Allowed;
     }
 
     /// <summary>
-    /// Schedules `message` for `time` on the device; there is none here, so nothing is kept.
+    /// Schedules `message` for `time` on the device.
     /// </summary>
     public void SendLocalNotification(string message, DateTime time)
     {
+        Devices.LocalNotifications.Schedule(message, time);
     }
 }

@@ -1,19 +1,27 @@
 using System;
 
 /// <summary>
-/// The link to a remote-controlled toy blade. There is no toy here: Connect links at once, and
-/// Disconnect drops the link and raises OnDisconnect.
+/// The link to a remote-controlled toy blade (through the toy link). Disconnect, or the link
+/// dropping, raises OnDisconnect; the toy's avatar-attack button raises OnAvatarAttack.
 /// </summary>
 public class RCBladeController
 {
     private static RCBladeController s_Instance;
 
-    private bool mConnected;
-
     public event EventHandler OnDisconnect;
+
+    public event EventHandler OnAvatarAttack;
 
     public RCBladeController()
     {
+        Devices.ToyLink.Lost += RaiseDisconnect;
+        Devices.ToyLink.AvatarAttack += () =>
+        {
+            if (OnAvatarAttack != null)
+            {
+                OnAvatarAttack(this, EventArgs.Empty);
+            }
+        };
     }
 
     public static RCBladeController Instance
@@ -28,9 +36,14 @@ public class RCBladeController
         }
     }
 
+    public bool IsConnected
+    {
+        get { return Devices.ToyLink.Connected; }
+    }
+
     public void Connect()
     {
-        mConnected = true;
+        Devices.ToyLink.Connect();
     }
 
     /// <summary>
@@ -38,12 +51,17 @@ public class RCBladeController
     /// </summary>
     public void Disconnect()
     {
-        if (!mConnected)
+        if (!Devices.ToyLink.Connected)
         {
             return;
         }
 
-        mConnected = false;
+        Devices.ToyLink.Disconnect();
+        RaiseDisconnect();
+    }
+
+    private void RaiseDisconnect()
+    {
         if (OnDisconnect != null)
         {
             OnDisconnect(this, EventArgs.Empty);

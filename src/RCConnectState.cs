@@ -1,9 +1,11 @@
 /// <summary>
-/// Connecting to a remote-controlled toy. Shows "RCConnectDialog" and starts the link; the dialog
-/// goes on to choosing the blade (RC_SELECT) through NextState.
+/// Connecting to a remote-controlled toy. Shows "RCConnectDialog" and starts the link; once the toy
+/// is linked it goes on to choosing the blade (RC_SELECT).
 /// </summary>
 public class RCConnectState : BaseState
 {
+    private bool mLinked;
+
     public RCConnectState()
     {
     }
@@ -12,7 +14,18 @@ public class RCConnectState : BaseState
     {
         DialogManager.Instance.Show("RCConnectDialog", null, parameter);
         UIManager.Instance.FadeIn(true, true, 0.25F, null);
+        mLinked = false;
         RCBladeController.Instance.Connect();
+    }
+
+    public override void Update(float dTime)
+    {
+        if (!mLinked && RCBladeController.Instance.IsConnected)
+        {
+            mLinked = true;
+            AnalyticsManager.Instance.RecordRCConnect();
+            NextState(StateType.RC_SELECT, -1);
+        }
     }
 
     public override void EndState()

@@ -1,5 +1,6 @@
 /// <summary>
-/// Unlocking the blade scanned for a slot after its first battle (parameter 1 = a remote-controlled toy). Shows "ScanUnlockDialog".
+/// Shows the blade scanned for a slot as unlocked after its first battle (parameter 1 = a
+/// remote-controlled toy), then goes back to the blade room. Shows "ScanUnlockDialog".
 /// </summary>
 public class ScanUnlockState : BaseState
 {
@@ -9,6 +10,8 @@ public class ScanUnlockState : BaseState
 
     public override void StartState(int parameter)
     {
+        // The battle's own dialog is still up when the battle ends straight into this state.
+        DialogManager.Instance.Hide("BattleDialog", null);
         DialogManager.Instance.Show("ScanUnlockDialog", null, parameter);
         UIManager.Instance.FadeIn(true, true, 0.25F, null);
     }
@@ -27,5 +30,13 @@ public class ScanUnlockState : BaseState
             GameStateManager.Instance.SwitchToState(nextState, nextStateParameter);
             UIManager.Instance.FadeIn(true, true, 0.25F, null);
         }));
+    }
+
+    /// <summary>
+    /// The continue button: the blade room, on the scanned blade (the current slot).
+    /// </summary>
+    public void Continue()
+    {
+        NextState(StateType.CHOOSEBLADE, -1);
     }
 }

@@ -42,7 +42,15 @@ public class TestSpiritDialog : DialogController {
         Exited();
     }
 
+    /// <summary>
+    /// Shows a new copy of the named spirit in the dialog, from the other side when invert is set.
+    /// </summary>
     public void TestTheSpiritButton() {        
-
+        if (spiritInstance != null) {
+            Destroy(spiritInstance);
+        }
+        spiritInstance = Instantiate(spirit);
+        spiritInstance.transform.SetParent(transform, false);
+        spiritInstance.GetComponent<Spirit>().SwitchSide = invert;
     }
 }
