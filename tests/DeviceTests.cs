@@ -96,10 +96,13 @@ public class DeviceTests
         Assert.True(PlayerSaveDataManager.Instance.PushNotificationsEnabled);
         PlayerSaveDataManager.Instance.GetStoreItemList().ClearList();
         int scheduled = LocalNotifications.All.Count;
+        DateTime before = DateTime.Now;
 
         mGame.GoTo(BaseState.StateType.STORE);
         LocalNotifications.Scheduled reminder = LocalNotifications.All.Skip(scheduled).Single();
         Assert.Equal(Translator.Instance.Token("notification_new_store_items"), reminder.Message);
+        // Kept for when the week's list ends.
+        Assert.InRange(reminder.Time, before.AddDays(7), DateTime.Now.AddDays(7));
         mGame.GoTo(BaseState.StateType.INTRO);
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
@@ -191,7 +194,8 @@ public class DeviceTests
         Assert.Equal(events, Localytics.Events.Count);
         Assert.True(CodeScanner.Scanning);
 
-        int arena = ArenaManager.Instance.GetArenaDescs().Select(a => a.Id).First(id => BladeManager.Instance.GetBladeConfiguration(id) == null);
+        // The arena locked at the start, whose accessory unlocks it.
+        int arena = ArenaManager.Instance.GetArenaDescs().Single(a => !a.Unlocked).Id;
         CodeScanner.Show(arena);
         mGame.Frames(0.1f);
         Localytics.TaggedEvent scanned = Localytics.Events.Skip(events).First();
