@@ -26,6 +26,7 @@ public class ChooseBladesState : BaseState
         mChooseBlade.Init(PlayerSaveDataManager.Instance.CurrentBlade);
 
         DialogManager.Instance.Show("ChooseBladeDialog", null, parameter);
+        AnalyticsManager.Instance.EnterBladeRoom();
     }
 
     public override void EndState()

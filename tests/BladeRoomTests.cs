@@ -227,7 +227,7 @@ public class BladeRoomTests
     }
 
     /// <summary>
-    /// From the title, as its blade-room button does. Past the tutorial, unless told otherwise.
+    /// From the title, through its blade-room button. Past the tutorial, unless told otherwise.
     /// </summary>
     internal static ChooseBladeDialog EnterRoom(StartedGame game, bool pastTutorial)
     {
@@ -242,7 +242,9 @@ public class BladeRoomTests
         }
         // The last visit closed the room.
         Assert.Null(DialogManager.Instance.GetDialog("ChooseBladeDialog"));
-        game.GoTo(BaseState.StateType.CHOOSEBLADE);
+        ((IntroDialog)DialogManager.Instance.GetDialog("Intro")).OnBladeRoom();
+        game.Until(() => game.State == BaseState.StateType.CHOOSEBLADE, 2f);
+        game.Frames(1f);
         return (ChooseBladeDialog)DialogManager.Instance.GetDialog("ChooseBladeDialog");
     }
 

@@ -27,24 +27,30 @@ public class DeviceTests
     {
         int errors = EngineHost.ErrorCount;
         PlayerSaveDataManager save = StartScan();
-        int slots = save.mBladeSlots.Count, events = Localytics.Events.Count;
-        Assert.DoesNotContain(save.mBladeSlots, s => s.mConfigurationIds.Contains(3));
+        // A player with the two starter blades only (other tests may have bought, won or scanned more).
+        save.mBladeSlots.RemoveRange(2, save.mBladeSlots.Count - 2);
+        save.CurrentBlade = 0;
+        int slots = save.mBladeSlots.Count, events = Localytics.Events.Count, code = 3;
+        Assert.False(save.IsConfigurationUnlocked(code));
 
-        CodeScanner.Show(3);
+        CodeScanner.Show(code);
         mGame.Frames(0.1f);
         Assert.Equal(slots + 1, save.mBladeSlots.Count);
         PlayerSaveDataManager.BladeSlot slot = save.mBladeSlots[slots];
-        Assert.Equal(new[] { 3 }, slot.mConfigurationIds);
+        Assert.Equal(new[] { code }, slot.mConfigurationIds);
         Assert.True(slot.mWasScanned);
         Assert.Equal(slots, save.CurrentBlade);
         Localytics.TaggedEvent purchase = Localytics.Events.Skip(events).Single(e => e.Name == "BladePurchase");
-        Assert.Equal(new[] { "3", "True" }, new[] { purchase.Attributes["ScanId"], purchase.Attributes["Scanned"] });
+        Assert.Equal(new[] { code.ToString(), "True" }, new[] { purchase.Attributes["ScanId"], purchase.Attributes["Scanned"] });
 
         List<BaseState.StateType> states = PlayUnlockBattle();
         Assert.Equal(new[] { BaseState.StateType.SCAN, BaseState.StateType.LAUNCH, BaseState.StateType.BATTLE, BaseState.StateType.SCAN_UNLOCK }, states);
         Assert.Equal(0, DialogManager.Instance.GetDialog("ScanUnlockDialog").Parameter);
         Assert.Equal(BladeManager.Instance.GetTopPartName(slot.mTop.ObjectName), BladeManager.Instance.GetLocalBlade().Top.PartName);
-        mGame.GoTo(BaseState.StateType.INTRO);
+        ((ScanUnlockState)GameStateManager.Instance.GetCurrentState()).Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.CHOOSEBLADE, 2f);
+        ((ChooseBladesState)GameStateManager.Instance.GetCurrentState()).NextState(BaseState.StateType.INTRO, -1, true);
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
 

@@ -106,7 +106,6 @@ public class ProfileTests
         BaseAchievement achievement = CompleteAnAchievement(out int index);
         // Just short of level 5, whose reward is a blade skin (configuration 3).
         save.BeymasterPoints = BeymasterManager.kLevelPoints[4] - achievement.Reward;
-        int slots = save.mBladeSlots.Count(s => s.mConfigurationIds.Contains(3));
 
         AchievementsDialog screen = Open<AchievementsDialog>(BaseState.StateType.ACHIEVEMENTS, "AchievementsDialog");
         screen.OnCollect(index);
@@ -118,7 +117,8 @@ public class ProfileTests
         RewardUnlockDialog reward = (RewardUnlockDialog)DialogManager.Instance.GetDialog("RewardUnlockDialog");
         Assert.True(reward.BladeSkinPanel.gameObject.activeSelf);
         Assert.False(reward.ArenaPanel.gameObject.activeSelf);
-        Assert.Equal(slots + 1, save.mBladeSlots.Count(s => s.mConfigurationIds.Contains(3)));
+        // One slot holds it, whether it was owned before (bought or scanned) or not.
+        Assert.Equal(1, save.mBladeSlots.Count(s => s.mConfigurationIds.Contains(3)));
         reward.OnConfirm();
         mGame.Frames(0.5f);
         Assert.Null(DialogManager.Instance.GetDialog("RewardUnlockDialog"));

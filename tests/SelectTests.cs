@@ -40,7 +40,7 @@ public class SelectTests
         Assert.True(SelectShown(dialog));
 
         panels[1].OnClick();
-        Assert.Equal(new[] { false, true }, panels.Select(p => Field<GameObject>(p, "selectedHighlight").activeSelf));
+        Assert.Equal(panels.Select((p, i) => i == 1), panels.Select(p => Field<GameObject>(p, "selectedHighlight").activeSelf));
         dialog.OnSelectBlade();
         mGame.Until(() => mGame.State == BaseState.StateType.TRAINING, 2f);
         Assert.Equal(1, save.CurrentBlade);
@@ -151,8 +151,8 @@ public class SelectTests
         mGame.GoTo(BaseState.StateType.SELECT_BLADE);
         BladeSelectDialog dialog = Dialog<BladeSelectDialog>("BladeSelectDialog");
         BladeSelectPanel[] panels = Panels(dialog);
-        Assert.Equal(new[] { Ability.AbilityType.ATTACK, Ability.AbilityType.BALANCED }, panels.Select(p => p.BladeAbility));
-        Assert.Equal(new[] { false, true }, panels.Select(p => Field<GameObject>(p, "incompatibleCover").activeSelf));
+        Assert.Equal(new[] { Ability.AbilityType.ATTACK, Ability.AbilityType.BALANCED }, panels.Take(2).Select(p => p.BladeAbility));
+        Assert.Equal(panels.Select(p => p.BladeAbility != Ability.AbilityType.ATTACK), panels.Select(p => Field<GameObject>(p, "incompatibleCover").activeSelf));
         // The compatible blade is preselected over the current one.
         Assert.True(Field<GameObject>(panels[0], "selectedHighlight").activeSelf);
         Assert.True(SelectShown(dialog));
@@ -188,16 +188,18 @@ public class SelectTests
         Text empty = dialog.NoBladesText;
         BladeSelectPanel[] panels = Panels(dialog);
 
-        // The fresh save holds an attack and a balance type, no defense type.
-        Filter(dialog, "Defense");
+        // The starter blades are an attack and a balance type; a blade bought in the store may add one more type.
+        var missing = new[] { (Ability.AbilityType.DEFEND, "Defense", "YOU HAVE NO DEFENSE BLADES"), (Ability.AbilityType.STAMINA, "Stamina", "YOU HAVE NO STAMINA BLADES") }
+            .First(m => panels.All(p => p.BladeAbility != m.Item1));
+        Filter(dialog, missing.Item2);
         Assert.True(empty.gameObject.activeSelf);
-        Assert.Equal("YOU HAVE NO DEFENSE BLADES", empty.text);
+        Assert.Equal(missing.Item3, empty.text);
         Assert.All(panels, p => Assert.False(p.gameObject.activeSelf));
         Assert.False(SelectShown(dialog));
 
         Filter(dialog, "Balanced");
         Assert.False(empty.gameObject.activeSelf);
-        Assert.Equal(new[] { false, true }, panels.Select(p => p.gameObject.activeSelf));
+        Assert.Equal(panels.Select(p => p.BladeAbility == Ability.AbilityType.BALANCED), panels.Select(p => p.gameObject.activeSelf));
         Assert.True(Field<GameObject>(panels[1], "selectedHighlight").activeSelf);
         Assert.True(SelectShown(dialog));
 

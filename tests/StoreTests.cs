@@ -74,11 +74,13 @@ public class StoreTests
         // A new player's save as the game builds it.
         PlayerSaveDataManager fresh = new PlayerSaveDataManager();
         fresh.Initialize();
-        foreach (BladeConfiguration configuration in BladeManager.Instance.GetBladeConfigurations())
+        BladeConfiguration[] configurations = BladeManager.Instance.GetBladeConfigurations();
+        foreach (BladeConfiguration configuration in configurations)
         {
             Assert.Equal(configuration.Unlocked, fresh.IsConfigurationUnlocked(configuration.Id));
             BladePartId[] parts = { configuration.GetTopPartId(), configuration.GetMiddlePartId(), configuration.GetBottomPartId() };
-            Assert.All(parts, part => Assert.Equal(configuration.Unlocked, fresh.IsPartUnlocked(part)));
+            // A part is owned when a starter configuration has it (the toy's configuration shares its parts).
+            Assert.All(parts, part => Assert.Equal(configurations.Any(c => c.Unlocked && new[] { c.GetTopPartId(), c.GetMiddlePartId(), c.GetBottomPartId() }.Contains(part)), fresh.IsPartUnlocked(part)));
             BladePartId otherColour = parts[0];
             otherColour.VariantId = configuration.Layer.GetVariants().First(variant => variant.Id != otherColour.VariantId).Id;
             Assert.False(fresh.IsPartUnlocked(otherColour));
@@ -239,7 +241,8 @@ public class StoreTests
         {
             mGame.GoTo(BaseState.StateType.INTRO);
         }
-        mGame.GoTo(BaseState.StateType.STORE);
+        ((IntroDialog)DialogManager.Instance.GetDialog("Intro")).OnStore();
+        mGame.Until(() => mGame.State == BaseState.StateType.STORE, 2f);
         return (StoreDialog)DialogManager.Instance.GetDialog("StoreDialog");
     }
 
