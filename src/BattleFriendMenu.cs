@@ -138,6 +138,15 @@ public class BattleFriendMenu : BattleMenu {
     }
 
     /// <summary>
+    /// The random match button: blade select, then the lounge joins or creates a random room.
+    /// </summary>
+    public void OnRandomMatch()
+    {
+        BattleMenuModel.Instance.Mode = BattleMenuModel.BattleMode.MULTIPLAYER_RANDOM;
+        GameStateManager.Instance.GetCurrentState().NextState(BaseState.StateType.SELECT_BLADE, -1);
+    }
+
+    /// <summary>
     /// Sets up hosting a multiplayer match against this friend, then moves on to blade selection.
     /// </summary>
     private void OnBattleFriend(Friend friend)

@@ -97,6 +97,7 @@ public class BattleRequestDialog : DialogController
             isLeague = true;
             friend = new Friend();
             friend.UserName = ChatServer.Instance.BattleTarget;
+            friend.Nickname = string.Empty;
             friend.Profile = ChatServer.Instance.BattleTargetProfile;
             slot = ChatServer.Instance.BattleTargetSlot;
         }

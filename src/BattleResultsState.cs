@@ -126,6 +126,13 @@ public class BattleResultsState : BaseState
 
     private void ShowSummary()
     {
+        // An online match ends its session here, on both devices, so neither stays in the room and
+        // the summary's continue stays on this device.
+        if (MatchManager.Instance.IsMultiplayer())
+        {
+            NetworkConnectionManager.Instance.SetConnectionLostDelegate(null);
+            NetworkConnectionManager.Instance.Disconnect();
+        }
         DialogManager.Instance.Hide("BattleResultsDialog", null);
         DialogManager.Instance.Hide("BattleDialog", null);
 

@@ -120,7 +120,9 @@ public class LaunchState : BaseState
     /// <summary>
     /// As in training: from two units in front of the camera and half a unit below it, the
     /// player's blade one side and the opponent's mirrored on the other. The opponent's power is
-    /// drawn at random in the same range.
+    /// drawn at random in the same range. Online, both devices launch the host's blade (0) on the
+    /// camera side and draw both powers, blade 0's first, from the random they share, so each round
+    /// starts alike on both.
     /// </summary>
     private void LaunchFromCamera(float score)
     {
@@ -130,15 +132,28 @@ public class LaunchState : BaseState
         at += dir * 2.0f;
         at.y -= 0.5f;
 
-        LaunchBlades(at, dir, score, Random.Range(0.25f, 1.0f));
+        if (NetworkConnectionManager.Instance.IsMultiplayer())
+        {
+            score = NetworkedRandom.Instance.Range(0.25f, 1.0f);
+            LaunchBlades(at, dir, score, NetworkedRandom.Instance.Range(0.25f, 1.0f));
+        }
+        else
+        {
+            LaunchBlades(at, dir, score, Random.Range(0.25f, 1.0f));
+        }
         CameraManager.Instance.SetToBattleDefault();
     }
 
+    /// <summary>
+    /// The first blade (the local one; on a client the host's, which is its remote one) goes from
+    /// `at`, the other mirrored.
+    /// </summary>
     private void LaunchBlades(Vector3 at, Vector3 dir, float localScore, float remoteScore)
     {
+        bool client = NetworkConnectionManager.Instance.IsClient();
         Quaternion q = new Quaternion();
         q.eulerAngles = new Vector3(0, k_LaunchYaw, 0);
-        BeyBlade blade = BladeManager.Instance.GetLocalBlade();
+        BeyBlade blade = client ? BladeManager.Instance.GetRemoteBlade() : BladeManager.Instance.GetLocalBlade();
         blade.gameObject.SetActive(true);
         blade.SetState(BeyBlade.BeyBladeState.ACTIVE);
         blade.MoveComponent.Launch(at, q * dir, GetLaunchSpeed(localScore));
@@ -149,7 +164,7 @@ public class LaunchState : BaseState
         dir.z *= -1.0f;
 
         q.eulerAngles = new Vector3(0, -k_LaunchYaw, 0);
-        BeyBlade blade2 = BladeManager.Instance.GetRemoteBlade();
+        BeyBlade blade2 = client ? BladeManager.Instance.GetLocalBlade() : BladeManager.Instance.GetRemoteBlade();
         blade2.gameObject.SetActive(true);
         blade2.SetState(BeyBlade.BeyBladeState.ACTIVE);
         blade2.MoveComponent.Launch(at, q * dir, GetLaunchSpeed(remoteScore));

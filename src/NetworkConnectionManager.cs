@@ -112,6 +112,8 @@ public class NetworkConnectionManager
     private void ConnectToPhoton()
     {
         mInBattle = false;
+        // Set from the start, so a Disconnect before the lobby answers still ends the session.
+        mConnected = true;
         
         PhotonNetwork.AuthValues = PlayerSaveDataManager.Instance.AuthValues;
         // Photon only matches players that connect with the same game version string.
@@ -147,8 +149,6 @@ public class NetworkConnectionManager
         ChatServer.Instance.SetCurrentStatus(FriendStatus.InMultiplayer);
 
         Debug.Log("Photon: Joined lobby");
-        // Disconnect() does nothing until this flag is set, so a disconnect requested before the
-        // lobby is reached has no effect.
         mConnected = true;
 
         if (mRandomGame)
@@ -310,6 +310,16 @@ public class NetworkConnectionManager
 
         mFrameNumber++;
         mFramesSinceHeartBeatRecieved++;
+        // The count starts once an opponent is there; past the limit the connection counts as lost.
+        if (GetNumberActiveConnections() == 0)
+        {
+            mFramesSinceHeartBeatRecieved = 0;
+        }
+        else if (mFramesSinceHeartBeatRecieved > kMaxFramesWithoutHeartBeat)
+        {
+            Debug.Log("Photon: No heartbeat");
+            Disconnect();
+        }
 
         NetworkVariableManager.Instance.Update(dTime);
 
@@ -400,6 +410,7 @@ public class NetworkConnectionManager
         {
             mFrameNumber = 0;
             NetworkVariableManager.Instance.ResetAndSync();
+            NetworkedRandom.Instance.Seed(PhotonNetwork.room.Name);
             NetworkMessageManager.Instance.SendMessage(-1000, new SyncPlayersMessage(10), true, 0);
         }
         else
@@ -450,6 +461,7 @@ public class NetworkConnectionManager
             SyncPlayersMessage syncPlayersMessage = (SyncPlayersMessage)message;
             mFrameNumber = -syncPlayersMessage.mFrameDelay;
             NetworkVariableManager.Instance.ResetAndSync();
+            NetworkedRandom.Instance.Seed(PhotonNetwork.room.Name);
         }
     }
 

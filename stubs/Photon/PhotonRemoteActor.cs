@@ -32,15 +32,16 @@ public class PhotonRemoteActor
     }
 
     /// <summary>
-    /// Joins the named room, or creates it (visible, for two players) when there is none. Returns
-    /// null when the room is full.
+    /// Joins the named room, or creates it (for two players) when there is none: visible unless
+    /// isVisible is false, as a hosted friend room, which JoinRandomRoom never picks. Returns null
+    /// when the room is full.
     /// </summary>
-    public static PhotonRemoteActor Join(string roomName)
+    public static PhotonRemoteActor Join(string roomName, bool isVisible = true)
     {
         Room room = PhotonNetwork.FindRoom(roomName);
         if (room == null)
         {
-            room = PhotonNetwork.AddRoom(roomName, true, 2);
+            room = PhotonNetwork.AddRoom(roomName, isVisible, 2);
         }
         else if (room.IsFull)
         {
@@ -62,6 +63,21 @@ public class PhotonRemoteActor
 
         Room.SendToOthers(ActorNumber, eventCode, eventContent);
         return true;
+    }
+
+    /// <summary>
+    /// Leaves the room: the others see the player count drop, and the room closes once empty.
+    /// </summary>
+    public void Leave()
+    {
+        if (Room == null)
+        {
+            return;
+        }
+
+        Room.mRemoteActors.Remove(this);
+        PhotonNetwork.CloseIfEmpty(Room);
+        Room = null;
     }
 
     internal void Receive(byte eventCode, object content, int senderId)
