@@ -120,9 +120,9 @@ public class LaunchState : BaseState
     /// <summary>
     /// As in training: from two units in front of the camera and half a unit below it, the
     /// player's blade one side and the opponent's mirrored on the other. The opponent's power is
-    /// drawn at random in the same range. Online, both devices launch the host's blade (0) on the
-    /// camera side and draw both powers, blade 0's first, from the random they share, so each round
-    /// starts alike on both.
+    /// drawn at random in the same range. Online, where each device's camera moves in its own time,
+    /// both devices launch as the simulator does, the host's blade (0) first, and draw both powers,
+    /// blade 0's first, from the random they share, so each round starts alike on both.
     /// </summary>
     private void LaunchFromCamera(float score)
     {
@@ -135,7 +135,7 @@ public class LaunchState : BaseState
         if (NetworkConnectionManager.Instance.IsMultiplayer())
         {
             score = NetworkedRandom.Instance.Range(0.25f, 1.0f);
-            LaunchBlades(at, dir, score, NetworkedRandom.Instance.Range(0.25f, 1.0f));
+            LaunchBlades(new Vector3(0, 0, -k_SimulatedLaunchDistance), Vector3.forward, score, NetworkedRandom.Instance.Range(0.25f, 1.0f));
         }
         else
         {

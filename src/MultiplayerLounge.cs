@@ -71,10 +71,12 @@ public class MultiplayerLounge : BattleMenu
         NetworkMessageManager.Instance.UnregisterMessageHandler((int)NetworkMessageType.PLAYER_INFO);
         ChatServer.Instance.BattleRejected -= OnBattleRejected;
         ChatServer.Instance.ConnectionStateChanged -= OnChatStateChanged;
-        // Left for the match, the delegate stays to bring a lost connection back to the menu.
+        // Left before the match, the session ends; left for it, the delegate stays to bring a lost
+        // connection back to the menu.
         if (!NetworkConnectionManager.Instance.IsMultiplayer())
         {
             NetworkConnectionManager.Instance.SetConnectionLostDelegate(null);
+            NetworkConnectionManager.Instance.Disconnect();
         }
         ReadyButton.Close();
         gameObject.SetActive(false);
