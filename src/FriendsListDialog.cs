@@ -64,7 +64,12 @@ public class FriendsListDialog : DialogController
 
     private IEnumerator Accept(Friend friend)
     {
-        yield return DataManager.Instance.RequestFriend(friend.UserName, friend.Nickname, true).Run();
+        DataManager.FriendRequest request = DataManager.Instance.RequestFriend(friend.UserName, friend.Nickname, true);
+        yield return request.Run();
+        if (request.FriendFound)
+        {
+            AnalyticsManager.Instance.RecordFriendRequestAccepted();
+        }
         yield return Refresh();
     }
 

@@ -98,8 +98,11 @@ public class MenuTests
         Dialog<ArenaSelectDialog>("ArenaSelectDialog").Menu.OnConfirmClick();
         mGame.Until(() => mGame.State == BaseState.StateType.BATTLEINTRO, 2f);
         BeyBlade opponent = BladeManager.Instance.GetRemoteBlade();
+        int coins = PlayerSaveDataManager.Instance.GetNumPoints();
 
         mGame.Until(() => MatchResultModel.Instance.results != null && MatchResultModel.Instance.results.IsOpen, 400f);
+        // The summary shows the coins the save was paid.
+        Assert.Equal("+" + (PlayerSaveDataManager.Instance.GetNumPoints() - coins).ToString("#,##0"), MatchResultModel.Instance.results.CoinBonusPanel.valueText.text);
         GameObject continueButton = MatchResultModel.Instance.results.transform.Find("continueButton").gameObject;
         mGame.Until(() => continueButton.activeSelf, 30f);
         Dialog<MatchResultsDialog>("MatchResultsDialog").Continue();

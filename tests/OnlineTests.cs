@@ -78,8 +78,10 @@ public class OnlineTests
         dialog.Back();
         dialog = OpenFriendsList();
         Assert.Contains(Readable(asker), dialog.RequestsText.text.Split('\n'));
+        int events = LocalyticsUnity.Localytics.Events.Count;
         dialog.OnAcceptRequest(Array.IndexOf(dialog.RequestsText.text.Split('\n'), Readable(asker)));
         mGame.Frames(0.1f);
+        Assert.Single(LocalyticsUnity.Localytics.Events.Skip(events), e => e.Name == "FriendRequestAccepted");
         Assert.Equal(ServerFriendState.Confirmed, GameServer.Instance.FindUser(asker).Friends[Me].State);
         Assert.Contains(Readable(asker), dialog.FriendsText.text.Split('\n'));
         Assert.DoesNotContain(Readable(asker), dialog.RequestsText.text.Split('\n'));

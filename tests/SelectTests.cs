@@ -93,6 +93,7 @@ public class SelectTests
         BeyBlade opponent = BladeManager.Instance.GetRemoteBlade();
         Assert.Equal(parts, new[] { opponent.Top.PartName, opponent.Middle.PartName, opponent.Bottom.PartName }.Select(n => n.ToUpper()));
         Assert.Equal(new[] { 4, 1, 2 }, new[] { opponent.Top.Level, opponent.Middle.Level, opponent.Bottom.Level });
+        mGame.Until(() => MatchResultModel.Instance.results != null && MatchResultModel.Instance.results.IsOpen, 400f);
         mGame.GoTo(BaseState.StateType.INTRO);
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
