@@ -60,7 +60,7 @@ public class ArenaSelectController : MonoBehaviour
     }
 
     /// <summary>
-    /// Makes the arena of the current thumb the one shown.
+    /// Makes the arena of the current thumb the one shown, with the fly-by camera around it.
     /// </summary>
     public void UpdateArenaCamera()
     {
@@ -70,6 +70,7 @@ public class ArenaSelectController : MonoBehaviour
         }
         ArenaManager.Instance.SetCurrentArena(CurrArenaThumb.Description.Id);
         ArenaManager.Instance.ShowArena(true);
+        CameraManager.Instance.SetCamera(BaseCamera.CameraType.FLYBY, ArenaManager.Instance.ArenaRoot.transform, null, 0, new Vector3(-0.02f, 30, 20), new Vector3(-0.02f, 30, 20));
     }
 
     public void OnNextClick()

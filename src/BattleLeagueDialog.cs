@@ -481,8 +481,9 @@ public class BattleLeagueDialog : DialogController
             AnalyticsManager.Instance.RecordLeagueJoin(_currentLeagueSlotId);
         }
 
-        // If we have multiple invites then decline all but the one we accepted
-        foreach (var invite in _currentInvites)
+        // If we have multiple invites then decline all but the one we accepted, and those declined
+        // before it
+        foreach (var invite in _currentInvites.Concat(_declineQueue))
         {
             if (invite != acceptInvite)
             {

@@ -60,7 +60,7 @@ public class BattleLeagueFriendsList : MonoBehaviour
     }
 
     /// <summary>
-    /// Lists players already in this league slot. With offlineUnavailable set, the local player is
+    /// Lists players who have joined this league slot. With offlineUnavailable set, the local player is
     /// skipped and offline players go below a spacer, unselectable.
     /// </summary>
     public void LoadSelectorForLeague(int leagueSlot, bool offlineUnavailable, int minimumSelection, int maximumSelection)
@@ -76,7 +76,7 @@ public class BattleLeagueFriendsList : MonoBehaviour
         string me = PlayerSaveDataManager.Instance.NetworkUserName;
         // Descending on a bool puts true first, so the local player leads and the rest follow in
         // readable-name order.
-        List<LeaguePlayer> players = slot.Players.OrderByDescending(x => x.Player.BuildUserName() == me).ThenBy(x => x.Player.GetReadableName()).ToList();
+        List<LeaguePlayer> players = slot.Players.Where(x => x.IsActive).OrderByDescending(x => x.Player.BuildUserName() == me).ThenBy(x => x.Player.GetReadableName()).ToList();
         foreach (LeaguePlayer player in players)
         {
             if (offlineUnavailable && player.Player.BuildUserName() == me) //Offline unavailable also excludes self

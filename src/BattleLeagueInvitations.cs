@@ -82,8 +82,7 @@ public class BattleLeagueInvitations : MonoBehaviour
 
         _userNameText.text = profile.GetReadableName();
 
-        // The friend lookup compares UserName with the readable name just shown.
-        Friend f = PlayerSaveDataManager.Instance.Friends.Where(x => x.UserName == _userNameText.text)
+        Friend f = PlayerSaveDataManager.Instance.Friends.Where(x => x.UserName == profile.BuildUserName())
             .FirstOrDefault();
         if (f == null || string.IsNullOrEmpty(f.Nickname))
         {

@@ -158,10 +158,9 @@ public class BattleLeagueScoreboard : MonoBehaviour
         bool added = false;
         string userName = PlayerSaveDataManager.Instance.NetworkUserName;
         LeaguePlayer me = null;
-        // The loop checks only the first three entries. Outside them, me stays null, so the own
-        // row shows score 0 and rank Players.Length + 1 (10 entries give 11).
+        // A player with no score in this arena gets score 0 and rank Players.Length + 1.
         int rank = scores.Players.Length + 1;
-        for (var i = 0; i < scores.Players.Length && i < 3; i++)
+        for (var i = 0; i < scores.Players.Length; i++)
         {
             LeaguePlayer player = scores.Players[i];
 

@@ -1,12 +1,14 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Runs a single-elimination bracket for 3 to 8 toy league players. The bracket is the next power
 /// of two; the first players get byes, spread so that they meet first-round winners rather than each
 /// other. PlayerPlacement lists everyone once the bracket is done: the champion, the final's loser,
-/// the semi-final losers, then the earlier losers.
+/// the semi-final losers, then the earlier losers. The bracket is drawn as one column of names
+/// per round, each pair of a column feeding the name beside it in the next.
 /// </summary>
 public class BattleLeagueTournament : MonoBehaviour
 {
@@ -16,6 +18,12 @@ public class BattleLeagueTournament : MonoBehaviour
     [SerializeField] private float _showTime = 1.5f;
 
     /// <summary>
+    /// The template of one round's column, copied under _bracketRoot.
+    /// </summary>
+    [SerializeField] private Text _columnPrefab;
+    [SerializeField] private Transform _bracketRoot;
+
+    /// <summary>
     /// Entrants of the current round in bracket order; entrants 2i and 2i+1 meet, null is a bye.
     /// </summary>
     private ProfileInfo[] mRound = new ProfileInfo[0];
@@ -23,6 +31,11 @@ public class BattleLeagueTournament : MonoBehaviour
     private int mCurrentMatch = -1;
     private List<List<ProfileInfo>> mLosersByRound = new List<List<ProfileInfo>>();
     private List<ProfileInfo> mPlayerPlacement = new List<ProfileInfo>();
+    /// <summary>
+    /// The first round's entrants, then each round's winners (filled as they are booked).
+    /// </summary>
+    private List<ProfileInfo[]> mBracket = new List<ProfileInfo[]>();
+    private List<Text> mColumns = new List<Text>();
     private bool mIsDone;
 
     public bool IsDone
@@ -84,6 +97,8 @@ public class BattleLeagueTournament : MonoBehaviour
         }
 
         mLosersByRound.Clear();
+        mBracket.Clear();
+        mBracket.Add(mRound);
         mPlayerPlacement.Clear();
         mIsDone = false;
         StartRound();
@@ -103,12 +118,35 @@ public class BattleLeagueTournament : MonoBehaviour
             FindNextMatch();
         }
 
+        ShowBracket();
         yield return new WaitForSeconds(_showTime);
+    }
+
+    /// <summary>
+    /// One column per round: the first lists every entrant ("-" for a bye), the later ones the
+    /// winners booked so far ("?" until the match is played).
+    /// </summary>
+    private void ShowBracket()
+    {
+        foreach (Text column in mColumns)
+        {
+            Destroy(column.gameObject);
+        }
+        mColumns.Clear();
+
+        for (int round = 0; round < mBracket.Count; ++round)
+        {
+            string empty = round == 0 ? "-" : "?";
+            Text column = Instantiate(_columnPrefab, _bracketRoot, false);
+            column.text = string.Join("\n", System.Array.ConvertAll(mBracket[round], p => p == null ? empty : p.GetReadableName()));
+            mColumns.Add(column);
+        }
     }
 
     private void StartRound()
     {
         mWinners = new ProfileInfo[mRound.Length / 2];
+        mBracket.Add(mWinners);
         mLosersByRound.Add(new List<ProfileInfo>());
 
         // A player with no opponent goes through at once.

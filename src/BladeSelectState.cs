@@ -147,6 +147,7 @@ public class BladeSelectState : BaseState
                 NextState(StateType.BATTLE_LEAGUE, -1);
                 break;
             case BattleMenuModel.BattleMode.LEAGUE_CHALLENGER:
+                ChatServer.Instance.SetCurrentStatus(FriendStatus.Online);
                 NextState(StateType.BATTLE_LEAGUE, 64);
                 break;
             default:
