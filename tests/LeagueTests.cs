@@ -274,7 +274,7 @@ public class LeagueTests
         mGame.Until(() => Shown(league, "_arenaSelect"), 2f);
 
         // The member's challenge is answered: blade select as the challenged, into the member's room.
-        Leave(league);
+        mGame.GoTo(BaseState.StateType.INTRO);
         int arena = ArenaManager.Instance.GetCurrentArenaId();
         rival.SendPrivateMessage(Me, "l" + rival.UserId + "#5|" + arena + "|" + Profile(rival.UserId).GetBase64Data() + "|0");
         mGame.Until(() => DialogManager.Instance.GetDialog("BattleRequestDialog") != null, 2f);
@@ -287,9 +287,51 @@ public class LeagueTests
         PlayUntil(host, () => NetworkConnectionManager.Instance.IsClient(), 3f, true);
         Assert.Equal(arena, ArenaManager.Instance.GetCurrentArenaId());
         Assert.Equal(rival.UserId + "#5", PhotonNetwork.room.Name);
+        // The member's device hosts: it syncs, shows itself, sends its blade 0 and starts the battle.
+        lounge = Dialog<BattleMenuDialog>("BattleMenuDialog").GetComponentInChildren<MultiplayerLounge>();
+        Send(host, -1000, new SyncPlayersMessage(10));
+        Send(host, (int)NetworkMessageType.PLAYER_INFO, new PlayerInfoMessage(Profile(rival.UserId), 0, MyBlade().Top, MyBlade().Middle, MyBlade().Bottom, 1, 1, 1));
+        PlayUntil(host, () => lounge.OpponentNameText.text != "", 2f, true);
+        int sent = host.ReceivedEvents.Count;
+        lounge.OnReady();
+        // The host relays the blade this device sent, as the game's server does.
+        foreach (PhotonRemoteActor.ReceivedEvent e in host.ReceivedEvents.Skip(sent).Where(e => e.Code == 1).ToArray())
+        {
+            host.RaiseEvent(1, e.Content);
+        }
+        PlayUntil(host, () => BladeManager.Instance.GetLocalBlade() != null, 2f, true);
+        Send(host, NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(0, MyBlade()));
+        Send(host, (int)NetworkMessageType.STATECHANGE, new StateChangeMessage((int)BaseState.StateType.BATTLEINTRO, arena));
+        PlayUntil(host, () => mGame.State == BaseState.StateType.BATTLEINTRO, 2f, true);
+        Assert.Equal(1, BladeManager.Instance.GetLocalBlade().Id);
+        before = server.FindMember(Me).Score;
+        // The host's device launches each round (after the intro and after each round's results)
+        // and ends each lock-up, the parts the game leaves to the server.
+        BaseState.StateType seen = mGame.State;
+        float since = 0, clash = 0;
+        PlayUntil(host, () =>
+        {
+            since = seen == mGame.State ? since + GameScene.FrameTime : 0;
+            seen = mGame.State;
+            clash = TimingManager.Instance.GetMultiplier() == 0 ? clash + GameScene.FrameTime : 0;
+            if (since > 5f && (seen == BaseState.StateType.BATTLEINTRO || seen == BaseState.StateType.RESULTS && !MatchManager.Instance.MatchIsOver()))
+            {
+                Send(host, (int)NetworkMessageType.STATECHANGE, new StateChangeMessage((int)BaseState.StateType.LAUNCH, seen == BaseState.StateType.RESULTS ? 0 : -1));
+                since = -60f;
+            }
+            if (clash > 5f)
+            {
+                Send(host, (int)NetworkMessageType.CLASH_OVER, new ClashOverMessage(0));
+                clash = -60f;
+            }
+            return SummaryIsOpen();
+        }, 400f, true);
         host.Leave();
-        Dialog<BattleMenuDialog>("BattleMenuDialog").Back();
-        mGame.Frames(0.5f);
+        points = DigitalResults(out league);
+        Assert.Equal(before + points, server.FindMember(Me).Score);
+        league.ContinueFromDigitalResults();
+        mGame.Until(() => Shown(league, "_arenaSelect"), 2f);
+        Leave(league);
 
         mGame.GoTo(BaseState.StateType.INTRO);
         Assert.Equal(errors, EngineHost.ErrorCount);
