@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Experience meter of one blade part on the avatar-track results screen. It fills from the part's
-/// saved experience by the experience the run earned, one level segment at a time. Dispatch raises
+/// experience before the run to its saved experience, which holds the run's, one level segment at a time. Dispatch raises
 /// "open" when the meter has appeared, "levelUp" when the fill reaches the next level (filling then
 /// waits for BuildMeterTween and FillMeter(false)), and "complete" when all the experience is shown.
 /// </summary>
@@ -48,13 +48,13 @@ public class AvatarResultsMeter : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// gainedExperience is added on top of currentExperience, the part's saved experience.
+	/// currentExperience is the part's saved experience, which already holds gainedExperience.
 	/// </summary>
 	public void Init (BladePart part, int gainedExperience, int currentExperience) {
 		_bladePart = part;
-		_endExperience = currentExperience + gainedExperience;
-		_currentExperience = currentExperience;
-		_level = PlayerSaveDataManager.GetLevelFromExpPoints(currentExperience);
+		_endExperience = currentExperience;
+		_currentExperience = Mathf.Max(0, currentExperience - gainedExperience);
+		_level = PlayerSaveDataManager.GetLevelFromExpPoints((int)_currentExperience);
 		complete = false;
 		_filling = false;
 		_meterTween = null;

@@ -160,7 +160,7 @@ public class AvatarTrackButton : MonoBehaviour
 			((ChooseBladesState)GameStateManager.Instance.GetCurrentState()).NextState(BaseState.StateType.AVATARTRACKRESULTS);
 			return;
 		} else if (State == STATE_AVAILABLE) {
-			bladeSlot.BeginAvatarTrack();
+			bladeSlot.BeginAvatarTrack(false);
 			string message = Translator.Instance.Token("avatar_track_complete_notification");
 			BladeDescription bladeDescription = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
 			string name = BladeManager.Instance.GetTopPartName(bladeDescription.Top.ObjectName).ToUpper();

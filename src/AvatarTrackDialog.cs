@@ -133,6 +133,7 @@ public class AvatarTrackDialog : DialogController
                     // The track is marked active and saved before the timer starts, so reopening
                     // the dialog takes the in-progress branch instead of starting another track.
                     currentSlot.mTrackActive = true;
+                    PlayerSaveDataManager.Instance.UsedAvatarTrack = true;
                     PlayerSaveDataManager.Instance.SavePlayerData(true);
                     newTrackTimer.Init(currentSlot.mTrackEnd);
                     this.newTrackPanel.SetActive(true);

@@ -56,7 +56,7 @@ public class AvatarTrackResultsDetails : MonoBehaviour {
 
 		beycoinsRewardPanel.SetActive(false);
 		xpRewardPanel.SetActive(false);
-		beycoinsRewardPanel.SetActive(false);
+		beymasterRewardPanel.SetActive(false);
 
 		// The listener is removed only in Close, so each Init needs a matching Close or clicks
 		// fire the handler more than once.
@@ -72,7 +72,7 @@ public class AvatarTrackResultsDetails : MonoBehaviour {
 			} else {
 				beycoinsRewardPanel.SetActive(true);
 				xpRewardPanel.SetActive(true);
-				beycoinsRewardPanel.SetActive(true);
+				beymasterRewardPanel.SetActive(true);
 			}
 		}
 	}

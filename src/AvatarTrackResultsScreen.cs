@@ -144,8 +144,8 @@ public class AvatarTrackResultsScreen : MonoBehaviour {
     {
         resultsLoader.SetActive(false);
 
-        // All three meters get the same run experience, and each one starts from the experience
-        // saved for its own part.
+        // All three meters get the same run experience, and each one ends at the experience saved
+        // for its own part, which the simulation has already added to.
         int bladeExperience = results.experience;
         int topExperience = PlayerSaveDataManager.Instance.GetBladeTopExp(blade.Top.name);
         int middleExperience = PlayerSaveDataManager.Instance.GetBladeMiddleExp(blade.Middle.name);

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Battle history of the current blade slot (the one the blade room or the avatar-track results
-/// show): one line per recorded battle, newest first, with the result and the opponent's top and
+/// show, the latter with the track's battles): one line per recorded battle, newest first, with the result and the opponent's top and
 /// level. Back hides it and uncovers the screen beneath.
 /// </summary>
 public class BattleHistory : DialogController
@@ -18,9 +18,12 @@ public class BattleHistory : DialogController
 
         StringBuilder builder = new StringBuilder();
         PlayerSaveDataManager.BladeSlot slot = PlayerSaveDataManager.Instance.GetBladeSlot(PlayerSaveDataManager.Instance.CurrentBlade);
-        if (slot != null && slot.mBattles != null)
+        // Over the avatar-track results, the track's battles.
+        System.Collections.Generic.List<PlayerSaveDataManager.BladeBattle> battles = slot == null ? null
+            : GameStateManager.Instance.GetCurrentState() is AvatarTrackResultsState ? slot.mSpiritBattles : slot.mBattles;
+        if (battles != null)
         {
-            foreach (PlayerSaveDataManager.BladeBattle battle in slot.mBattles)
+            foreach (PlayerSaveDataManager.BladeBattle battle in battles)
             {
                 builder.Append(Translator.Instance.Token(GetResultToken(battle.Result))).Append(' ');
                 builder.Append(BladeManager.Instance.GetTopPartName(battle.OpponentTop.ObjectName).ToUpper()).Append(' ');

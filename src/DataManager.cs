@@ -88,25 +88,47 @@ public class DataManager
     }
 
     /// <summary>
-    /// Plays numBattles battles of the blade in the slot on the server and fills LastSimulation. The
-    /// coins won are paid into the save here; the experience is only reported.
+    /// Plays numBattles battles of the blade in the slot on the server, against the enabled blades
+    /// that are neither contest nor remote-control ones, and fills LastSimulation. Each battle is
+    /// kept in the slot's record as a track battle (AddSpiritWin, AddSpiritLoss or AddSpiritDraw pay
+    /// its coins and part XP) and the save is written.
     /// </summary>
     public IEnumerator SimulateBattles(int slotIndex, int topLevel, int numBattles)
     {
-        SimulationResult result = GameServer.Instance.SimulateBattles(topLevel, numBattles);
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        List<int> opponentIds = BladeManager.Instance.GetBladeConfigurations()
+            .Where(c => c.IsEnabled && !c.IsRC && !c.Layer.ContestPart).Select(c => c.Id).ToList();
+        SimulationResult result = GameServer.Instance.SimulateBattles(topLevel, numBattles, opponentIds);
 
-        int losses = result.Battles - result.Wins;
+        PlayerSaveDataManager.BladeSlot slot = save.GetBladeSlot(slotIndex);
+        int points = save.GetNumPoints();
+        int experience = save.GetBladeTopExp(slot.mTop.ObjectName);
         BattleResults results = new BattleResults();
-        results.wins = result.Wins;
-        results.bursts = result.Bursts;
-        results.points = result.Wins * PlayerSaveDataManager.kPointsPerWin
-                         + result.Bursts * PlayerSaveDataManager.kPointBonusForBurst
-                         + losses * PlayerSaveDataManager.kPointsPerLoss;
-        results.experience = result.Wins * PlayerSaveDataManager.kTopExpPointsPerWin
-                             + losses * PlayerSaveDataManager.kTopExpPointsPerLoss;
+        foreach (SimulatedBattle battle in result.Battles)
+        {
+            BladeConfiguration opponent = BladeManager.Instance.GetBladeConfiguration(battle.OpponentId);
+            BladeDescription description = new BladeDescription(opponent.GetTopPartId(), opponent.GetMiddlePartId(), opponent.GetBottomPartId(),
+                                                                battle.OpponentLevel, battle.OpponentLevel, battle.OpponentLevel);
+            if (battle.Win)
+            {
+                save.AddSpiritWin(slotIndex, battle.Burst, description);
+                results.wins++;
+                results.bursts += battle.Burst ? 1 : 0;
+            }
+            else if (battle.Draw)
+            {
+                save.AddSpiritDraw(slotIndex, description);
+            }
+            else
+            {
+                save.AddSpiritLoss(slotIndex, battle.Burst, description);
+            }
+        }
+        results.points = save.GetNumPoints() - points;
+        results.experience = save.GetBladeTopExp(slot.mTop.ObjectName) - experience;
 
-        PlayerSaveDataManager.Instance.ModifyPoints(results.points);
-        PlayerSaveDataManager.Instance.SavePlayerData(false);
+        AnalyticsManager.Instance.RecordAvatarTrack(results.wins, numBattles - results.wins, results.experience, results.points);
+        save.SavePlayerData(false);
 
         mLastSimulation = results;
         yield break;

@@ -16,12 +16,20 @@ namespace Backend
         Confirmed
     }
 
-    /// <summary>The server's answer to a run of simulated battles.</summary>
+    /// <summary>One simulated battle: the opponent met (one of the blades the request offered), its level and the outcome.</summary>
+    public class SimulatedBattle
+    {
+        public int OpponentId;
+        public int OpponentLevel;
+        public bool Win;
+        public bool Draw;
+        public bool Burst;
+    }
+
+    /// <summary>The server's answer to a run of simulated battles: the battles in the order played.</summary>
     public class SimulationResult
     {
-        public int Battles;
-        public int Wins;
-        public int Bursts;
+        public List<SimulatedBattle> Battles = new List<SimulatedBattle>();
     }
 
     /// <summary>The server's answer to a registration: what makes the player's network name and logins.</summary>
@@ -350,23 +358,24 @@ namespace Backend
         // ---------------------------------------------------------------- battles and backups
 
         /// <summary>
-        /// Plays numBattles battles of a blade whose top part is at topLevel: each is won with a
-        /// chance that grows with the level (40% at level 1, 80% at 5), and a third of wins are bursts.
+        /// Plays numBattles battles of a blade whose top part is at topLevel, each against one of the
+        /// offered opponents at the same level or one below: each is won with a chance that grows with
+        /// the level (40% at level 1, 80% at 5), else drawn one time in ten, else lost; a third of
+        /// wins and losses are bursts.
         /// </summary>
-        public SimulationResult SimulateBattles(int topLevel, int numBattles)
+        public SimulationResult SimulateBattles(int topLevel, int numBattles, IList<int> opponentIds)
         {
             double winChance = Math.Min(0.9, Math.Max(0.1, 0.3 + 0.1 * topLevel));
-            SimulationResult result = new SimulationResult { Battles = numBattles };
+            SimulationResult result = new SimulationResult();
             for (int i = 0; i < numBattles; i++)
             {
-                if (mRandom.NextDouble() < winChance)
-                {
-                    result.Wins++;
-                    if (mRandom.NextDouble() < 1.0 / 3.0)
-                    {
-                        result.Bursts++;
-                    }
-                }
+                SimulatedBattle battle = new SimulatedBattle();
+                battle.OpponentId = opponentIds[mRandom.Next(opponentIds.Count)];
+                battle.OpponentLevel = Math.Max(1, topLevel - mRandom.Next(2));
+                battle.Win = mRandom.NextDouble() < winChance;
+                battle.Draw = !battle.Win && mRandom.NextDouble() < 0.1;
+                battle.Burst = !battle.Draw && mRandom.NextDouble() < 1.0 / 3.0;
+                result.Battles.Add(battle);
             }
             return result;
         }
