@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Panel shown over the avatar-track results when a part reaches a new level: the part's name and
-/// new level. Closing it raises "close" on Dispatch so the results resume filling.
+/// Panel shown over the avatar-track results or the match summary when a part reaches a new level:
+/// the part's name and new level. Closing it raises "close" on Dispatch so the results resume filling.
 /// </summary>
 public class AvatarTrackLevelUpScreen : MonoBehaviour {
 

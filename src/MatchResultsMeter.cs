@@ -3,8 +3,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// One part's XP meter on the match summary: shows the part, its level and how far it is into the
-/// level, and fills from the XP before the match to the XP after it. It dispatches "open" once its
-/// opening delay has passed and "complete" once the fill ends.
+/// level, and fills from the XP before the match to the XP after it, one level at a time. It dispatches
+/// "open" once its opening delay has passed, "levelUp" when the fill reaches the next level (it then
+/// waits for BuildMeterTween and FillMeter(false)) and "complete" once the fill ends.
 /// </summary>
 public class MatchResultsMeter : MonoBehaviour
 {
@@ -21,10 +22,25 @@ public class MatchResultsMeter : MonoBehaviour
     private float mStartExp;
     private float mEndExp;
     private float mShownExp;
+    private int mLevel;
+    private BladePart mPart;
     private float mOpenDelay;
     private bool mOpening;
     private bool mFilling;
     private BasicTween mTween;
+
+    /// <summary>
+    /// The part, whose Level is raised at each level the fill reaches.
+    /// </summary>
+    public BladePart BladePart
+    {
+        get { return mPart; }
+    }
+
+    /// <summary>
+    /// True while the meter waits at a level it reached.
+    /// </summary>
+    public bool AtLevelUp { get; private set; }
 
     /// <summary>
     /// exp is the part's XP now, which already holds the gain.
@@ -34,6 +50,9 @@ public class MatchResultsMeter : MonoBehaviour
         mEndExp = exp;
         mStartExp = Mathf.Max(0, exp - gain);
         mShownExp = mStartExp;
+        mLevel = PlayerSaveDataManager.GetLevelFromExpPoints((int)mStartExp);
+        mPart = part;
+        AtLevelUp = false;
         mTween = null;
         mFilling = false;
         mOpening = false;
@@ -51,9 +70,18 @@ public class MatchResultsMeter : MonoBehaviour
         mOpening = true;
     }
 
+    /// <summary>
+    /// Fills from where the meter shows now to the XP after the match or to the next level's
+    /// threshold, whichever comes first.
+    /// </summary>
     public void BuildMeterTween()
     {
-        mTween = new BasicTween(mShownExp, mEndExp, k_FillTime, Ease.QuadEaseOut);
+        float to = mEndExp;
+        if (mLevel < PlayerSaveDataManager.GetLevelFromExpPoints(int.MaxValue))
+        {
+            to = Mathf.Min(to, PlayerSaveDataManager.GetExpAtLevel(mLevel + 1));
+        }
+        mTween = new BasicTween(mShownExp, to, k_FillTime, Ease.QuadEaseOut);
     }
 
     /// <summary>
@@ -66,6 +94,7 @@ public class MatchResultsMeter : MonoBehaviour
             BuildMeterTween();
         }
         mFilling = true;
+        AtLevelUp = false;
     }
 
     void Update()
@@ -87,6 +116,15 @@ public class MatchResultsMeter : MonoBehaviour
             if (mTween.IsComplete)
             {
                 mFilling = false;
+                int level = PlayerSaveDataManager.GetLevelFromExpPoints((int)mShownExp);
+                if (level > mLevel)
+                {
+                    mLevel = level;
+                    mPart.Level = level;
+                    AtLevelUp = true;
+                    dispatch.DispatchEvent("levelUp");
+                    return;
+                }
                 complete = true;
                 dispatch.DispatchEvent("complete");
             }

@@ -95,6 +95,106 @@ public class ProgressTests
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
 
+    [Fact]
+    public void PartsReachingALevelOnTheSummaryShowTheLevelUpThenTheBeymasterNotice()
+    {
+        int errors = EngineHost.ErrorCount;
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        if (mGame.State != BaseState.StateType.INTRO)
+        {
+            mGame.GoTo(BaseState.StateType.INTRO);
+        }
+        // Each part one XP short of level 2, the player a point short of Beymaster level 2.
+        BladeDescription blade = save.GetBladeDescription(save.CurrentBlade);
+        var parts = new[] { (id: blade.Top, type: BladeManager.BladePartType.TOP), (id: blade.Middle, type: BladeManager.BladePartType.MIDDLE), (id: blade.Bottom, type: BladeManager.BladePartType.BOTTOM) };
+        foreach (var part in parts)
+        {
+            save.GetBladeDatabase().AddExperiencePoints(part.id.ObjectName, part.type, PlayerSaveDataManager.kExpLevels[1] - 1 - save.GetBladeDatabase().GetExperiencPoints(part.id.ObjectName, part.type));
+        }
+        save.BeymasterPoints = BeymasterManager.kLevelPoints[1] - 1;
+
+        ((IntroDialog)DialogManager.Instance.GetDialog("Intro")).OnInstantBattle();
+        mGame.Until(() => MatchResultModel.Instance.results != null && MatchResultModel.Instance.results.IsOpen, 400f);
+        MatchResultsScreen summary = MatchResultModel.Instance.results;
+        MatchResultsDialog dialog = (MatchResultsDialog)DialogManager.Instance.GetDialog("MatchResultsDialog");
+        AvatarTrackLevelUpScreen levelUp = dialog.GetComponentsInChildren<AvatarTrackLevelUpScreen>(true).Single();
+        GameObject continueButton = summary.transform.Find("continueButton").gameObject;
+        List<string> leveled = new List<string>();
+        for (int i = 0; i < parts.Length; i++)
+        {
+            mGame.Until(() => levelUp.gameObject.activeSelf, 10f);
+            // The meter waits at the new level while the screen is up.
+            MatchResultsMeter meter = summary.GetComponentsInChildren<MatchResultsMeter>().Single(m => m.AtLevelUp);
+            mGame.Frames(1f);
+            Assert.Equal(new[] { "2", "0" }, new[] { meter.levelText.text, meter.fill.fillAmount.ToString() });
+            Assert.Equal(Translator.Instance.Token("common_level") + " 2", levelUp.transform.Find("levelText").GetComponent<Text>().text);
+            leveled.Add(levelUp.transform.Find("partNameText").GetComponent<Text>().text);
+            Assert.False(continueButton.activeSelf);
+            levelUp.OnContinueClick();
+        }
+        BladeManager blades = BladeManager.Instance;
+        Assert.Equal(new BladePart[] { blades.GetBladeTop(blade.Top), blades.GetBladeMiddle(blade.Middle), blades.GetBladeBottom(blade.Bottom) }.Select(p => p.PartName.ToUpper()), leveled);
+
+        // Then the Beymaster meter takes over; its level-up shows the notice.
+        BeymasterLevelUpDialog notice = null;
+        mGame.Until(() => (notice = DialogManager.Instance.GetDialog("BeymasterLevelUpDialog") as BeymasterLevelUpDialog) != null, 10f);
+        Assert.Equal(2, BeymasterManager.Instance.Level);
+        Assert.Equal(Translator.Instance.Token("beymaster_level_2").ToUpper(), notice.BladerNameText.text);
+        notice.OnConfirm();
+        mGame.Until(() => continueButton.activeSelf, 10f);
+        Assert.Null(DialogManager.Instance.GetDialog("BeymasterLevelUpDialog"));
+        Assert.False(levelUp.gameObject.activeSelf);
+        dialog.Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 3f);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void APartMeterPausesAtEachLevelItReachesAndOnlyThere()
+    {
+        int errors = EngineHost.ErrorCount;
+        GameObject scene = UnityEngine.Object.Instantiate(Resources.Load("Scenes/MatchResults") as GameObject);
+        MatchResultsMeter meter = scene.GetComponentsInChildren<MatchResultsMeter>(true).First();
+        BladeLayer part = UnityEngine.Object.Instantiate(BladeManager.Instance.GetBladeTop(0).gameObject).GetComponent<BladeLayer>();
+        int levelUps = 0, completes = 0;
+        meter.dispatch.AddEventListener("levelUp", () => levelUps++);
+        meter.dispatch.AddEventListener("complete", () => completes++);
+        int[] levels = PlayerSaveDataManager.kExpLevels;
+
+        // From 20,000 to 100,000 XP: a stop at level 2's threshold, then at level 3's, then the end.
+        meter.Init(part, 80000, 100000);
+        meter.FillMeter(true);
+        foreach (int level in new[] { 2, 3 })
+        {
+            mGame.Frames(3f);
+            Assert.Equal(new[] { level - 1, 0 }, new[] { levelUps, completes });
+            Assert.True(meter.AtLevelUp);
+            Assert.Equal(new[] { level.ToString(), "0" }, new[] { meter.levelText.text, meter.fill.fillAmount.ToString() });
+            Assert.Equal(level, part.Level);
+            meter.BuildMeterTween();
+            meter.FillMeter(false);
+        }
+        mGame.Frames(3f);
+        Assert.Equal(new[] { 2, 1 }, new[] { levelUps, completes });
+        Assert.True(meter.complete && !meter.AtLevelUp);
+        Assert.Equal((100000f - levels[2]) / (levels[3] - levels[2]), meter.fill.fillAmount, 3);
+
+        // Within a level, and at the top level (5), the meter fills straight to the end.
+        foreach (int exp in new[] { levels[1] + 1000, levels[5] + 2000 })
+        {
+            meter.Init(part, 1000, exp);
+            meter.FillMeter(true);
+            mGame.Frames(3f);
+            Assert.Equal(new[] { 2, 2 + Array.IndexOf(new[] { levels[1] + 1000, levels[5] + 2000 }, exp) }, new[] { levelUps, completes });
+            Assert.True(meter.complete);
+        }
+
+        UnityEngine.Object.Destroy(scene);
+        UnityEngine.Object.Destroy(part.gameObject);
+        mGame.Frames(0.1f);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
     /// <summary>
     /// Steps the track's results until their continue button shows, closing each part level-up.
     /// </summary>
