@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Devices;
@@ -193,6 +194,40 @@ public class ProgressTests
         UnityEngine.Object.Destroy(part.gameObject);
         mGame.Frames(0.1f);
         Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void TheTracksBattlesArePaidAsTheirRecordsSayAndKeptOnDisk()
+    {
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        int index = save.CurrentBlade;
+        PlayerSaveDataManager.BladeSlot slot = save.GetBladeSlot(index);
+        int points = save.GetNumPoints(), xp = save.GetBladeTopExp(slot.mTop.ObjectName), wins = slot.mWins;
+        IEnumerator run = DataManager.Instance.SimulateBattles(index, 3, 10);
+        while (run.MoveNext())
+        {
+        }
+        DataManager.BattleResults results = DataManager.Instance.LastSimulation;
+
+        // Each of the ten records pays its result's coins and XP, and nothing else is paid.
+        PlayerSaveDataManager.BladeSlot saved = new PlayerSaveDataManager.BladeSlot();
+        saved.LoadSlot(BladeRoomTests.Saved("BladeSlot" + index), PlayerSaveDataManager.kCompatibilityVersion);
+        int[] outcomes = saved.mSpiritBattles.Take(10).Select(b => b.Result).ToArray();
+        Assert.Equal(slot.mSpiritBattles.Take(10).Select(b => b.Result), outcomes);
+        int[] coins = { 500, 25, 50, 600, 25 }, exp = { 2000, 500, 1000, 2000, 500 };
+        Assert.Equal(outcomes.Sum(r => coins[r]), results.points);
+        Assert.Equal(points + results.points, save.GetNumPoints());
+        Assert.Equal(save.GetNumPoints(), BladeRoomTests.Saved("PlayerStats").GetSaveLoadField("Points", false).Integer);
+        Assert.Equal(outcomes.Sum(r => exp[r]), results.experience);
+        Assert.Equal(xp + results.experience, save.GetBladeTopExp(slot.mTop.ObjectName));
+        Assert.Equal(outcomes.Count(r => r == BattleResult.Win || r == BattleResult.WinBurst), results.wins);
+        Assert.Equal(new[] { wins + results.wins, slot.mLosses, slot.mDraws, slot.mBursts }, new[] { saved.mWins, saved.mLosses, saved.mDraws, saved.mBursts });
+
+        // The opponents are the enabled blades that are neither contest nor remote-control ones, at
+        // the blade's level or one below.
+        string[] offered = BladeManager.Instance.GetBladeConfigurations().Where(c => c.IsEnabled && !c.IsRC && !c.Layer.ContestPart).Select(c => c.Layer.name).ToArray();
+        Assert.All(saved.mSpiritBattles.Take(10), b => Assert.Contains(b.OpponentTop.ObjectName, offered));
+        Assert.All(saved.mSpiritBattles.Take(10), b => Assert.InRange(b.OpponentLevel, 2, 3));
     }
 
     /// <summary>
