@@ -230,6 +230,107 @@ public class ProgressTests
         Assert.All(saved.mSpiritBattles.Take(10), b => Assert.InRange(b.OpponentLevel, 2, 3));
     }
 
+    [Fact]
+    public void TheScannedContestBladeShowsItsProgressAndTimerThenPaysItsCoinsWhenTheTimeIsUp()
+    {
+        int errors = EngineHost.ErrorCount;
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        PromoContestManager contests = PromoContestManager.Instance;
+        int code = BladeManager.Instance.GetBladeConfigurations().Single(c => c.Layer.ContestPart).Id;
+        // The contest as a fresh save starts it (other tests may have ended it).
+        save.SavePromoContest("PromoContest" + code, new PromoConstestData(code, DateTime.Now, DateTime.Now.AddDays(PromoContestManager.kContestDays), PromoContestManager.kContestReward));
+        contests.Initialize();
+        ChooseBladeDialog room = BladeRoomTests.EnterRoom(mGame, true);
+        Click(room, "scan");
+        mGame.Until(() => mGame.State == BaseState.StateType.SCAN, 2f);
+        CodeScanner.Show(code);
+        mGame.Until(() => mGame.State == BaseState.StateType.SCAN_UNLOCK, 200f);
+        ((ScanUnlockState)GameStateManager.Instance.GetCurrentState()).Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.CHOOSEBLADE && DialogManager.Instance.GetDialog("ChooseBladeDialog") != null, 3f);
+        mGame.Frames(1.1f);
+        room = (ChooseBladeDialog)DialogManager.Instance.GetDialog("ChooseBladeDialog");
+        int slot = save.CurrentBlade;
+        Assert.Equal(new[] { code }, save.mBladeSlots[slot].mConfigurationIds);
+
+        // The room shows the contest's progress and its countdown, and the blade cannot be modified.
+        PromoConstestData contest = contests.GetContest(code);
+        Assert.Equal(new[] { "VALKYRIE ELITE", contest.Reward.ToString("#,##0") }, new[] { PromoText(room, "bladeNameText"), PromoText(room, "rewardText") });
+        Assert.True(room.ElitePromo.transform.Find("inProgressLabel").gameObject.activeSelf && room.ElitePromoTimer.gameObject.activeSelf);
+        Transform timer = room.ElitePromoTimer.transform.Find("timer");
+        Assert.Equal(new[] { "06", "23" }, new[] { "daysText", "hoursText" }.Select(t => timer.Find(t).GetComponent<Text>().text));
+        Assert.False(room.transform.Find("bottomNavigation/spiritTrackButton").gameObject.activeSelf);
+        room.layerInput.Dispatch.DispatchEvent("click");
+        Assert.NotEqual("modifyBlade", BladeRoomModel.Instance.State);
+
+        // A week later (the contest as saved, its end passed), the next look at the blade pays the
+        // coins once and the header shows them.
+        int points = save.GetNumPoints();
+        save.SavePromoContest("PromoContest" + code, new PromoConstestData(code, DateTime.Now.AddDays(-7), DateTime.Now.AddSeconds(-1), contest.Reward));
+        contests.Initialize();
+        room.layerInput.Dispatch.DispatchEvent("swipeLeft");
+        room.layerInput.Dispatch.DispatchEvent("swipeRight");
+        mGame.Frames(0.5f);
+        Assert.Equal(slot, save.CurrentBlade);
+        Assert.Equal(points + contest.Reward, save.GetNumPoints());
+        Assert.Equal(save.GetNumPoints().ToString("#,##0"), room.GetComponentsInChildren<PlayerPanel>(true).Single().CoinsText.text);
+        Assert.True(room.ElitePromo.transform.Find("completeLabel").gameObject.activeSelf);
+        Assert.False(room.ElitePromoTimer.gameObject.activeSelf);
+        Assert.True(room.transform.Find("bottomNavigation/spiritTrackButton").gameObject.activeSelf);
+
+        // Back on the starter blades, which other tests expect.
+        room.layerInput.Dispatch.DispatchEvent("swipeLeft");
+        room.Back();
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 3f);
+        save.mBladeSlots.RemoveAt(slot);
+        save.CurrentBlade = 0;
+        save.SavePlayerData();
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void TheContestRewardIsPaidOnceToAnOwnerWhenTheTimeIsUp()
+    {
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        PromoContestManager contests = PromoContestManager.Instance;
+        BladeConfiguration configuration = BladeManager.Instance.GetBladeConfigurations().Single(c => c.Layer.ContestPart);
+        string record = "PromoContest" + configuration.Id;
+        int reward = contests.GetContest(configuration.Id).Reward, points = save.GetNumPoints(), paid = 0;
+        Action<PromoConstestData> onPaid = c => paid++;
+        contests.OnRewardEarned += onPaid;
+
+        // Time up, but the player does not own the blade: nothing.
+        Assert.DoesNotContain(save.mBladeSlots, s => s.mConfigurationIds.Contains(configuration.Id));
+        save.SavePromoContest(record, new PromoConstestData(configuration.Id, DateTime.Now.AddDays(-7), DateTime.Now.AddSeconds(-1), reward));
+        contests.Initialize();
+        Assert.False(contests.GetContest(configuration.Id).RewardEarned);
+
+        // Owned while the time runs: nothing yet; a contest blade always gets a slot of its own.
+        save.SavePromoContest(record, new PromoConstestData(configuration.Id, DateTime.Now, DateTime.Now.AddDays(1), reward));
+        contests.Initialize();
+        int slots = save.mBladeSlots.Count;
+        BladeDescription scanned = new BladeDescription(configuration.GetTopPartId(), configuration.GetMiddlePartId(), configuration.GetBottomPartId(), 1, 1, 1);
+        scanned.Id = configuration.Id;
+        save.AddBlade(scanned, true);
+        Assert.Equal(slots + 1, save.mBladeSlots.Count);
+        Assert.Equal(points, save.GetNumPoints());
+
+        // Time up: paid at the first look, never again, nor after a restart reads the save.
+        save.SavePromoContest(record, new PromoConstestData(configuration.Id, DateTime.Now.AddDays(-7), DateTime.Now.AddSeconds(-1), reward));
+        contests.Initialize();
+        for (int look = 0; look < 2; look++)
+        {
+            Assert.True(contests.GetContest(configuration.Id).RewardEarned);
+            contests.Initialize();
+        }
+        Assert.Equal(new[] { points + reward, 1 }, new[] { save.GetNumPoints(), paid });
+        Assert.True(BladeRoomTests.Saved(record).GetSaveLoadField("RewardEarned", false).Boolean);
+
+        contests.OnRewardEarned -= onPaid;
+        save.mBladeSlots.RemoveAt(slots);
+        save.CurrentBlade = 0;
+        save.SavePlayerData();
+    }
+
     /// <summary>
     /// Steps the track's results until their continue button shows, closing each part level-up.
     /// </summary>
@@ -245,6 +346,11 @@ public class ProgressTests
                 levelUp.OnContinueClick();
             }
         }
+    }
+
+    static string PromoText(ChooseBladeDialog room, string name)
+    {
+        return room.ElitePromo.transform.Find(name).GetComponent<Text>().text;
     }
 
     static string[] ActivePanels(AvatarTrackDialog track)

@@ -63,14 +63,14 @@ public class SelectTests
         mGame.GoTo(BaseState.StateType.CHOOSEOPPONENT);
         ChooseOpponentDialog builder = Dialog<ChooseOpponentDialog>("ChooseOpponentDialog");
 
-        // Every layer comes round, whatever the player owns.
+        // Every layer but a contest one comes round, whatever the player owns.
         HashSet<string> tops = new HashSet<string>();
         for (int i = 0; i < BladeManager.Instance.GetNumBladeTops(); i++)
         {
             builder.OnNextTop();
             tops.Add(Field<Text>(builder.TopSelect, "partText").text);
         }
-        Assert.Equal(BladeManager.Instance.GetNumBladeTops(), tops.Count);
+        Assert.Equal(Enumerable.Range(0, BladeManager.Instance.GetNumBladeTops()).Count(i => !BladeManager.Instance.GetBladeTop(i).ContestPart), tops.Count);
         builder.OnPrevMiddle();
         builder.OnNextBottom();
         string[] parts = new[] { builder.TopSelect, builder.MiddleSelect, builder.BottomSelect }.Select(s => Field<Text>(s, "partText").text).ToArray();
