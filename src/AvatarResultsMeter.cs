@@ -3,9 +3,10 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Experience meter of one blade part on the avatar-track results screen. It fills from the part's
-/// experience before the run to its saved experience, which holds the run's, one level segment at a time. Dispatch raises
-/// "open" when the meter has appeared, "levelUp" when the fill reaches the next level (filling then
-/// waits for BuildMeterTween and FillMeter(false)), and "complete" when all the experience is shown.
+/// experience before the run to its saved experience (which holds the run's), one level segment at a
+/// time. Dispatch raises "open" when the meter has appeared, "levelUp" when the fill reaches the next
+/// level (filling then waits for BuildMeterTween and FillMeter(false)), and "complete" when all the
+/// experience is shown.
 /// </summary>
 public class AvatarResultsMeter : MonoBehaviour {
 

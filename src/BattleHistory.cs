@@ -4,8 +4,8 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Battle history of the current blade slot (the one the blade room or the avatar-track results
-/// show, the latter with the track's battles): one line per recorded battle, newest first, with the result and the opponent's top and
-/// level. Back hides it and uncovers the screen beneath.
+/// show, the latter with the track's battles): one line per recorded battle, newest first, with the
+/// result and the opponent's top and level. Back hides it and uncovers the screen beneath.
 /// </summary>
 public class BattleHistory : DialogController
 {

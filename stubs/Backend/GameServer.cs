@@ -16,7 +16,7 @@ namespace Backend
         Confirmed
     }
 
-    /// <summary>One simulated battle: the opponent met (one of the blades the request offered), its level and the outcome.</summary>
+    /// <summary>One simulated battle: the opponent met (one the request offered), its level, the outcome.</summary>
     public class SimulatedBattle
     {
         public int OpponentId;
