@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameScreens;
 
 /// <summary>
 /// Battles against the AI from the title screen to their results (the intro's demo, the instant
@@ -276,12 +277,6 @@ public class BattleTests
             (winner == 1 ? dialog.winText : winner == 2 ? dialog.loseText : dialog.drawText).text);
         Assert.True(winner == 2 || BladeManager.Instance.GetRemoteBlade().IsDying);
         Assert.True(winner == 1 || BladeManager.Instance.GetLocalBlade().IsDying);
-    }
-
-    static bool SummaryIsOpen()
-    {
-        MatchResultsScreen summary = MatchResultModel.Instance.results;
-        return summary != null && summary.IsOpen;
     }
 
     void BackToIntro()

@@ -6,6 +6,7 @@ using ExitGames.Client.Photon.Chat;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameScreens;
 
 /// <summary>
 /// The battle league, each job from the title screen through the battle menu's league button, the
@@ -671,12 +672,6 @@ public class LeagueTests
         }
     }
 
-    static bool SummaryIsOpen()
-    {
-        MatchResultsScreen summary = MatchResultModel.Instance.results;
-        return summary != null && summary.IsOpen;
-    }
-
     static bool Shown(BattleLeagueDialog league, string child)
     {
         return league.transform.Find(child).gameObject.activeSelf;
@@ -886,20 +881,5 @@ public class LeagueTests
             }
         }
         Assert.True(done(), mGame.State.ToString());
-    }
-
-    static BladeDescription MyBlade()
-    {
-        return PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
-    }
-
-    static T Dialog<T>(string name) where T : DialogController
-    {
-        return (T)DialogManager.Instance.GetDialog(name);
-    }
-
-    static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static GameScreens;
 
 /// <summary>
 /// The title's exits, the battle menu with its exhibition and training sub-menus, a battle's summary
@@ -221,20 +222,5 @@ public class MenuTests
         Dialog<IntroDialog>("Intro").OnBattle();
         mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
         return Dialog<BattleMenuDialog>("BattleMenuDialog");
-    }
-
-    static void Click(Component menu, string id)
-    {
-        menu.GetComponentsInChildren<SnappyButton2>().Single(b => b.id == id).OnPointerClick(null);
-    }
-
-    static T Dialog<T>(string name) where T : DialogController
-    {
-        return (T)DialogManager.Instance.GetDialog(name);
-    }
-
-    static T State<T>() where T : BaseState
-    {
-        return (T)GameStateManager.Instance.GetCurrentState();
     }
 }

@@ -7,6 +7,7 @@ using ExitGames.Client.Photon.Chat;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameScreens;
 
 /// <summary>
 /// Online play, each from the title screen with the other player driven through the stand-ins (a
@@ -715,25 +716,5 @@ public class OnlineTests
         string[] parts = ((string)friend.PrivateMessages.Last(request).Message).Substring(1).Split('|');
         arena = int.Parse(parts[1]);
         return parts[0];
-    }
-
-    static BladeDescription MyBlade()
-    {
-        return PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
-    }
-
-    static T Dialog<T>(string name) where T : DialogController
-    {
-        return (T)DialogManager.Instance.GetDialog(name);
-    }
-
-    static T State<T>() where T : BaseState
-    {
-        return (T)GameStateManager.Instance.GetCurrentState();
-    }
-
-    static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
     }
 }

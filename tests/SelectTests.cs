@@ -4,6 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameScreens;
 
 /// <summary>
 /// The screens between a battle menu and the battle: blade select, the custom opponent builder and
@@ -295,11 +296,6 @@ public class SelectTests
         mGame.GoTo(BaseState.StateType.INTRO);
     }
 
-    static T Dialog<T>(string name) where T : DialogController
-    {
-        return (T)DialogManager.Instance.GetDialog(name);
-    }
-
     /// <summary>
     /// The panels once the list is laid out (after the end of the first frame).
     /// </summary>
@@ -317,10 +313,5 @@ public class SelectTests
     static void Filter(BladeSelectDialog dialog, string tab)
     {
         dialog.FilterNavigation.transform.Find(tab).GetComponent<SnappyButton2>().OnPointerClick(null);
-    }
-
-    static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
     }
 }

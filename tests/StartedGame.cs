@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -74,4 +75,45 @@ public class StartedGame
 [CollectionDefinition("game")]
 public class GameCollection : ICollectionFixture<StartedGame>
 {
+}
+
+/// <summary>
+/// What the tests read off the started game and press on it: the shown dialogs, the current state,
+/// a field of a screen, a menu's button, whether the match summary is up, the player's current blade.
+/// </summary>
+public static class GameScreens
+{
+    public static T Dialog<T>(string name) where T : DialogController
+    {
+        return (T)DialogManager.Instance.GetDialog(name);
+    }
+
+    public static T State<T>() where T : BaseState
+    {
+        return (T)GameStateManager.Instance.GetCurrentState();
+    }
+
+    public static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+    }
+
+    /// <summary>
+    /// A click on the button with that id among the menu's SnappyButton2s.
+    /// </summary>
+    public static void Click(Component menu, string id)
+    {
+        menu.GetComponentsInChildren<SnappyButton2>().Single(b => b.id == id).OnPointerClick(null);
+    }
+
+    public static bool SummaryIsOpen()
+    {
+        MatchResultsScreen summary = MatchResultModel.Instance.results;
+        return summary != null && summary.IsOpen;
+    }
+
+    public static BladeDescription MyBlade()
+    {
+        return PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
+    }
 }

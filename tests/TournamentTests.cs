@@ -6,6 +6,7 @@ using LocalyticsUnity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameScreens;
 
 /// <summary>
 /// The challenges and the weekly tournament, a new blade-type challenge, and the WBBA event, each
@@ -401,32 +402,6 @@ public class TournamentTests
         Dialog<IntroDialog>("Intro").OnBattle();
         mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
         return Dialog<BattleMenuDialog>("BattleMenuDialog");
-    }
-
-    static void Click(Component menu, string id)
-    {
-        menu.GetComponentsInChildren<SnappyButton2>().Single(b => b.id == id).OnPointerClick(null);
-    }
-
-    static T Dialog<T>(string name) where T : DialogController
-    {
-        return (T)DialogManager.Instance.GetDialog(name);
-    }
-
-    static T State<T>() where T : BaseState
-    {
-        return (T)GameStateManager.Instance.GetCurrentState();
-    }
-
-    static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(target);
-    }
-
-    static bool SummaryIsOpen()
-    {
-        MatchResultsScreen summary = MatchResultModel.Instance.results;
-        return summary != null && summary.IsOpen;
     }
 
     static int[] PartXP(BladeDescription blade)
