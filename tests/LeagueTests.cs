@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static GameScreens;
+using static OtherPlayers;
 
 /// <summary>
 /// The battle league, each job from the title screen through the battle menu's league button, the
@@ -119,7 +120,7 @@ public class LeagueTests
         ChatRemoteUser stranger = new ChatRemoteUser(Register());
         ServerLeague fromStranger = GameServer.Instance.CreateLeague(stranger.UserId, 3, new[] { Me });
         ServerLeague fromFriend = GameServer.Instance.CreateLeague(friend.UserId, 3, new[] { Me });
-        SyncFriends();
+        SyncFriends(mGame);
         BattleLeagueDialog league = OpenLeague();
         Assert.Equal("2", Field<Text>(Field<BattleLeagueHexagon>(league, "_monthLeagueTile"), "_notificationCount").text);
 
@@ -558,7 +559,7 @@ public class LeagueTests
 
     BattleLeagueDialog EnterLeague()
     {
-        Dialog<BattleMenuDialog>("BattleMenuDialog").GetComponentsInChildren<SnappyButton2>().Single(b => b.id == "battle_league").OnPointerClick(null);
+        Click(Dialog<BattleMenuDialog>("BattleMenuDialog"), "battle_league");
         mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_LEAGUE && DialogManager.Instance.GetDialog("BattleLeagueDialog") != null, 2f);
         mGame.Frames(0.1f);
         return Dialog<BattleLeagueDialog>("BattleLeagueDialog");
@@ -661,17 +662,6 @@ public class LeagueTests
         return results.TotalPoints;
     }
 
-    /// <summary>
-    /// The saved friend list brought up to date, as the friend screens do.
-    /// </summary>
-    void SyncFriends()
-    {
-        System.Collections.IEnumerator sync = DataManager.Instance.UpdateFriendList();
-        while (sync.MoveNext())
-        {
-        }
-    }
-
     static bool Shown(BattleLeagueDialog league, string child)
     {
         return league.transform.Find(child).gameObject.activeSelf;
@@ -744,11 +734,6 @@ public class LeagueTests
 
     // ------------------------------------------------------------------ the other players
 
-    string Me
-    {
-        get { return PlayerSaveDataManager.Instance.NetworkUserName; }
-    }
-
     string MyName
     {
         get { return Profile(Me).GetReadableName(); }
@@ -760,71 +745,15 @@ public class LeagueTests
     }
 
     /// <summary>
-    /// Names and registers the player on the profile screen, if no test did yet, waits for the chat
-    /// (reconnected under the current name) and leaves any league a test left behind.
+    /// The player named and the chat online (OtherPlayers.Named), and no league a test left behind.
     /// </summary>
     void Named()
     {
-        if (!PlayerSaveDataManager.Instance.IsRegistered())
-        {
-            mGame.GoTo(BaseState.StateType.INTRO);
-            Dialog<IntroDialog>("Intro").OnProfile();
-            mGame.Until(() => DialogManager.Instance.GetDialog("PlayerProfileDialog") != null, 2f);
-            Dialog<PlayerProfileDialog>("PlayerProfileDialog").OnConfirm();
-            mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 5f);
-        }
-        mGame.Until(() => ChatServer.Instance.CurrentState == ChatServer.State.Online, 10f);
-        if (Field<string>(ChatServer.Instance, "_myName") != Me)
-        {
-            ChatServer.Instance.Disconnect();
-            mGame.Until(() => Field<string>(ChatServer.Instance, "_myName") == Me && ChatServer.Instance.CurrentState == ChatServer.State.Online, 10f);
-        }
+        OtherPlayers.Named(mGame);
         foreach (ServerLeague l in GameServer.Instance.GetLeagues(Me))
         {
             GameServer.Instance.LeaveLeague(Me, l.Id);
         }
-    }
-
-    static int sNextWord = 60;
-
-    /// <summary>
-    /// Another player with an account on the server.
-    /// </summary>
-    static string Register()
-    {
-        int word = sNextWord++;
-        string baseName = (word | ((word + 1) << 16)).ToString();
-        string user = baseName + "#" + GameServer.Instance.RegisterUser(baseName).Suffix;
-        GameServer.Instance.PutUser(user, Profile(user).GetBase64Data(), true);
-        return user;
-    }
-
-    static ProfileInfo Profile(string user)
-    {
-        int packed = int.Parse(user.Split('#')[0]);
-        ProfileInfo profile = new ProfileInfo();
-        profile.Tumbler1 = (short)(packed & 0xffff);
-        profile.Tumbler2 = (short)(packed >> 16);
-        profile.Suffix = int.Parse(user.Split('#')[1]);
-        return profile;
-    }
-
-    static string Readable(string user)
-    {
-        return Profile(user).GetReadableName();
-    }
-
-    /// <summary>
-    /// A confirmed friend (nickname PAL) on the chat with this status.
-    /// </summary>
-    ChatRemoteUser Friend(FriendStatus status)
-    {
-        string user = Register();
-        Assert.Equal(FriendRequestResult.Sent, GameServer.Instance.RequestFriend(user, Me, ""));
-        Assert.True(GameServer.Instance.AcceptFriend(Me, user, "PAL"));
-        ChatRemoteUser chat = new ChatRemoteUser(user);
-        chat.SetOnlineStatus((int)status);
-        return chat;
     }
 
     /// <summary>

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static GameScreens;
+using static OtherPlayers;
 
 /// <summary>
 /// Online play, each from the title screen with the other player driven through the stand-ins (a
@@ -31,7 +32,7 @@ public class OnlineTests
     public void HeadToHeadListsFriendsWithTheirPresenceAndOnlyOnlineOnesCanBeChallenged()
     {
         int errors = EngineHost.ErrorCount;
-        Named();
+        Named(mGame);
         ChatRemoteUser online = Friend(FriendStatus.Online), busy = Friend(FriendStatus.InMultiplayer), offline = Friend(FriendStatus.Offline);
         BattleFriendMenu menu = OpenHeadToHead();
         BattleFriendPanel[] rows = Rows(menu);
@@ -106,7 +107,7 @@ public class OnlineTests
     public void ChallengingAFriendGoesThroughBladeAndArenaSelectToTheLoungeWhichHostsTheAcceptedBattle()
     {
         int errors = EngineHost.ErrorCount;
-        Named();
+        Named(mGame);
         ChatRemoteUser friend = Friend(FriendStatus.Online);
         BattleFriendMenu menu = OpenHeadToHead();
         Rows(menu).Single(r => Field<string>(r, "userName") == friend.UserId).OnClick();
@@ -126,7 +127,7 @@ public class OnlineTests
         // The friend accepts: joins the room as client; both are shown and the battle starts.
         RemoteDevice other = RemoteDevice.Join(room, false);
         PlayUntil(other, () => other.Received(-1000) && other.Received((int)NetworkMessageType.PLAYER_INFO), 2f);
-        other.SendInfo(RemoteName(friend.UserId));
+        other.SendInfo(Profile(friend.UserId));
         PlayUntil(other, () => lounge.OpponentNameText.text != "", 2f);
         Assert.Equal(Readable(friend.UserId), lounge.OpponentNameText.text);
         lounge.OnReady();
@@ -144,9 +145,9 @@ public class OnlineTests
     public void ABattleRequestFromAFriendIsAnsweredAndAcceptJoinsItsRoomAsGuest()
     {
         int errors = EngineHost.ErrorCount;
-        Named();
+        Named(mGame);
         ChatRemoteUser friend = Friend(FriendStatus.Online);
-        SyncFriends();
+        SyncFriends(mGame);
         mGame.GoTo(BaseState.StateType.INTRO);
         int arena = ArenaManager.Instance.GetArenaDescs().Select(a => a.Id).Last(id => id != ArenaManager.Instance.GetCurrentArenaId());
         string room = friend.UserId + "#77";
@@ -168,7 +169,7 @@ public class OnlineTests
 
         // The host syncs and shows itself; the guest answers, is ready and sends blade 1.
         host.SendSync();
-        host.SendInfo(RemoteName(friend.UserId));
+        host.SendInfo(Profile(friend.UserId));
         PlayUntil(host, () => lounge.OpponentNameText.text != "" && host.Received((int)NetworkMessageType.PLAYER_INFO), 2f);
         lounge.OnReady();
         PlayUntil(host, () => host.Received(NetworkMessageIDs.ID.CREATE_BLADE), 2f);
@@ -187,7 +188,7 @@ public class OnlineTests
     public void RandomMatchGoesThroughBladeSelectToTheLoungeWhichJoinsAnOpenRoomOrCreatesOne()
     {
         int errors = EngineHost.ErrorCount;
-        Named();
+        Named(mGame);
         // An open room is joined, as client.
         RemoteDevice waiting = RemoteDevice.Join("open room", true);
         waiting.IsServer = true;
@@ -243,7 +244,7 @@ public class OnlineTests
     public void ARequestDeclinedEitherWayIsToldToTheOtherAndALeagueChallengeNamesItsChallenger()
     {
         int errors = EngineHost.ErrorCount;
-        Named();
+        Named(mGame);
         // The friend declines this player's challenge: the lounge says so and the session ends.
         ChatRemoteUser friend = Friend(FriendStatus.Online);
         MultiplayerLounge lounge = OpenHostLounge(friend);
@@ -258,7 +259,7 @@ public class OnlineTests
         Assert.Equal(BattleMenuModel.MenuType.MENU_HEAD_TO_HEAD, BattleMenuModel.Instance.Menu);
 
         // This player declines a friend's request: the friend gets "0".
-        SyncFriends();
+        SyncFriends(mGame);
         mGame.GoTo(BaseState.StateType.INTRO);
         friend.SendPrivateMessage(Me, "bsome room|" + arena);
         mGame.Until(() => DialogManager.Instance.GetDialog("BattleRequestDialog") != null, 2f);
@@ -348,7 +349,7 @@ public class OnlineTests
         MultiplayerLounge lounge = Lounge();
         PlayUntil(host, () => NetworkConnectionManager.Instance.IsClient(), 2f);
         host.SendSync();
-        host.SendInfo(RemoteName(friend.UserId));
+        host.SendInfo(Profile(friend.UserId));
         PlayUntil(host, () => lounge.OpponentNameText.text != "", 2f);
         lounge.OnReady();
         host.Send(NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(0, MyBlade()));
@@ -369,7 +370,7 @@ public class OnlineTests
     public void TheSessionEndsOnAnEarlyBackAndALostConnectionReturnsToTheFriendList()
     {
         int errors = EngineHost.ErrorCount;
-        Named();
+        Named(mGame);
         // Back before the lobby has answered: nobody stays in a room.
         MultiplayerLounge lounge = OpenRandomLounge(false);
         Assert.Null(PhotonNetwork.room);
@@ -484,14 +485,14 @@ public class OnlineTests
     /// </summary>
     RemoteDevice HostedBattle(out ChatRemoteUser friend)
     {
-        Named();
+        Named(mGame);
         friend = Friend(FriendStatus.Online);
         MultiplayerLounge lounge = OpenHostLounge(friend);
         string room = Request(friend, out int arena);
         mGame.Until(() => PhotonNetwork.room != null, 2f);
         RemoteDevice other = RemoteDevice.Join(room, false);
         PlayUntil(other, () => other.Received((int)NetworkMessageType.PLAYER_INFO), 2f);
-        other.SendInfo(RemoteName(friend.UserId));
+        other.SendInfo(Profile(friend.UserId));
         PlayUntil(other, () => lounge.OpponentNameText.text != "", 2f);
         lounge.OnReady();
         other.Send(NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(1, MyBlade()));
@@ -530,7 +531,7 @@ public class OnlineTests
         Dialog<IntroDialog>("Intro").OnBattle();
         mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
         BattleMenuDialog menu = Dialog<BattleMenuDialog>("BattleMenuDialog");
-        menu.GetComponentsInChildren<SnappyButton2>().Single(b => b.id == "headToHead").OnPointerClick(null);
+        Click(menu, "headToHead");
         Assert.Equal(Translator.Instance.Token("battle_menu_headline_head_to_head"), menu.HeadlineText.text);
         return menu.GetComponentInChildren<BattleFriendMenu>();
     }
@@ -590,13 +591,13 @@ public class OnlineTests
 
     FriendsListDialog OpenFriendsList()
     {
-        Named();
+        Named(mGame);
         if (mGame.State != BaseState.StateType.BATTLE_LEAGUE)
         {
             mGame.GoTo(BaseState.StateType.INTRO);
             Dialog<IntroDialog>("Intro").OnBattle();
             mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
-            Dialog<BattleMenuDialog>("BattleMenuDialog").GetComponentsInChildren<SnappyButton2>().Single(b => b.id == "battle_league").OnPointerClick(null);
+            Click(Dialog<BattleMenuDialog>("BattleMenuDialog"), "battle_league");
             mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_LEAGUE && DialogManager.Instance.GetDialog("BattleLeagueDialog") != null, 2f);
         }
         mGame.Frames(0.1f);
@@ -623,90 +624,9 @@ public class OnlineTests
 
     // ------------------------------------------------------------------ players
 
-    string Me
-    {
-        get { return PlayerSaveDataManager.Instance.NetworkUserName; }
-    }
-
-    /// <summary>
-    /// Names and registers the player on the profile screen, if no test did yet, and waits for the
-    /// chat, reconnected if it went online under a name another test has since changed.
-    /// </summary>
-    void Named()
-    {
-        if (!PlayerSaveDataManager.Instance.IsRegistered())
-        {
-            mGame.GoTo(BaseState.StateType.INTRO);
-            Dialog<IntroDialog>("Intro").OnProfile();
-            mGame.Until(() => DialogManager.Instance.GetDialog("PlayerProfileDialog") != null, 2f);
-            Dialog<PlayerProfileDialog>("PlayerProfileDialog").OnConfirm();
-            mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 5f);
-        }
-        mGame.Until(() => ChatServer.Instance.CurrentState == ChatServer.State.Online, 10f);
-        if (Field<string>(ChatServer.Instance, "_myName") != Me)
-        {
-            ChatServer.Instance.Disconnect();
-            mGame.Until(() => Field<string>(ChatServer.Instance, "_myName") == Me && ChatServer.Instance.CurrentState == ChatServer.State.Online, 10f);
-        }
-    }
-
     static string BaseName(int first, int second)
     {
         return (first | (second << 16)).ToString();
-    }
-
-    static int sNextWord = 1;
-
-    /// <summary>
-    /// Another player with an account on the server.
-    /// </summary>
-    static string Register(bool acceptsInvites)
-    {
-        int word = sNextWord++;
-        string baseName = BaseName(word, word + 1);
-        string user = baseName + "#" + GameServer.Instance.RegisterUser(baseName).Suffix;
-        GameServer.Instance.PutUser(user, RemoteName(user).GetBase64Data(), acceptsInvites);
-        return user;
-    }
-
-    static ProfileInfo RemoteName(string user)
-    {
-        int packed = int.Parse(user.Split('#')[0]);
-        ProfileInfo profile = new ProfileInfo();
-        profile.Tumbler1 = (short)(packed & 0xffff);
-        profile.Tumbler2 = (short)(packed >> 16);
-        profile.Suffix = int.Parse(user.Split('#')[1]);
-        return profile;
-    }
-
-    static string Readable(string user)
-    {
-        return new Friend { UserName = user }.GetReadableName();
-    }
-
-    /// <summary>
-    /// A confirmed friend (nickname PAL) on the chat with this status.
-    /// </summary>
-    ChatRemoteUser Friend(FriendStatus status)
-    {
-        string user = Register(true);
-        Assert.Equal(FriendRequestResult.Sent, GameServer.Instance.RequestFriend(user, Me, ""));
-        Assert.True(GameServer.Instance.AcceptFriend(Me, user, "PAL"));
-        ChatRemoteUser chat = new ChatRemoteUser(user);
-        chat.SetOnlineStatus((int)status);
-        return chat;
-    }
-
-    /// <summary>
-    /// The saved friend list brought up to date, as any friend screen does.
-    /// </summary>
-    void SyncFriends()
-    {
-        IEnumerator sync = DataManager.Instance.UpdateFriendList();
-        while (sync.MoveNext())
-        {
-        }
-        mGame.Frames(0.1f);
     }
 
     string Request(ChatRemoteUser friend, out int arena)
