@@ -58,7 +58,7 @@ public class BeymasterManager
         mUnlocks.Clear();
         mUnlocks.Add(new BeymasterLevelUnlock(3, BeymasterLevelUnlock.UnlockType.IconSet, 4, 25, 26));
         mUnlocks.Add(new BeymasterLevelUnlock(5, BeymasterLevelUnlock.UnlockType.BladeSkin, 3)); // a configuration
-        mUnlocks.Add(new BeymasterLevelUnlock(7, BeymasterLevelUnlock.UnlockType.Arena, 1));
+        mUnlocks.Add(new BeymasterLevelUnlock(7, BeymasterLevelUnlock.UnlockType.Arena, 100));
     }
 
     /// <summary>

@@ -151,6 +151,53 @@ public class ProgressTests
     }
 
     [Fact]
+    public void BeymasterLevelSevenOnTheSummaryUnlocksItsArenaAndTheTitleKeepsItsMenu()
+    {
+        int errors = EngineHost.ErrorCount;
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        int arenaAtStart = save.CurrentArena;
+        List<int> unlockedArenas = GameScreens.Field<List<int>>(GameScreens.Field<object>(save, "mArenas"), "mUnlockedArenaIds");
+        List<int> unlockedAtStart = unlockedArenas.ToList();
+        save.BeymasterPoints = BeymasterManager.kLevelPoints[6] - 1;
+
+        ((IntroDialog)DialogManager.Instance.GetDialog("Intro")).OnInstantBattle();
+        mGame.Until(() => MatchResultModel.Instance.results != null && MatchResultModel.Instance.results.IsOpen, 400f);
+        MatchResultsDialog dialog = (MatchResultsDialog)DialogManager.Instance.GetDialog("MatchResultsDialog");
+        AvatarTrackLevelUpScreen levelUp = dialog.GetComponentsInChildren<AvatarTrackLevelUpScreen>(true).Single();
+        BeymasterLevelUpDialog notice = null;
+        while (notice == null)
+        {
+            mGame.Until(() => levelUp.gameObject.activeSelf || (notice = DialogManager.Instance.GetDialog("BeymasterLevelUpDialog") as BeymasterLevelUpDialog) != null, 10f);
+            if (levelUp.gameObject.activeSelf)
+            {
+                levelUp.OnContinueClick();
+            }
+        }
+        Assert.Equal(7, BeymasterManager.Instance.Level);
+        notice.OnConfirm();
+
+        // The reward names the arena it unlocks and makes current.
+        RewardUnlockDialog reward = (RewardUnlockDialog)DialogManager.Instance.GetDialog("RewardUnlockDialog");
+        Assert.True(reward.ArenaPanel.gameObject.activeSelf);
+        ArenaDesc arena = ArenaManager.Instance.GetArenaDescs(save.CurrentArena);
+        Assert.Equal(arena.ArenaName, reward.ArenaPanel.HeadlineText.text);
+        Assert.True(save.IsArenaUnlocked(arena.Id));
+        reward.OnConfirm();
+        GameObject continueButton = MatchResultModel.Instance.results.transform.Find("continueButton").gameObject;
+        mGame.Until(() => continueButton.activeSelf, 10f);
+        dialog.Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO && DialogManager.Instance.GetDialog("Intro") != null, 3f);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+
+        // The other tests go on with the arenas they started with.
+        unlockedArenas.Clear();
+        unlockedArenas.AddRange(unlockedAtStart);
+        save.CurrentArena = arenaAtStart;
+        save.SavePlayerData();
+    }
+
+    [Fact]
     public void APartMeterPausesAtEachLevelItReachesAndOnlyThere()
     {
         int errors = EngineHost.ErrorCount;
