@@ -81,7 +81,8 @@ public class BattleDialog : DialogController
 
     /// <summary>
     /// Stops the AI and removes the orbs left in the arena. A match whose results would be recorded,
-    /// left before it is over, counts as forfeited.
+    /// left before it is over, counts as forfeited. An online match ends its session as the match
+    /// summary does (the other device loses its opponent), and a tournament is forfeited.
     /// </summary>
     public void Quit()
     {
@@ -92,6 +93,15 @@ public class BattleDialog : DialogController
         if (battle != null && battle.RecordsResults() && !MatchManager.Instance.MatchIsOver())
         {
             MatchManager.Instance.PlayerForfeited();
+        }
+        if (MatchManager.Instance.IsMultiplayer())
+        {
+            NetworkConnectionManager.Instance.SetConnectionLostDelegate(null);
+            NetworkConnectionManager.Instance.Disconnect();
+        }
+        if (MatchManager.Instance.GetCurrentTournament() != null)
+        {
+            MatchManager.Instance.StartTournament(null);
         }
     }
 }

@@ -28,6 +28,10 @@ public class BattleMenuChallenges : BattleMenu {
     public override void Open()
     {
         gameObject.SetActive(true);
+        if (ResumeTournament())
+        {
+            return;
+        }
 
         Tournament[] challenges = TournamentManager.Instance.GetChallenges();
         mTournaments = new Tournament[challenges.Length + 1];
@@ -40,6 +44,25 @@ public class BattleMenuChallenges : BattleMenu {
             CostTexts[i].text = mTournaments[i].entryCost.ToString("#,##0");
             CompletedMarks[i].SetActive(mTournaments[i].completed);
         }
+    }
+
+    /// <summary>
+    /// A tournament saved in progress, left when the program closed, goes on at its saved round, its
+    /// entry fee already paid. A finished or forfeited one is saved at round -1.
+    /// </summary>
+    private bool ResumeTournament()
+    {
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        Tournament tournament = save.LoadTournament("InProgressTournament");
+        if (tournament == null || save.GetLastKnownTournamentRound() < 0 || MatchManager.Instance.GetCurrentTournament() != null)
+        {
+            return false;
+        }
+        BattleMenuModel.Instance.Mode = BattleMenuModel.BattleMode.CHALLENGE;
+        MatchManager.Instance.SetLocalPlayerBladeSlot(save.CurrentBlade);
+        MatchManager.Instance.StartTournament(tournament, save.GetLastKnownTournamentRound());
+        GameStateManager.Instance.GetCurrentState().NextState(BaseState.StateType.TOURNAMENTPROGRESS, 0);
+        return true;
     }
 
     public override void Close()

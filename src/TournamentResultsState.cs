@@ -18,6 +18,8 @@ public class TournamentResultsState : BaseState
         AnalyticsManager.Instance.RecordTournament(PlayerSaveDataManager.Instance.CurrentBlade, MatchManager.Instance.GetCurrentTournament(), MatchManager.Instance.GetTournamentPlace());
         PlayerSaveDataManager.Instance.CommitTournamentCompletion(PlayerSaveDataManager.Instance.CurrentBlade, MatchManager.Instance.GetCurrentTournament(), MatchManager.Instance.GetTournamentPlace());
         TournamentManager.Instance.MarkTournamentComplete(MatchManager.Instance.GetCurrentTournament().id);
+        // Saved as finished, so a start after the program closes here does not resume it.
+        PlayerSaveDataManager.Instance.SetLastKnownTournamentRound(-1);
         PlayerSaveDataManager.Instance.SavePlayerData(true);
         NetworkConnectionManager.Instance.Disconnect();
         // The remote blade is shut off. The local blade is reset upright in exhibit mode with 0.05

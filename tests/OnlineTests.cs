@@ -394,6 +394,34 @@ public class OnlineTests
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
 
+    [Fact]
+    public void QuittingAnOnlineBattleEndsTheSessionAndLaterScreensStayThisDevicesOwn()
+    {
+        int errors = EngineHost.ErrorCount;
+        RemoteDevice other = HostedBattle(out ChatRemoteUser friend);
+        PlayUntil(other, () => mGame.State == BaseState.StateType.BATTLE, 10f);
+        int sent = other.Actor.ReceivedEvents.Count;
+        Dialog<BattleDialog>("BattleDialog").quitButton.onClick.Invoke();
+        PlayUntil(other, () => mGame.State == BaseState.StateType.INTRO, 2f);
+
+        // This device left the room without switching the other's screen, which is left alone and
+        // learns of it as of any lost opponent.
+        Assert.Null(PhotonNetwork.room);
+        Assert.Equal(1, other.Actor.Room.PlayerCount);
+        Assert.DoesNotContain(other.Actor.ReceivedEvents.Skip(sent), e => BitConverter.ToInt32((byte[])e.Content, 0) == (int)NetworkMessageType.STATECHANGE);
+        mGame.Frames(0.2f);
+        Assert.Equal(FriendStatus.Online, ChatServer.Instance.GetFriendStatus(Me));
+
+        // The next screen stays on the main menu when the other device goes.
+        Dialog<IntroDialog>("Intro").OnBattle();
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
+        other.Actor.Leave();
+        mGame.Frames(1f);
+        Assert.Equal(BattleMenuModel.MenuType.MENU_MAIN, BattleMenuModel.Instance.Menu);
+        mGame.GoTo(BaseState.StateType.INTRO);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
     // ------------------------------------------------------------------ the other device
 
     /// <summary>

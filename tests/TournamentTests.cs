@@ -203,18 +203,8 @@ public class TournamentTests
     public void ALostRunPaysTheLastPlaceOnceAndALaterBattleIsOrdinary()
     {
         int errors = EngineHost.ErrorCount;
-        mGame.GoTo(BaseState.StateType.INTRO);
-        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
-        save.CurrentBlade = 0;
-        save.ModifyPoints(1500);
-        Tournament challenge = SaveChallenge(3, TournamentManager.RestrictionType.Spirit, true);
-        EnterChallenge(challenge);
-        mGame.GoTo(BaseState.StateType.SELECT_BLADE);
-        mGame.Frames(0.5f);
-        Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
-        BladeDescription blade = save.GetBladeDescription(save.CurrentBlade);
+        PlayerSaveDataManager save = StartChallenge(out BladeDescription blade, out int[] xp);
         int coins = save.GetNumPoints();
-        int[] xp = PartXP(blade);
 
         // Out in the first match: last place of five.
         List<BaseState.StateType> states = Play(() => mGame.State == BaseState.StateType.TOURNAMENTRESULTS, 300f, false);
@@ -240,6 +230,56 @@ public class TournamentTests
         State<BattleResultsState>().Continue();
         mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
 
+        RestoreXP(blade, xp);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void QuittingATournamentBattleForfeitsItAndALaterBattleIsOrdinary()
+    {
+        int errors = EngineHost.ErrorCount;
+        PlayerSaveDataManager save = StartChallenge(out BladeDescription blade, out int[] xp);
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLE, 60f);
+        Dialog<BattleDialog>("BattleDialog").quitButton.onClick.Invoke();
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
+        Assert.Null(MatchManager.Instance.GetCurrentTournament());
+        Assert.Equal(-1, save.GetLastKnownTournamentRound());
+
+        int coins = save.GetNumPoints();
+        State<IntroState>().InstantBattle();
+        List<BaseState.StateType> states = Play(SummaryIsOpen, 400f, true);
+        Assert.DoesNotContain(BaseState.StateType.TOURNAMENTRESULTS, states);
+        Assert.Equal(PlayerSaveDataManager.kPointsPerWin + PlayerSaveDataManager.kPointBonusForBurst, save.GetNumPoints() - coins);
+        State<BattleResultsState>().Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
+        RestoreXP(blade, xp);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void ATournamentLeftWhenTheProgramClosedGoesOnFromTheChallengesMenuAtItsRound()
+    {
+        int errors = EngineHost.ErrorCount;
+        PlayerSaveDataManager save = StartChallenge(out BladeDescription blade, out int[] xp);
+        Play(() => mGame.State == BaseState.StateType.TOURNAMENTPROGRESS && MatchManager.Instance.GetTournamentRound() == 1, 300f, true);
+        Tournament tournament = MatchManager.Instance.GetCurrentTournament();
+        int coins = save.GetNumPoints();
+
+        // The program closes: what it held in memory is gone, the save stays.
+        mGame.GoTo(BaseState.StateType.INTRO);
+        typeof(MatchManager).GetField("s_Instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        BattleMenuModel.Instance.Mode = BattleMenuModel.BattleMode.NONE;
+        Assert.Equal(1, save.GetLastKnownTournamentRound());
+
+        Click(OpenBattleMenu().GetComponentInChildren<BattleMenuMain>(), "challenges");
+        mGame.Until(() => mGame.State == BaseState.StateType.BATTLEINTRO, 10f);
+        Assert.Equal(1, MatchManager.Instance.GetTournamentRound());
+        Assert.Equal(tournament.GenerateTitle(" "), MatchManager.Instance.GetCurrentTournament().GenerateTitle(" "));
+        Assert.Equal(BladeManager.Instance.GetTopPartName(tournament.GetOpponents()[1].Top.ObjectName), BladeManager.Instance.GetRemoteBlade().Top.PartName);
+        Assert.Equal(coins, save.GetNumPoints());
+
+        MatchManager.Instance.StartTournament(null);
+        mGame.GoTo(BaseState.StateType.INTRO);
         RestoreXP(blade, xp);
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
@@ -322,6 +362,25 @@ public class TournamentTests
         Assert.Equal(BattleMenuModel.MenuType.MENU_WBBA, BattleMenuModel.Instance.Menu);
         mGame.GoTo(BaseState.StateType.INTRO);
         Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    /// <summary>
+    /// Enters a challenge of three opponents from blade select with blade 0, its fee paid; gives the
+    /// blade and its parts' XP before the run.
+    /// </summary>
+    PlayerSaveDataManager StartChallenge(out BladeDescription blade, out int[] xp)
+    {
+        mGame.GoTo(BaseState.StateType.INTRO);
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        save.CurrentBlade = 0;
+        save.ModifyPoints(1500);
+        EnterChallenge(SaveChallenge(3, TournamentManager.RestrictionType.Spirit, true));
+        mGame.GoTo(BaseState.StateType.SELECT_BLADE);
+        mGame.Frames(0.5f);
+        Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
+        blade = save.GetBladeDescription(save.CurrentBlade);
+        xp = PartXP(blade);
+        return save;
     }
 
     /// <summary>
