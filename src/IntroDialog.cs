@@ -1,12 +1,20 @@
+using UnityEngine;
+
 /// <summary>
 /// The title screen's menu, shown by IntroState over the demo battle. Each exit leaves through
 /// IntroState's own fade (the player panel's coin button leads to the store too).
 /// </summary>
 public class IntroDialog : DialogController
 {
+    /// <summary>
+    /// Shown once a remote-controlled toy's scan unlock has been reached.
+    /// </summary>
+    public GameObject RCButton;
+
     public override void Enter()
     {
         base.Enter();
+        RCButton.SetActive(PlayerSaveDataManager.Instance.HasUnlockedRCButton);
         Entered();
     }
 
@@ -54,6 +62,11 @@ public class IntroDialog : DialogController
     public void OnSinglePlayer()
     {
         State.NextState(BaseState.StateType.SINGLEPLAYERSETUP, -1);
+    }
+
+    public void OnRC()
+    {
+        State.NextState(BaseState.StateType.RC_CONNECT, -1);
     }
 
     private IntroState State

@@ -1,6 +1,7 @@
 /// <summary>
-/// Connecting to a remote-controlled toy. Shows "RCConnectDialog" and starts the link; once the toy
-/// is linked it goes on to choosing the blade (RC_SELECT).
+/// Connecting to a remote-controlled toy. Shows "RCConnectDialog" and starts the link (not when
+/// blade select's back returns here); once the toy is linked it goes on to choosing the blade
+/// (RC_SELECT).
 /// </summary>
 public class RCConnectState : BaseState
 {
@@ -15,7 +16,27 @@ public class RCConnectState : BaseState
         DialogManager.Instance.Show("RCConnectDialog", null, parameter);
         UIManager.Instance.FadeIn(true, true, 0.25F, null);
         mLinked = false;
+        // Blade select's back ends the link and lands here; then only the connect button tries it.
+        if (GameStateManager.Instance.PreviousState != StateType.RC_SELECT)
+        {
+            Connect();
+        }
+    }
+
+    /// <summary>
+    /// The screen's connect button: tries the link again, as when the toy was out of range.
+    /// </summary>
+    public void Connect()
+    {
         RCBladeController.Instance.Connect();
+    }
+
+    /// <summary>
+    /// The screen's back button: the title.
+    /// </summary>
+    public void GoBack()
+    {
+        NextState(StateType.INTRO, -1);
     }
 
     public override void Update(float dTime)

@@ -14,6 +14,12 @@ public class ScanUnlockState : BaseState
         DialogManager.Instance.Hide("BattleDialog", null);
         DialogManager.Instance.Show("ScanUnlockDialog", null, parameter);
         UIManager.Instance.FadeIn(true, true, 0.25F, null);
+        // A remote-controlled toy's unlock offers the title's RC button from now on.
+        if (parameter == 1)
+        {
+            PlayerSaveDataManager.Instance.HasUnlockedRCButton = true;
+            PlayerSaveDataManager.Instance.SavePlayerData(false);
+        }
     }
 
     public override void EndState()

@@ -30,6 +30,7 @@ public class DeviceTests
         // A player with the two starter blades only (other tests may have bought, won or scanned more).
         save.mBladeSlots.RemoveRange(2, save.mBladeSlots.Count - 2);
         save.CurrentBlade = 0;
+        save.HasUnlockedRCButton = false;
         int slots = save.mBladeSlots.Count, events = Localytics.Events.Count, code = 3;
         Assert.False(save.IsConfigurationUnlocked(code));
 
@@ -47,10 +48,12 @@ public class DeviceTests
         Assert.Equal(new[] { BaseState.StateType.SCAN, BaseState.StateType.LAUNCH, BaseState.StateType.BATTLE, BaseState.StateType.SCAN_UNLOCK }, states);
         Assert.Equal(0, DialogManager.Instance.GetDialog("ScanUnlockDialog").Parameter);
         Assert.Equal(BladeManager.Instance.GetTopPartName(slot.mTop.ObjectName), BladeManager.Instance.GetLocalBlade().Top.PartName);
-        ((ScanUnlockState)GameStateManager.Instance.GetCurrentState()).Continue();
+        ((ScanUnlockDialog)DialogManager.Instance.GetDialog("ScanUnlockDialog")).ContinueButton.OnPointerClick(null);
         mGame.Until(() => mGame.State == BaseState.StateType.CHOOSEBLADE, 2f);
-        ((ChooseBladesState)GameStateManager.Instance.GetCurrentState()).NextState(BaseState.StateType.INTRO, -1, true);
-        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
+        Assert.Equal(slots, save.CurrentBlade);
+        // Not a remote-control toy: the title offers no RC button.
+        LeaveRoom();
+        Assert.False(((IntroDialog)DialogManager.Instance.GetDialog("Intro")).RCButton.activeSelf);
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
 
@@ -62,7 +65,9 @@ public class DeviceTests
         Assert.Equal(new[] { 5 }, BladeManager.Instance.GetRCCodes());
         int events = Localytics.Events.Count;
 
-        GameStateManager.Instance.SwitchToState(BaseState.StateType.RC_CONNECT);
+        // The title's RC button, as the toy's scan unlock leaves it.
+        PlayerSaveDataManager.Instance.HasUnlockedRCButton = true;
+        ((IntroDialog)DialogManager.Instance.GetDialog("Intro")).OnRC();
         mGame.Until(() => mGame.State == BaseState.StateType.RC_SELECT, 2f);
         Assert.Equal(new[] { "RCConnect" }, Localytics.Events.Skip(events).Select(e => e.Name));
         mGame.Frames(0.5f);
@@ -77,7 +82,7 @@ public class DeviceTests
         Assert.Equal(new[] { "RCConnect", "RCBattle", "RCAvatarAttack" }, Localytics.Events.Skip(events).Select(e => e.Name));
         Assert.All(Localytics.Events.Skip(events + 1), e => Assert.Equal(top, e.Attributes["PlayerTop"]));
 
-        ((RCState)GameStateManager.Instance.GetCurrentState()).Disconnect();
+        ((RCDialog)DialogManager.Instance.GetDialog("RCDialog")).DisconnectButton.OnPointerClick(null);
         mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
         Assert.False(ToyLink.Connected);
         Assert.Null(DialogManager.Instance.GetDialog("RCDialog"));
@@ -182,7 +187,39 @@ public class DeviceTests
 
         PlayUnlockBattle();
         Assert.Equal(1, DialogManager.Instance.GetDialog("ScanUnlockDialog").Parameter);
-        mGame.GoTo(BaseState.StateType.INTRO);
+        Assert.True(BladeRoomTests.Saved("PlayerStats").GetSaveLoadField("HasUnlockedRCButton", false).Boolean);
+        // The back key goes on as the continue button does; the title now offers the RC button.
+        Input.PressKey(KeyCode.Escape);
+        mGame.Until(() => mGame.State == BaseState.StateType.CHOOSEBLADE, 2f);
+        LeaveRoom();
+        Assert.True(((IntroDialog)DialogManager.Instance.GetDialog("Intro")).RCButton.activeSelf);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void TheToyOutOfRangeKeepsTheConnectScreenUntilItsLinkIsTriedAgain()
+    {
+        int errors = EngineHost.ErrorCount;
+        BackToIntro();
+        ToyLink.ToyInRange = false;
+        PlayerSaveDataManager.Instance.HasUnlockedRCButton = true;
+        ((IntroDialog)DialogManager.Instance.GetDialog("Intro")).OnRC();
+        mGame.Until(() => mGame.State == BaseState.StateType.RC_CONNECT, 2f);
+        ToyLink.ToyInRange = true;
+        mGame.Frames(1f);
+        Assert.Equal(BaseState.StateType.RC_CONNECT, mGame.State);
+        ((RCConnectDialog)DialogManager.Instance.GetDialog("RCConnectDialog")).ConnectButton.OnPointerClick(null);
+        mGame.Until(() => mGame.State == BaseState.StateType.RC_SELECT, 2f);
+        mGame.Frames(0.5f);
+
+        // Blade select's back ends the link and stays on the connect screen, whose back key leaves.
+        ((BladeSelectDialog)DialogManager.Instance.GetDialog("BladeSelectDialog")).OnBackClick();
+        mGame.Until(() => mGame.State == BaseState.StateType.RC_CONNECT, 2f);
+        mGame.Frames(1f);
+        Assert.Equal(BaseState.StateType.RC_CONNECT, mGame.State);
+        Assert.False(ToyLink.Connected);
+        Input.PressKey(KeyCode.Escape);
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
 
@@ -243,7 +280,9 @@ public class DeviceTests
     {
         BackToIntro();
         PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
-        mGame.GoTo(BaseState.StateType.SCAN, save.CurrentBlade);
+        // Left as the title's exits leave it, which closes its menu.
+        ((IntroState)GameStateManager.Instance.GetCurrentState()).NextState(BaseState.StateType.SCAN, save.CurrentBlade);
+        mGame.Until(() => mGame.State == BaseState.StateType.SCAN, 2f);
         Assert.True(CodeScanner.Scanning);
         return save;
     }
@@ -255,6 +294,12 @@ public class DeviceTests
         Assert.Null(DialogManager.Instance.GetDialog("ScanTutorialDialog"));
         Assert.Null(DialogManager.Instance.GetDialog("BattleDialog"));
         return states;
+    }
+
+    void LeaveRoom()
+    {
+        ((ChooseBladesState)GameStateManager.Instance.GetCurrentState()).NextState(BaseState.StateType.INTRO, -1, true);
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO && DialogManager.Instance.GetDialog("Intro") != null, 2f);
     }
 
     void BackToIntro()
