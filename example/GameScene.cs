@@ -22,10 +22,16 @@ public static class GameScene
 
     /// <summary>
     /// A developer tool's object, as its tool scene holds it: NoiseTest on a quad, CubeMapRenderer
-    /// or BladeRenderSheet (with its holder and name texts) on a camera, or TestSpiritDialog shown.
+    /// or BladeRenderSheet (with its holder and name texts) on a camera, TestSpiritDialog shown, or
+    /// none for BladeSelectorDialog, whose state shows it once the switch is taken on a later frame.
     /// </summary>
     public static GameObject BuildTool(string name)
     {
+        if (name == "BladeSelectorDialog")
+        {
+            GameStateManager.Instance.SwitchToState(BaseState.StateType.BLADESELECTOR);
+            return null;
+        }
         if (name == "TestSpiritDialog")
         {
             DialogManager.Instance.Show(name);
@@ -59,8 +65,8 @@ public static class GameScene
 
 /// <summary>
 /// dotnet run --project example [seconds of game time, default 5] [tool]: starts the game and prints
-/// its log; a developer tool's name (NoiseTest, CubeMapRenderer, BladeRenderSheet, TestSpiritDialog)
-/// adds that tool's object, and R is pressed as the render sheet waits for it.
+/// its log; a developer tool's name (NoiseTest, CubeMapRenderer, BladeRenderSheet, TestSpiritDialog,
+/// BladeSelectorDialog) adds that tool's object, and R is pressed as the render sheet waits for it.
 /// </summary>
 public static class ExampleStart
 {

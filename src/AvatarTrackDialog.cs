@@ -23,6 +23,9 @@ public class AvatarTrackDialog : DialogController
     [SerializeField]
     private TimerDisplay inProgressTimer;
 
+    [SerializeField]
+    private SnappyButton2 backButton;
+
     // local
     private PlayerSaveDataManager.BladeSlot currentSlot;
     
@@ -78,6 +81,7 @@ public class AvatarTrackDialog : DialogController
             }
         }
         overlay.Open();
+        backButton.AddEventListener(SnappyButtonEvent.CLICK, id => OnBackPressed());
         Entered();
     }
     

@@ -29,6 +29,7 @@ public class BladeRoomTests
         int errors = EngineHost.ErrorCount;
         PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
         ChooseBladeDialog room = EnterRoom(mGame, true);
+        Assert.Empty(ActivePages(room));
         int first = save.CurrentBlade;
         float[] firstBars = AssertShowsSlot(room, first);
 

@@ -40,7 +40,9 @@ public class ProgressTests
         Click(room, "avatarTrack");
         AvatarTrackDialog track = (AvatarTrackDialog)DialogManager.Instance.GetDialog("AvatarTrackDialog");
         Assert.Equal(new[] { "unavailablePanel" }, ActivePanels(track));
-        track.OnCheckClick();
+        Input.PressKey(KeyCode.Escape);
+        mGame.Frames(0.1f);
+        Assert.Null(DialogManager.Instance.GetDialog("AvatarTrackDialog"));
 
         // Scanned from the room's scan button, the blade comes back with a new track.
         Click(room, "scan");
