@@ -218,18 +218,8 @@ public class TournamentTests
         Dialog<MatchResultsDialog>("MatchResultsDialog").Continue();
         mGame.Until(() => mGame.State == BaseState.StateType.BATTLE_MENU, 2f);
 
-        // A battle from the title after it is an ordinary one, with an ordinary win's coins.
         mGame.GoTo(BaseState.StateType.INTRO);
-        coins = save.GetNumPoints();
-        State<IntroState>().InstantBattle();
-        states = Play(SummaryIsOpen, 400f, true);
-        Assert.DoesNotContain(BaseState.StateType.TOURNAMENTRESULTS, states);
-        Assert.DoesNotContain(BaseState.StateType.TOURNAMENTPROGRESS, states);
-        Assert.Equal(BaseState.StateType.RESULTS, mGame.State);
-        Assert.Equal(PlayerSaveDataManager.kPointsPerWin + PlayerSaveDataManager.kPointBonusForBurst, save.GetNumPoints() - coins);
-        State<BattleResultsState>().Continue();
-        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
-
+        PlayAnOrdinaryBattle(save);
         RestoreXP(blade, xp);
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
@@ -244,14 +234,7 @@ public class TournamentTests
         mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
         Assert.Null(MatchManager.Instance.GetCurrentTournament());
         Assert.Equal(-1, save.GetLastKnownTournamentRound());
-
-        int coins = save.GetNumPoints();
-        State<IntroState>().InstantBattle();
-        List<BaseState.StateType> states = Play(SummaryIsOpen, 400f, true);
-        Assert.DoesNotContain(BaseState.StateType.TOURNAMENTRESULTS, states);
-        Assert.Equal(PlayerSaveDataManager.kPointsPerWin + PlayerSaveDataManager.kPointBonusForBurst, save.GetNumPoints() - coins);
-        State<BattleResultsState>().Continue();
-        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
+        PlayAnOrdinaryBattle(save);
         RestoreXP(blade, xp);
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
@@ -381,6 +364,22 @@ public class TournamentTests
         blade = save.GetBladeDescription(save.CurrentBlade);
         xp = PartXP(blade);
         return save;
+    }
+
+    /// <summary>
+    /// A battle from the title after a tournament is an ordinary one, with an ordinary win's coins.
+    /// </summary>
+    void PlayAnOrdinaryBattle(PlayerSaveDataManager save)
+    {
+        int coins = save.GetNumPoints();
+        State<IntroState>().InstantBattle();
+        List<BaseState.StateType> states = Play(SummaryIsOpen, 400f, true);
+        Assert.DoesNotContain(BaseState.StateType.TOURNAMENTRESULTS, states);
+        Assert.DoesNotContain(BaseState.StateType.TOURNAMENTPROGRESS, states);
+        Assert.Equal(BaseState.StateType.RESULTS, mGame.State);
+        Assert.Equal(PlayerSaveDataManager.kPointsPerWin + PlayerSaveDataManager.kPointBonusForBurst, save.GetNumPoints() - coins);
+        State<BattleResultsState>().Continue();
+        mGame.Until(() => mGame.State == BaseState.StateType.INTRO, 2f);
     }
 
     /// <summary>
