@@ -959,13 +959,14 @@ public class BladeManager
                 {
                     if (allBlades)
                     {
-						while (mMiddleDefs[prevIndex].Part.RipFire != ripFire || mMiddleDefs[prevIndex].Part.IsPlaceholder)
+						if (mMiddleDefs[prevIndex].Part.RipFire != ripFire || mMiddleDefs[prevIndex].Part.IsPlaceholder)
 						{
 							prevIndex--;
 							if (prevIndex < 0)
 							{
 								prevIndex = mMiddleDefs.Length - 1;
 							}
+							continue;
 						}
 
 						BladePartDef blade = mMiddleDefs[prevIndex];
@@ -1006,13 +1007,14 @@ public class BladeManager
                     }
                     else
                     {
-						while (mMiddleDefs[prevIndex].Part.RipFire != ripFire || mMiddleDefs[prevIndex].Part.IsPlaceholder)
+						if (mMiddleDefs[prevIndex].Part.RipFire != ripFire || mMiddleDefs[prevIndex].Part.IsPlaceholder)
 						{
 							prevIndex--;
 							if (prevIndex < 0)
 							{
 								prevIndex = mMiddleDefs.Length - 1;
 							}
+							continue;
 						}
 
 						// Without allBlades, contest disks are skipped, but RC disks are not.
@@ -1060,13 +1062,14 @@ public class BladeManager
                     
                     if (allBlades)
                     {
-						while (mMiddleDefs[nextIndex].Part.RipFire != ripFire || mMiddleDefs[nextIndex].Part.IsPlaceholder)
+						if (mMiddleDefs[nextIndex].Part.RipFire != ripFire || mMiddleDefs[nextIndex].Part.IsPlaceholder)
 						{
 							nextIndex++;
 							if (nextIndex >= mMiddleDefs.Length)
 							{
 								nextIndex = 0;
 							}
+							continue;
 						}
 
 						BladePartDef blade = mMiddleDefs[nextIndex];
@@ -1107,13 +1110,14 @@ public class BladeManager
                     }
                     else
                     {
-						while (mMiddleDefs[nextIndex].Part.RipFire != ripFire || mMiddleDefs[nextIndex].Part.IsPlaceholder)
+						if (mMiddleDefs[nextIndex].Part.RipFire != ripFire || mMiddleDefs[nextIndex].Part.IsPlaceholder)
 						{
 							nextIndex++;
 							if (nextIndex >= mMiddleDefs.Length)
 							{
 								nextIndex = 0;
 							}
+							continue;
 						}
 
 						if (!mMiddleDefs[nextIndex].Part.ContestPart)

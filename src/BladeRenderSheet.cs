@@ -257,7 +257,7 @@ public class BladeRenderSheet : MonoBehaviour
 
         float lrbottom = height - rbottom;
 
-        float adjst = (height + (mTop.TopBound - rbottom)) * 0.6f;
+        float adjst = (height + (mTop.TopBound * mTop.transform.localScale.y - rbottom)) * 0.6f;
 
         mTop.transform.localPosition    = new Vector3(0, lrbottom - adjst, 0);
         mMiddle.transform.localPosition = new Vector3(0, ldbottom - adjst, 0);
@@ -272,6 +272,8 @@ public class BladeRenderSheet : MonoBehaviour
     {
         BladePartId id = mBladeConfiguration.Layer.GetBladePartId();
         id.VariantId = mBladeConfiguration.TopVariant;
+        // The top made for the name in Update is replaced here.
+        Destroy(mTop.gameObject);
         mTop    = BladeManager.Instance.GetBladeTopObj   (id).GetComponent<BladeLayer>();
         Utility.SetLayer(mTop.transform, mLayerId);
         mTop.transform.parent = mHolder;

@@ -342,7 +342,7 @@ public class BladeSelectDialog : DialogController
             {
                 filteredPanels.Add(panels[i]);
             }
-            if (type == Ability.AbilityType.NONE)
+            else if (type == Ability.AbilityType.NONE)
             {
                 filteredPanels.Add(panels[i]);
             }

@@ -182,6 +182,8 @@ public class MatchResultsScreen : MonoBehaviour
 		gameObject.SetActive(false);
         BeymasterMeter.Kill();
         _open = false;
+        // The next Open fills the meters again from the first.
+        currentFillingMeter = 0;
     }
 
     public void Kill()

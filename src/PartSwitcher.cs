@@ -30,6 +30,7 @@ public class PartSwitcher : MonoBehaviour {
     private Dictionary<BladePartSwitch.SwitchType, GameObject> _selectedFrames;
     private BladePart _part;
     private BladePartSwitch[] _options;
+    private BladePart _preview;
 
     public int SelectedIndex { get; private set; }
 
@@ -38,6 +39,8 @@ public class PartSwitcher : MonoBehaviour {
     public void LoadPart(BladePart part, float delay) {
         SetPartsShowing(true);
         this.Fuse.delay = delay;
+        // The buttons keep their listeners from the first load, so later loads add none.
+        bool firstLoad = _buttonMap == null;
         _buttonMap = new Dictionary<BladePartSwitch.SwitchType, Button>();
         _buttonMap[BladePartSwitch.SwitchType.AddAttack] = AttackButton;
         _buttonMap[BladePartSwitch.SwitchType.AddStamina] = StaminaButton;
@@ -50,7 +53,9 @@ public class PartSwitcher : MonoBehaviour {
         foreach (var entry in _buttonMap) {
             BladePartSwitch.SwitchType type = entry.Key;
 
-            entry.Value.onClick.AddListener(() => SelectOption(type));
+            if (firstLoad) {
+                entry.Value.onClick.AddListener(() => SelectOption(type));
+            }
 
             // Every button needs a child named "SelectedFrame", or this lookup fails.
             Transform frame = entry.Value.transform.Find("SelectedFrame");
@@ -74,11 +79,17 @@ public class PartSwitcher : MonoBehaviour {
 
 
         _part = part;
+        // An index chosen for an earlier part may be past this part's options.
+        SelectedIndex = 0;
 
         // The preview is a copy showing the part's current variant, moved onto this object's
         // layer. It is parented under the container for its kind, keeping its local values, then
-        // centred.
+        // centred. The earlier part's copy is destroyed first.
+        if (_preview != null) {
+            Destroy(_preview.gameObject);
+        }
         var clone = Instantiate(part);
+        _preview = clone;
         clone.SetVariant(part.CurrentVariant);
         Utility.SetLayer(clone.transform, gameObject.layer);
 
@@ -149,11 +160,11 @@ public class PartSwitcher : MonoBehaviour {
                 break;
 			case BladePartSwitch.SwitchType.SpinLeft:
 				SpinLeftIcon.SetActive(true);
-                BonusText.text = Translator.Instance.Token("sst_spin_right").ToUpper();
+                BonusText.text = Translator.Instance.Token("sst_spin_left").ToUpper();
                 break;
 			case BladePartSwitch.SwitchType.SpinRight:
 				SpinRightIcon.SetActive(true);
-                BonusText.text = Translator.Instance.Token("sst_spin_left").ToUpper();
+                BonusText.text = Translator.Instance.Token("sst_spin_right").ToUpper();
                 break;
 		}
         

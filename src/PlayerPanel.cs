@@ -58,7 +58,7 @@ public class PlayerPanel : MonoBehaviour
     }
 
 
-    public void OnDisable()
+    public void OnDestroy()
     {
         BeymasterManager.Instance.OnBeymasterLevelUp -= OnLevelUp;
         BeymasterManager.Instance.OnCollectBeymasterPoints -= OnCollectBeymasterPoints;
@@ -121,7 +121,7 @@ public class PlayerPanel : MonoBehaviour
 	/// drains from 1 to 0 after a 0.2 s delay, and finally fills from 0 to the new progress.
 	/// </summary>
 	void OnLevelUp(){
-        levelingUp = false;
+        levelingUp = true;
 
         fillTween = null;
         levelUpTween = new BasicTween(currLevelProgress, 1, 0.5f, Ease.QuartEaseInOut);

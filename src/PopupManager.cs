@@ -62,7 +62,10 @@ public class PopupManager
 			if (!UpdatePopup(popup, dTime))
 			{
 				// done: return to list
-				popup.mGameObject.transform.SetParent(null);
+				if (popup.mGameObject != null)
+				{
+					popup.mGameObject.transform.SetParent(null);
+				}
 				if (prev == popup)
 				{
 					prev = mActivePopups = mActivePopups.mNext;
@@ -176,7 +179,11 @@ public class PopupManager
 	{
 		Popup popup = null;
 
-		// get from unused list
+		// get from unused list, passing over popups destroyed with their parent
+		while (mUnusedPopups != null && mUnusedPopups.mGameObject == null)
+		{
+			mUnusedPopups = mUnusedPopups.mNext;
+		}
 		if (mUnusedPopups != null)
 		{
 			popup = mUnusedPopups;
@@ -199,6 +206,11 @@ public class PopupManager
 	private bool
 	UpdatePopup(Popup popup, float dTime)
 	{
+		// A popup whose parent was destroyed went with it, and is done.
+		if (popup.mGameObject == null)
+		{
+			return false;
+		}
 		Vector3 pos = popup.mGameObject.transform.localPosition;
 		
 		// move
@@ -234,11 +246,16 @@ public class PopupManager
 	private bool
 	ShouldPopupWait(Popup popup)
 	{
+		// A popup destroyed with its parent waits for nothing; the next update finishes it.
+		if (popup.mGameObject == null)
+		{
+			return false;
+		}
 		// if there are non-complete popups with the same parent as this, then wait
 		Popup scan = mActivePopups;
 		while (scan != null)
 		{
-			if (scan.mGameObject.transform.parent == popup.mGameObject.transform.parent)
+			if (scan.mGameObject != null && scan.mGameObject.transform.parent == popup.mGameObject.transform.parent)
 			{
 				// With a duration of 1s, a same-parent popup waits until this one is 0.6s old.
 				if (scan.mETime < (scan.mDuration * 0.6f))

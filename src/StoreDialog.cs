@@ -108,6 +108,8 @@ public class StoreDialog : DialogController {
         }
 
         BuildStoreItems(storeList);
+        // A label shown on an earlier sold-out visit goes until this list proves empty again.
+        soldOutText.SetActive(false);
         // Sold out means that every remaining item fits in this one list. Items can still be on
         // show.
         if(soldOut == true) {

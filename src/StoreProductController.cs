@@ -42,12 +42,14 @@ public class StoreProductController : MonoBehaviour {
 	/// </summary>
 	public void Init (BladeConfiguration configuration, int id, int cost) {
 		GetComponent<SnappyButton>().Init();
+		Enable();
 		alternateSkinLabel.SetActive(false);
 		arenaIcon.gameObject.SetActive(false);
 		bladeHolder.SetActive(true);
 
 		bladeConfiguration = configuration;
 		arenaDesc = null;
+		ClearHolder();
 		mainPart = BladeManager.Instance.GetBladeTopObj(configuration.GetTopPartId()).GetComponent<BladeLayer>();
 		mainPart.SetVariant(configuration.GetTopPartId().VariantId);
 		middlePart = BladeManager.Instance.GetBladeMiddleObj(configuration.GetMiddlePartId()).GetComponent<BladeDisk>();
@@ -136,6 +138,7 @@ public class StoreProductController : MonoBehaviour {
 		}
 
 		GetComponent<SnappyButton>().Init();
+		Enable();
 		alternateSkinLabel.SetActive(true);
 		arenaIcon.gameObject.SetActive(false);
 		bladeHolder.SetActive(true);
@@ -145,6 +148,7 @@ public class StoreProductController : MonoBehaviour {
 		productText.text = bladePart.PartName.ToUpper();
 		arenaDesc = null;
 		bladeConfiguration = null;
+		ClearHolder();
 
 		if (bladePart is BladeLayer) {
 			mainPart = BladeManager.Instance.GetBladeTopObj(bladePart.GetBladePartId()).GetComponent<BladeLayer>();
@@ -196,6 +200,7 @@ public class StoreProductController : MonoBehaviour {
 	/// </summary>
 	public void Init (ArenaDesc arena, int arenaId, int cost) {
 		GetComponent<SnappyButton>().Init();
+		Enable();
 		alternateSkinLabel.SetActive(false);
 		arenaIcon.gameObject.SetActive(true);
 		bladeHolder.SetActive(false);
@@ -258,6 +263,15 @@ public class StoreProductController : MonoBehaviour {
 		StoreModel.Instance.Mode = "confirmation";
 	}
 
+	/// <summary>
+	/// Undoes Disable, so a tile initialised again with a cost is for sale.
+	/// </summary>
+	private void Enable () {
+		_disabled = false;
+		GetComponent<SnappyButton>().Enable();
+		priceIcon.gameObject.SetActive(true);
+	}
+
 	public void Disable () {
 		_disabled = true;
 		GetComponent<SnappyButton>().Disable(false);
@@ -266,6 +280,17 @@ public class StoreProductController : MonoBehaviour {
 		priceText.text = Translator.Instance.Token("store_purchased");
 		grayBottom.SetActive(true);
 		blueBottom.SetActive(false);
+	}
+
+	/// <summary>
+	/// Takes out the parts an earlier Init put in the holder, so its first children are the new ones.
+	/// </summary>
+	private void ClearHolder () {
+		while (bladeHolder.transform.childCount > 0) {
+			Transform part = bladeHolder.transform.GetChild(0);
+			part.SetParent(null);
+			Destroy(part.gameObject);
+		}
 	}
 
 	/// <summary>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -97,6 +98,18 @@ public class SelectTests
         mGame.Until(() => MatchResultModel.Instance.results != null && MatchResultModel.Instance.results.IsOpen, 400f);
         mGame.GoTo(BaseState.StateType.INTRO);
         Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void CyclingDisksOfASpinFlagNoDiskHasComesBackToTheStartingDisk()
+    {
+        BladePartId middle = BladeManager.Instance.GetBladeMiddle(0).GetBladePartId();
+        foreach (bool all in new[] { true, false })
+        {
+            Task<BladePartId>[] steps = { Task.Run(() => BladeManager.Instance.GetNextMiddle(middle, all, true)), Task.Run(() => BladeManager.Instance.GetPrevMiddle(middle, all, true)) };
+            Assert.True(Task.WaitAll(steps, 5000));
+            Assert.All(steps, step => Assert.Equal(middle.ObjectName, step.Result.ObjectName));
+        }
     }
 
     [Fact]
