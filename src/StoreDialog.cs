@@ -108,7 +108,8 @@ public class StoreDialog : DialogController {
         }
 
         BuildStoreItems(storeList);
-        // A label shown on an earlier sold-out visit goes until this list proves empty again.
+        // A label left from an earlier sold-out visit is hidden; below shows it again only for an
+        // empty list.
         soldOutText.SetActive(false);
         // Sold out means that every remaining item fits in this one list. Items can still be on
         // show.
