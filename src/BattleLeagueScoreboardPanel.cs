@@ -59,7 +59,8 @@ public class BattleLeagueScoreboardPanel : MonoBehaviour
         // and -1 shows "-".
         if (rank == 0)
         {
-            _trophy.SetActive(false);
+            if (_trophy != null)
+                _trophy.SetActive(false);
             _rankText.gameObject.SetActive(true);
             _scoreText.text = "-";
             _rankText.text = "-";

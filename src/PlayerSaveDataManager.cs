@@ -295,13 +295,15 @@ public class PlayerSaveDataManager
                 weeklyAchievement.Save(record);
             }
 
-            //save available achievements too.
+            //save available achievements too, skipping a missing list as above.
             List<AchievementManager.AchievementType> availableAchievementTypes = LoadAvailableAchievements("AvailableAchievmentTypes");
-            SaveAvailableAchievements(file, "AvailableAchievmentTypes", availableAchievementTypes);
+            if (availableAchievementTypes != null)
+                SaveAvailableAchievements(file, "AvailableAchievmentTypes", availableAchievementTypes);
 
             //save available achievements too.
             List<AchievementManager.AchievementType> availableWeeklyAchievementTypes = LoadAvailableAchievements("AvailableWeeklyAchievementTypes");
-            SaveAvailableAchievements(file, "AvailableWeeklyAchievementTypes", availableWeeklyAchievementTypes);
+            if (availableWeeklyAchievementTypes != null)
+                SaveAvailableAchievements(file, "AvailableWeeklyAchievementTypes", availableWeeklyAchievementTypes);
         }
 		
 		// Each section creates or overwrites its own record, so the order only matters for the
@@ -1280,6 +1282,7 @@ public class PlayerSaveDataManager
 				// was a burst.
 				mPlayerStats.mPoints += kPointsPerBullyWin;
 				AnalyticsManager.Instance.RecordCoinsRecieved(kPointsPerBullyWin, "Battle", "Bully Win");
+				mLastPointsBonus = 0;
 			}
 			
 			int bullyExpBonus = 0;
@@ -1310,7 +1313,7 @@ public class PlayerSaveDataManager
 		    mLastExp = kTopExpPointsPerWin;
 		    mLastExpBonus = bullyExpBonus;
 		
-		    mLastPoints = kPointsPerWin;
+		    mLastPoints = localTopLevel <= remoteTopLevel ? kPointsPerWin : kPointsPerBullyWin;
 		}
 	}
 	

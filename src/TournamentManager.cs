@@ -123,8 +123,8 @@ public class TournamentManager
                 break;
             case RestrictionType.Spirit:
                 // An unavailable spirit challenge names a spirit the player does not own, falling
-                // back to owned ones when none are left.
-                List<string> list3 = (!available && list2.Count > 0) ? list2 : list;
+                // back to owned ones when none are left; with none owned, any spirit is named.
+                List<string> list3 = ((!available && list2.Count > 0) || list.Count == 0) ? list2 : list;
                 tournament.requiredSpirit = list3[UnityEngine.Random.Range(0, list3.Count)];
                 break;
         }

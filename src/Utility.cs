@@ -12,14 +12,18 @@ public class Utility
 	}
 
 	/// <summary>
-	/// The length prefix is a single byte, matching ReadString. An empty string writes only a 0.
+	/// The length prefix is a single byte, matching ReadString. An empty string writes only a 0. A
+	/// string of more than 255 bytes is cut to the last whole character within 255.
 	/// </summary>
 	public static void WriteString( BinaryWriter writer, string theString )
 	{
 		byte[] bytes = Encoding.UTF8.GetBytes( theString );
-		writer.Write( ( byte )bytes.Length );
-		if( bytes.Length > 0 )
-			writer.Write( bytes );
+		int numBytes = Mathf.Min( bytes.Length, 255 );
+		while( numBytes < bytes.Length && ( bytes[numBytes] & 0xC0 ) == 0x80 )
+			numBytes--;
+		writer.Write( ( byte )numBytes );
+		if( numBytes > 0 )
+			writer.Write( bytes, 0, numBytes );
 	}
 
 	public static string ReadString( BinaryReader reader )
@@ -59,8 +63,8 @@ public class Utility
 	}
 
 	/// <summary>
-	/// Fisher-Yates shuffle. Bytes at or above n*(255/n) are redrawn so that k stays uniform: for n
-	/// = 10 only 0..249 are kept.
+	/// Fisher-Yates shuffle. Draws at or above n*(uint.MaxValue/n) are redrawn so that k stays
+	/// uniform for any list length.
 	/// </summary>
 	public static void ShuffleList<T>( List<T> list )
 	{
@@ -68,10 +72,10 @@ public class Utility
 		int n = list.Count;
 		while( n > 1 )
 		{
-			byte[] box = new byte[1];
+			byte[] box = new byte[4];
 			do provider.GetBytes( box );
-			while( box[0] >= n * ( 255 / n ) );
-			int k = ( box[0] % n );
+			while( System.BitConverter.ToUInt32( box, 0 ) >= n * ( uint.MaxValue / n ) );
+			int k = ( int )( System.BitConverter.ToUInt32( box, 0 ) % n );
 			n--;
 			T value = list[k];
 			list[k] = list[n];

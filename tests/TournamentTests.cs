@@ -141,6 +141,23 @@ public class TournamentTests
     }
 
     [Fact]
+    public void AnAvailableSpiritChallengeNamesASpiritWhenNoBladeIsOwned()
+    {
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        List<PlayerSaveDataManager.BladeSlot> slots = save.mBladeSlots;
+        save.mBladeSlots = new List<PlayerSaveDataManager.BladeSlot>();
+        try
+        {
+            Tournament challenge = TournamentManager.Instance.GenerateTournament(TournamentManager.RestrictionType.Spirit, true, false);
+            Assert.False(string.IsNullOrEmpty(challenge.requiredSpirit));
+        }
+        finally
+        {
+            save.mBladeSlots = slots;
+        }
+    }
+
+    [Fact]
     public void AWBBARunIsEnteredFromTheBattleMenuAndItsBattleScored()
     {
         int errors = EngineHost.ErrorCount;
@@ -236,6 +253,39 @@ public class TournamentTests
         Assert.Equal(-1, save.GetLastKnownTournamentRound());
         PlayAnOrdinaryBattle(save);
         RestoreXP(blade, xp);
+        Assert.Equal(errors, EngineHost.ErrorCount);
+    }
+
+    [Fact]
+    public void AWinOverALowerTopShowsTheCoinsItPays()
+    {
+        int errors = EngineHost.ErrorCount;
+        mGame.GoTo(BaseState.StateType.INTRO);
+        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
+        save.CurrentBlade = 0;
+        BladeDescription blade = save.GetBladeDescription(0);
+        int[] xp = PartXP(blade);
+        // The blade's top at the second level, against a built opponent all at the first.
+        save.GetBladeDatabase().AddExperiencePoints(blade.Top.ObjectName, BladeManager.BladePartType.TOP, PlayerSaveDataManager.kExpLevels[1] - xp[0]);
+        // As the exhibition menu does for a custom opponent.
+        BattleMenuModel model = BattleMenuModel.Instance;
+        model.Mode = BattleMenuModel.BattleMode.EXHIBITION_CUSTOM;
+        model.ChallengeRestrictionType = TournamentManager.RestrictionType.None;
+        model.AbilityTypeRequirement = Ability.AbilityType.NONE;
+        model.LevelRequirement = 0;
+        mGame.GoTo(BaseState.StateType.CHOOSEOPPONENT);
+        Dialog<ChooseOpponentDialog>("ChooseOpponentDialog").OnContinueClick();
+        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
+        mGame.Frames(0.5f);
+        Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
+        mGame.Until(() => mGame.State == BaseState.StateType.SELECT_ARENA, 2f);
+        Dialog<ArenaSelectDialog>("ArenaSelectDialog").Menu.OnConfirmClick();
+        int coins = save.GetNumPoints();
+        Play(SummaryIsOpen, 400f, true);
+        string[] paidAndShown = { "+" + (save.GetNumPoints() - coins), MatchResultModel.Instance.results.CoinBonusPanel.valueText.text };
+        mGame.GoTo(BaseState.StateType.INTRO);
+        RestoreXP(blade, xp);
+        Assert.Equal(new[] { "+" + PlayerSaveDataManager.kPointsPerBullyWin, "+" + PlayerSaveDataManager.kPointsPerBullyWin }, paidAndShown);
         Assert.Equal(errors, EngineHost.ErrorCount);
     }
 

@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +58,27 @@ public class UtilityTests
         TimeStamp past = TimerUtility.GetTimeRemaining(DateTime.Now.AddHours(-2));
         Assert.True(past.timeRemaining < 0);
         Assert.Equal("00", past.hours);
+    }
+
+    [Fact]
+    public void ALongListIsShuffledWithEveryItemKept()
+    {
+        List<int> list = Enumerable.Range(0, 300).ToList();
+        Assert.True(Task.Run(() => Utility.ShuffleList(list)).Wait(5000));
+        Assert.Equal(Enumerable.Range(0, 300), list.OrderBy(i => i));
+    }
+
+    [Fact]
+    public void AStringPastItsLengthPrefixIsCutAndWhatFollowsStillReads()
+    {
+        MemoryStream stream = new MemoryStream();
+        BinaryWriter writer = new BinaryWriter(stream);
+        Utility.WriteString(writer, new string('\u00e9', 200));
+        writer.Write(7);
+        stream.Position = 0;
+        BinaryReader reader = new BinaryReader(stream);
+        Assert.Equal(new string('\u00e9', 127), Utility.ReadString(reader));
+        Assert.Equal(7, reader.ReadInt32());
     }
 
     [Fact]
