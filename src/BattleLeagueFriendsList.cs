@@ -25,6 +25,7 @@ public class BattleLeagueFriendsList : MonoBehaviour
     private int _minimumSelection;
     private int _maximumSelection;
     private bool _canSelectNew;
+    private int _loadsStarted;
 
     /// <summary>
     /// Handlers are removed before Destroy because Destroy is deferred to the end of the frame, so
@@ -137,6 +138,7 @@ public class BattleLeagueFriendsList : MonoBehaviour
     /// </summary>
     private IEnumerator LoadFriendsRoutine(int leagueSlot)
     {
+        int load = ++_loadsStarted;
         Clear();
         _loader.SetActive(true);
 
@@ -147,6 +149,9 @@ public class BattleLeagueFriendsList : MonoBehaviour
         // This fixed half-second pause runs after both checks finish and before any panel is
         // built.
         yield return new WaitForSeconds(0.5f);
+        // A later load has cleared the list and fills it itself.
+        if (load != _loadsStarted)
+            yield break;
         float delay = 0.1f;
         List<Friend> unavailable = new List<Friend>();
         LeagueSlot slot = PlayerSaveDataManager.Instance.LoadLeagueSlot(leagueSlot);
