@@ -45,6 +45,7 @@ public class AvatarTrackDialog : DialogController
     {
         base.Enter();
         _state = string.Empty;
+        trackComplete = false;
         DateTime currentTime = DateTime.Now;
         currentSlot = null;
         // Assumes the current game state is ChooseBladesState; any other state makes this cast
