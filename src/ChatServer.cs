@@ -341,18 +341,19 @@ public class ChatServer : MonoBehaviour, IChatClientListener
       if (sender != PlayerSaveDataManager.Instance.NetworkUserName)
       {
         // Dropping the code character leaves "room|arena|...". contents[0] always exists, even
-        // when empty.
+        // when empty. The room and arena become the target only once the request is accepted.
         string[] contents = typedMsg.Substring(1).Split('|');        
-        TargetRoom = contents[0];
+        string targetRoom = contents[0];
 
         int arenaId;
+        int? targetArena;
         if (contents.Length > 1 && int.TryParse(contents[1], out arenaId))
         {
-          TargetArena = arenaId;
+          targetArena = arenaId;
         }
         else
         {
-          TargetArena = null;
+          targetArena = null;
         }
 
         if (typedMsg.StartsWith(_leagueBattleRequest))
@@ -373,6 +374,8 @@ public class ChatServer : MonoBehaviour, IChatClientListener
             BattleTargetProfile = new ProfileInfo();
             BattleTargetProfile.SetBase64Data(contents[2]);
             BattleTargetSlot = targetSlot;
+            TargetRoom = targetRoom;
+            TargetArena = targetArena;
             WasInvited = true;
             BattleTarget = sender;
             Debug.Log("Battle league request from friend: " + sender);
@@ -401,6 +404,8 @@ public class ChatServer : MonoBehaviour, IChatClientListener
           // receives that friend's index in Friends.
           if (friendId != -1 && this._myStatus == FriendStatus.Online)
           {
+            TargetRoom = targetRoom;
+            TargetArena = targetArena;
             WasInvited = true;
             BattleTarget = sender;
             Debug.Log("Battle request from friend: " + sender);

@@ -161,6 +161,9 @@ public class OnlineTests
         request.Accept();
         mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
         Assert.Equal(BattleMenuModel.BattleMode.MULTIPLAYER_GUEST, BattleMenuModel.Instance.Mode);
+        // A request refused meanwhile (from no friend) leaves the accepted one's room.
+        ChatRemoteUser stranger = new ChatRemoteUser(Register());
+        stranger.SendPrivateMessage(Me, "b" + stranger.UserId + "#5|" + ArenaManager.Instance.GetCurrentArenaId());
         mGame.Frames(0.5f);
         Dialog<BladeSelectDialog>("BladeSelectDialog").OnSelectBlade();
         MultiplayerLounge lounge = Lounge();
