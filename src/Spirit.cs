@@ -95,14 +95,18 @@ public class Spirit : Effect
         OnUpdate();
 
         // The token is kept so the slowdown can be released in TriggerAttack or, for FromIntro, on
-        // the first update.
+        // the first update; a token left from an earlier initialization is released first.
+        if (slowMotionToken != null)
+        {
+            slowMotionToken.Dispose();
+        }
         slowMotionToken = TimingManager.Instance.ModifyTime(0.05f);
     }
 
     /// <summary>
     /// Scale reduces to cameraHeight * 0.75 / SpiritHeight. Example: orthographic size 5,
-    /// SpiritHeight 10, 1080x1920 gives scale 0.75; coverage 13.33 leaves overlap 3.33, so y = -5 +
-    /// 1.67 * 0.75 = -3.75.
+    /// SpiritHeight 10, 1080x1920 gives scale 0.75; coverage 13.33 leaves overlap 3.33, so the
+    /// extended bar sits at y = -5 + 1.67 * 0.75 = -3.75, rising to it from the margin's 0.83.
     /// </summary>
     private void Layout(float barExtension)
     {
@@ -131,7 +135,7 @@ public class Spirit : Effect
         // SwitchSide mirrors the effect on X and anchors it at the right screen edge instead of
         // the left.
         gameObject.transform.localScale = new Vector3((SwitchSide ? -1 : 1) * scale, scale, 1);
-        gameObject.transform.localPosition = new Vector3((SwitchSide ? cameraWidth : 0) - cameraSize * aspect, -cameraSize + shift * scale , 1);
+        gameObject.transform.localPosition = new Vector3((SwitchSide ? cameraWidth : 0) - cameraSize * aspect, -cameraSize + Mathf.Lerp(margin, shift, barExtension) * scale , 1);
     }
 
     public void Dereference()
@@ -146,6 +150,12 @@ public class Spirit : Effect
         FlashAnimation = null;
         IdleAnimation = null;
         AppearAnimation = null;
+        // Killed before TriggerAttack, the slowdown is released here.
+        if (slowMotionToken != null)
+        {
+            slowMotionToken.Dispose();
+            slowMotionToken = null;
+        }
     }
 
     /// <summary>

@@ -73,9 +73,12 @@ public class ActionTests
         screen.spiritButton.OnPointerClick(null);
         Assert.Equal(0f, player.Attributes.GetSpirit());
         Assert.Equal(uses + 1, Uses("spiritUses"));
+        Transform spirit = UIManager.Instance.UICamera.GetComponentInChildren<Spirit>().transform;
+        float low = spirit.localPosition.y;
         mGame.Frames(1.5f);
-        // The spirit shows while time runs slow.
+        // The spirit shows while time runs slow, its bar eased in.
         Assert.True(TimingManager.Instance.GetMultiplier() < 0.1f);
+        Assert.True(spirit.localPosition.y > low);
         Assert.Equal(0f, opponent.Attributes.GetSpiritDamage());
 
         mGame.Frames(3f);
