@@ -70,9 +70,9 @@ public class UserControlVariable {
 			} else if (mEaseType == ValueEaseType.QUICK) {
 				float t = mTime / mDuration;
 				if (t < 0.2f) {
-					mCurrentValue = t * 10f * mValue;
+					mCurrentValue = t * 5f * mValue;
 				} else if (t > 0.8f && t < 1f) {
-					mCurrentValue = mValue - (t - 0.8f) * 10f * mValue;
+					mCurrentValue = mValue - (t - 0.8f) * 5f * mValue;
 				} else {
 					mCurrentValue = mValue;
 				}

@@ -86,5 +86,13 @@ public class UtilityTests
         decay.PushControlValue(UserControlVariable.ValueEaseType.IMMEDIATE_WITH_DECAY, 10f, 2f);
         decay.Update(0.5f);
         Assert.Equal(7.5f, decay.GetValue(), 4);
+
+        // A quick value ramps up over its first fifth and back down over its last.
+        UserControlVariable quick = new UserControlVariable(UserControlVariable.VariableType.MAX, 0f, 0f, -100f, 100f);
+        quick.PushControlValue(UserControlVariable.ValueEaseType.QUICK, 10f, 1f);
+        quick.Update(0.1f);
+        Assert.Equal(5f, quick.GetValue(), 4);
+        quick.Update(0.85f);
+        Assert.Equal(2.5f, quick.GetValue(), 4);
     }
 }
