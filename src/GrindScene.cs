@@ -143,6 +143,8 @@ public class GrindScene : MonoBehaviour
                 {
                     int oppBlade = BladeManager.Instance.GetRemoteBlade().Id;
                     NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.CLASH_OVER, new ClashOverMessage(_yourScore > _opponentScore ? myBlade : oppBlade), true);
+                    // Sent once: the contest ends here.
+                    _started = false;
                 }
             }
         }
@@ -212,7 +214,7 @@ public class GrindScene : MonoBehaviour
         float dskTop = bladeMiddle.TopBound * bladeMiddle.transform.localScale.y;
 
         float lyrBottom = bladeTop.BottomBound * bladeTop.transform.localScale.y;
-        float lyrTop = bladeTop.TopBound;
+        float lyrTop = bladeTop.TopBound * bladeTop.transform.localScale.y;
 
         float pos = 0;
 

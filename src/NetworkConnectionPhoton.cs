@@ -241,6 +241,13 @@ public class NetworkConnectionPhoton : NetworkConnectionBase
             }
         }
         mJoinedRoom = true;
+
+        // A disconnect requested while the random join was under way is carried out here.
+        if (mNextState == PhotonState.Disconnecting)
+        {
+            mNextState = PhotonState.InActive;
+            Disconnect();
+        }
     }
 
     private void ConnectionFailed(DisconnectCause cause)
@@ -267,8 +274,10 @@ public class NetworkConnectionPhoton : NetworkConnectionBase
 
     private void Disconnected()
     {
-        // Returning to InActive lets StartServer and StartClient run again.
+        // Returning to InActive lets StartServer and StartClient run again. A request still
+        // pending ends with the session.
         mState = PhotonState.InActive;
+        mNextState = PhotonState.InActive;
 
         if (mHandleConnectionLostDelegate != null)
         {
