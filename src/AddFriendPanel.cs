@@ -28,7 +28,8 @@ public class AddFriendPanel : MonoBehaviour
 	{
 		NameRolladex.Init (NameGeneratorUtility.FirstNameList, NameGeneratorUtility.SecondNameList);
 
-		// Integer-only input lets int.Parse read the ID. Empty text is rejected in Confirm.
+		// Integer-only input lets int.Parse read the ID. Text that is no int (empty, a lone minus
+		// sign, too many digits) is rejected in Confirm.
 		PlayerIdInput.contentType = InputField.ContentType.IntegerNumber;
 	}
 
@@ -75,8 +76,10 @@ public class AddFriendPanel : MonoBehaviour
 
 	public void Confirm()
 	{
-		if (PlayerIdInput.text == "")
+		int playerID;
+		if (!int.TryParse (PlayerIdInput.text, out playerID))
 		{
+			PlayerIdInput.text = "";
 			PlayerIdInput.placeholder.color = Color.red;
 		}
 		else

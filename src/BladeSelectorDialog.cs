@@ -41,8 +41,8 @@ public class BladeSelectorDialog : DialogController
     {
         WinText.text = "Win: [" + results.mBlade0NumWins + "% / " + results.mBlade1NumWins + "%]";
         // Burst share is taken out of each blade's own wins. For example, 12 bursts in 40 wins
-        // gives 30%.
-        BurstText.text = "Win by Burst: [" + (int)((float)results.mBlade0NumBursts/(float)results.mBlade0NumWins*100) + "% / " + (int)((float)results.mBlade1NumBursts/(float)results.mBlade1NumWins*100) + "%]";
+        // gives 30%; a blade with no wins shows 0%.
+        BurstText.text = "Win by Burst: [" + (int)((float)results.mBlade0NumBursts/Mathf.Max(1, results.mBlade0NumWins)*100) + "% / " + (int)((float)results.mBlade1NumBursts/Mathf.Max(1, results.mBlade1NumWins)*100) + "%]";
         MatchLength.text = "Average Match Length: " + (int)results.mAveTime + "s";
     }
 }

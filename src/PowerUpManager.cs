@@ -517,7 +517,7 @@ public class PowerUpManager
 						// blade's radius, and keeps the orb's height.
 						Vector3 pl = target.transform.position + tgVec * -target.ModelComponent.Radius;
 						pl.y = pos.y;
-						powerup.mGameObject.transform.position = pl;
+						pos = pl;
 						
 						// destroy the power up emitter
 						if (powerup.mEffect != null)
