@@ -82,6 +82,18 @@ public class UtilityTests
     }
 
     [Fact]
+    public void AnInstantChangeDuringARampHoldsItsValue()
+    {
+        TimingManager timing = new TimingManager();
+        timing.ModifyTime(0.5f);
+        timing.Update(0.1f);
+        timing.ModifyTime(0f, float.MaxValue);
+        timing.Update(0.1f);
+        timing.Update(0.1f);
+        Assert.Equal(0f, timing.GetMultiplier());
+    }
+
+    [Fact]
     public void ControlVariableCombinesAndClamps()
     {
         UserControlVariable sum = new UserControlVariable(UserControlVariable.VariableType.SUM, 1f, 0f, 0f, 10f);
