@@ -87,6 +87,7 @@ public class AvatarTrackResultsDetails : MonoBehaviour {
 		gameObject.SetActive(false);
 		beycoinsRewardPanel.SetActive(false);
 		xpRewardPanel.SetActive(false);
+		beymasterRewardPanel.SetActive(false);
 		battleHistoryButton.RemoveEventListener("click", OnBattleHistoryClick);
 	}
 	#endregion
