@@ -288,7 +288,7 @@ public class SelectTests
     /// <summary>
     /// Sets the mode with no restriction, as a battle menu does before blade select.
     /// </summary>
-    static void SetMode(BattleMenuModel.BattleMode mode)
+    internal static void SetMode(BattleMenuModel.BattleMode mode)
     {
         BattleMenuModel model = BattleMenuModel.Instance;
         model.Mode = mode;

@@ -268,11 +268,7 @@ public class TournamentTests
         // The blade's top at the second level, against a built opponent all at the first.
         save.GetBladeDatabase().AddExperiencePoints(blade.Top.ObjectName, BladeManager.BladePartType.TOP, PlayerSaveDataManager.kExpLevels[1] - xp[0]);
         // As the exhibition menu does for a custom opponent.
-        BattleMenuModel model = BattleMenuModel.Instance;
-        model.Mode = BattleMenuModel.BattleMode.EXHIBITION_CUSTOM;
-        model.ChallengeRestrictionType = TournamentManager.RestrictionType.None;
-        model.AbilityTypeRequirement = Ability.AbilityType.NONE;
-        model.LevelRequirement = 0;
+        SelectTests.SetMode(BattleMenuModel.BattleMode.EXHIBITION_CUSTOM);
         mGame.GoTo(BaseState.StateType.CHOOSEOPPONENT);
         Dialog<ChooseOpponentDialog>("ChooseOpponentDialog").OnContinueClick();
         mGame.Until(() => mGame.State == BaseState.StateType.SELECT_BLADE, 2f);
