@@ -286,8 +286,8 @@ public class GrindScene : MonoBehaviour
         RectTransformUtility.ScreenPointToLocalPointInRectangle(_tapContainer, Input.mousePosition, _tapContainer.GetComponentInParent<Canvas>().worldCamera, out localPosition);
         tap.anchoredPosition = localPosition;
 
-        // Range(0, 4) excludes 4, so num is 1 to 4, selecting LockUp_Tap01 to LockUp_Tap04.
-        int num = UnityEngine.Random.Range(0, 4) + 1;
-        AudioManager.Instance.PlayCue("Audio/Cues/LockUp_Tap0" + num, 0, true);
+        // Range(0, 4) excludes 4, so cueNumber is 1 to 4, selecting LockUp_Tap01 to LockUp_Tap04.
+        int cueNumber = UnityEngine.Random.Range(0, 4) + 1;
+        AudioManager.Instance.PlayCue("Audio/Cues/LockUp_Tap0" + cueNumber, 0, true);
     }
 }

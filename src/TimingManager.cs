@@ -81,19 +81,19 @@ public class TimingManager
         // until everything above it is disposed.
         while (tokens.Count > 0 && tokens.Peek().IsDisposed)
         {
-            Token t2 = tokens.Pop();
-            if (t2.OverrideBackTransition)
+            Token token = tokens.Pop();
+            if (token.OverrideBackTransition)
             {
                 // This speed is used for the return ramp once the stack is empty.
-                mBaseTransition = t2.TransitionSpeed;
+                mBaseTransition = token.TransitionSpeed;
             }
         }
         float value = (tokens.Count != 0) ? tokens.Peek().Multiplier : 1F;
-        float num = (tokens.Count != 0) ? tokens.Peek().TransitionSpeed : mBaseTransition;
+        float transitionSpeed = (tokens.Count != 0) ? tokens.Peek().TransitionSpeed : mBaseTransition;
         if (mCurrentTarget != value)
         {
             // float.MaxValue means an instant snap with no ramp.
-            if (num == float.MaxValue)
+            if (transitionSpeed == float.MaxValue)
             {
                 mCurrentTarget = value;
                 mTimeMultiplier = value;
@@ -107,7 +107,7 @@ public class TimingManager
                 mTimeMultiplierTransitionTime = 0F;
                 // Ramp length is distance times speed, measured from the previous target rather
                 // than the current value. Example: target 1 to 0.2 at speed 1 gives 0.8 s.
-                mTimeMultiplierTransitionLength = Mathf.Abs(value - mCurrentTarget) * num;
+                mTimeMultiplierTransitionLength = Mathf.Abs(value - mCurrentTarget) * transitionSpeed;
                 mCurrentTarget = value;
             }
         }
