@@ -90,9 +90,9 @@ public class TrainingState : BaseState {
     blade.SetState(BeyBlade.BeyBladeState.ACTIVE);
 
     Quaternion q = new Quaternion();
-    // Despite its name, this holds degrees: 1 * 4 * 57.2958 gives about 229.2 degrees of yaw.
-    float radAngle = angle * 4.0f * Mathf.Rad2Deg;
-    q.eulerAngles = new Vector3(0, radAngle, 0);
+    // In degrees: 1 * 4 * 57.2958 gives about 229.2 degrees of yaw.
+    float yawAngle = angle * 4.0f * Mathf.Rad2Deg;
+    q.eulerAngles = new Vector3(0, yawAngle, 0);
     Vector3 dFor = q * dir;
     blade.MoveComponent.Launch(at, dFor, 50);
 
@@ -107,8 +107,8 @@ public class TrainingState : BaseState {
     blade2.SetState(BeyBlade.BeyBladeState.ACTIVE);
     // With a direction of -1 this gives about -229.2 degrees, turning the opponent the opposite
     // way from the player.
-    radAngle = direction * 4.0f * Mathf.Rad2Deg;
-    q.eulerAngles = new Vector3(0, radAngle, 0);      
+    yawAngle = direction * 4.0f * Mathf.Rad2Deg;
+    q.eulerAngles = new Vector3(0, yawAngle, 0);      
     dFor = q * dir;
     blade2.MoveComponent.Launch(at, dFor, 50);
     AIBrain.Instance.StartMatch();
