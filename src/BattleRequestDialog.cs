@@ -92,7 +92,7 @@ public class BattleRequestDialog : DialogController
 
     private void Init()
     {
-        if ((int)Parameter == -1)
+        if (Parameter == -1)
         {
             isLeague = true;
             friend = new Friend();
@@ -105,13 +105,13 @@ public class BattleRequestDialog : DialogController
         {
             // An index outside the list returns early. The name text and sound are then skipped
             // and friend keeps whatever it held before.
-            if (PlayerSaveDataManager.Instance.Friends.Count == 0 || (int)Parameter < 0 || (int)Parameter > PlayerSaveDataManager.Instance.Friends.Count -1)
+            if (PlayerSaveDataManager.Instance.Friends.Count == 0 || Parameter < 0 || Parameter > PlayerSaveDataManager.Instance.Friends.Count -1)
             {
                 return;
             } 
 
             isLeague = false;
-            friend = PlayerSaveDataManager.Instance.Friends[(int)Parameter];
+            friend = PlayerSaveDataManager.Instance.Friends[Parameter];
         }
 
         // For example, a readable name Ace with nickname Spin shows as: Ace 'Spin'.
