@@ -95,7 +95,7 @@ public partial class NetworkMessageManager
 
 	public void Initialize ()
 	{
-		mMessageBuffer = new byte[1024];
+		mMessageBuffer = new byte[NetworkConnectionManager.kMaxMessageSize];
 	}
 
 	public void Update ( float dTime )
@@ -404,7 +404,7 @@ public partial class NetworkMessageManager
 	{
 		size = 8 + message.GetDataSize ();
 
-		if ( size > 1024 )
+		if ( size > NetworkConnectionManager.kMaxMessageSize )
 		{
 			Debug.LogError ( "Invalid Message size: " + size );
 			return null;
