@@ -1,5 +1,5 @@
 /// <summary>
-/// The timed buffs a blade can carry in battle. No buff is applied by the files yet, so the manager
+/// The timed buffs a blade can carry in battle. No buff is applied yet, so the manager
 /// only needs starting.
 /// </summary>
 public class BuffManager
