@@ -363,7 +363,7 @@ public class BladeRenderSheet : MonoBehaviour
         // BladeRenders/Closeup. The renderer is created and destroyed for every configuration.
         if (closeupResolution > 0)
         {
-            GameObject render = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Utils/BladeUIRenderer"));
+            GameObject render = GameObject.Instantiate(Resources.Load<GameObject>("Utils/BladeUIRenderer"));
             BladeUIRenderer renderer = render.GetComponent<BladeUIRenderer>();
 
             path.Length = 0;

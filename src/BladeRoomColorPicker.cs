@@ -77,7 +77,7 @@ public class BladeRoomColorPicker : MonoBehaviour
 		BladeRoomColorPickerSwatch current = null;
 		
 		foreach (BladeVariant variant in currentBladePart.GetVariants()) {
-			GameObject swatchObject = (GameObject)Instantiate(swatchPrefab);
+			GameObject swatchObject = Instantiate(swatchPrefab);
 			BladeRoomColorPickerSwatch swatch = swatchObject.GetComponent<BladeRoomColorPickerSwatch>();
 			swatch.SwatchColor = variant.SwatchColor;
 			BladePartId id = currentBladePart.GetBladePartId();
@@ -151,7 +151,7 @@ public class BladeRoomColorPicker : MonoBehaviour
 			if (i > 0 && isPhysical && swatch.Digital) {
 				currentSwatchPosition -= SWATCH_SPACING;
 				
-				GameObject s = (GameObject)Instantiate(swatchDividerPrefab);
+				GameObject s = Instantiate(swatchDividerPrefab);
 				s.transform.SetParent(swatchContainer.transform);
 				s.transform.localScale = swatchContainer.transform.localScale;
 				s.transform.localPosition = new Vector3(0,0,0);

@@ -504,7 +504,7 @@ public class StoreDialog : DialogController {
         int productRow = products.Count / 4;
         int productCol = products.Count % 4;
 
-        GameObject storeProductGameObject = Instantiate(productPanelPrefab) as GameObject;
+        GameObject storeProductGameObject = Instantiate(productPanelPrefab);
         StoreProductController storeProduct = storeProductGameObject.GetComponent<StoreProductController>();
         // The panel is added before positioning, so the next call computes the next grid slot.
         products.Add(storeProduct);
