@@ -32,7 +32,7 @@ public class StoreRefreshChecker : MonoBehaviour {
 		float itemCount = storeItemList.GetNumberItems();
 
 		// Check if store needs refreshed
-		if (itemCount == 0 || now.Subtract(storeItemList.TimeSaleStart).TotalSeconds >= 604800d) {
+		if (itemCount == 0 || now.Subtract(storeItemList.TimeSaleStart).TotalSeconds >= StoreDialog.kStoreSaleDuration) {
 			// The flag is cleared only once per refresh, and not when sold out, so the save runs
 			// only on a change.
 			if (PlayerSaveDataManager.Instance.NewStoreItemsViewed && !PlayerSaveDataManager.Instance.StoreSoldOut) {

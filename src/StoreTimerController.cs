@@ -25,7 +25,7 @@ public class StoreTimerController : MonoBehaviour {
 	/// </summary>
 	public void Init (DateTime startTime) {
 		unlockDate = startTime;
-		unlockDate = unlockDate.AddSeconds(604800d);
+		unlockDate = unlockDate.AddSeconds(StoreDialog.kStoreSaleDuration);
 		timeSet = false;
 		GetComponent<CanvasGroup>().alpha = 0f;
 	}
