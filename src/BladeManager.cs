@@ -823,19 +823,14 @@ public class BladeManager
 
                     }
 
-                    int temp_index;
-                    temp_index = nextIndex;
-
-                    temp_index++;
+                    nextIndex++;
                     
 
-                    if (temp_index >= mTopDefs.Length)
+                    if (nextIndex >= mTopDefs.Length)
                     {
-                        temp_index = 0;
+                        nextIndex = 0;
                     }
 
-
-                    nextIndex = temp_index;
 
                 }
             }
