@@ -323,12 +323,12 @@ public class BladeManager
 
                 // Every def gets at least one variant, id 0 when the part has no BladeVariant, so
                 // GetPartIdWithVariantIndex(0) is valid for all defs.
-                var setupComponents = tops[i].GetComponents<BladeVariant>();
-                if (setupComponents != null && setupComponents.Length > 0)
+                var variants = tops[i].GetComponents<BladeVariant>();
+                if (variants != null && variants.Length > 0)
                 {
-                    for (int j = 0; j < setupComponents.Length; ++j)
+                    for (int j = 0; j < variants.Length; ++j)
                     {
-                        topDef.AddVariant(setupComponents[j].Id);
+                        topDef.AddVariant(variants[j].Id);
                     }
                 }
                 else
@@ -370,12 +370,12 @@ public class BladeManager
                     middleDefsRipFire.Add(middleDef);
                 }
 
-                var setupComponents = disks[i].GetComponents<BladeVariant>();
-                if (setupComponents != null && setupComponents.Length > 0)
+                var variants = disks[i].GetComponents<BladeVariant>();
+                if (variants != null && variants.Length > 0)
                 {
-                    for (int j = 0; j < setupComponents.Length; ++j)
+                    for (int j = 0; j < variants.Length; ++j)
                     {
-                        middleDef.AddVariant(setupComponents[j].Id);
+                        middleDef.AddVariant(variants[j].Id);
                     }
                 }
                 else
@@ -430,12 +430,12 @@ public class BladeManager
 
 
 
-                var setupComponents = drivers[i].GetComponents<BladeVariant>();
-                if (setupComponents != null && setupComponents.Length > 0)
+                var variants = drivers[i].GetComponents<BladeVariant>();
+                if (variants != null && variants.Length > 0)
                 {
-                    for (int j = 0; j < setupComponents.Length; ++j)
+                    for (int j = 0; j < variants.Length; ++j)
                     {
-                        bottomDef.AddVariant(setupComponents[j].Id);
+                        bottomDef.AddVariant(variants[j].Id);
                     }
                 }
                 else
@@ -690,7 +690,7 @@ public class BladeManager
 						BladePart bladePart = blade.Part;
 						BladePartId partId = blade.GetPartIdWithVariantIndex(0);
 
-						bool unlock = bladePart.TimeLocked;
+						bool timeLocked = bladePart.TimeLocked;
 						bool lockTL = !PlayerSaveDataManager.Instance.TimeUnlocked;
 
 						if (!bladePart.ContestPart && !bladePart.RC)
@@ -700,23 +700,23 @@ public class BladeManager
 								return partId;
 							}
 
-							if (!unlock)
+							if (!timeLocked)
 							{
 								return partId;
 							}
 							else 
 							{
-								bool index = false;
+								bool variantUnlocked = false;
 								for (int j = 0; j < blade.NumVariants; ++j)
 								{
 									var variantId = blade.GetPartIdWithVariantIndex(j);
 									if (PlayerSaveDataManager.Instance.IsPartUnlocked(variantId))
 									{
-										index = true;
+										variantUnlocked = true;
 									}
 								}
 
-								if (index)
+								if (variantUnlocked)
 								{
 									return partId;
 								}
@@ -776,7 +776,7 @@ public class BladeManager
 						BladePart bladePart = blade.Part;
 						BladePartId partId = blade.GetPartIdWithVariantIndex(0);
 
-						bool unlock = bladePart.TimeLocked;
+						bool timeLocked = bladePart.TimeLocked;
 						bool lockTL = !PlayerSaveDataManager.Instance.TimeUnlocked;
 
 						if (!bladePart.ContestPart && !bladePart.RC)
@@ -786,23 +786,23 @@ public class BladeManager
 								return partId;
 							}
 
-							if (!unlock)
+							if (!timeLocked)
 							{
 								return partId;
 							}
 							else
 							{
-								bool index = false;
+								bool variantUnlocked = false;
 								for (int j = 0; j < blade.NumVariants; ++j)
 								{
 									var variantId = blade.GetPartIdWithVariantIndex(j);
 									if (PlayerSaveDataManager.Instance.IsPartUnlocked(variantId))
 									{
-										index = true;
+										variantUnlocked = true;
 									}
 								}
 
-								if (index)
+								if (variantUnlocked)
 								{
 									return partId;
 								}
@@ -968,7 +968,7 @@ public class BladeManager
 						BladePart bladePart = blade.Part;
 						BladePartId partId = blade.GetPartIdWithVariantIndex(0);
 
-                        bool unlock = bladePart.TimeLocked;
+                        bool timeLocked = bladePart.TimeLocked;
                         bool lockTL = !PlayerSaveDataManager.Instance.TimeUnlocked;
 
                         if (!bladePart.ContestPart && !bladePart.RC)
@@ -978,22 +978,22 @@ public class BladeManager
                                 return partId;
                             }
 
-                            if (!unlock)
+                            if (!timeLocked)
                             {
                                 return partId;
                             }
                             else
                             {
-                                bool index = false;
+                                bool variantUnlocked = false;
                                 for (int j = 0; j < blade.NumVariants; ++j)
                                 {
                                     var variantId = blade.GetPartIdWithVariantIndex(j);
                                     if (PlayerSaveDataManager.Instance.IsPartUnlocked(variantId))
                                     {
-                                        index = true;
+                                        variantUnlocked = true;
                                     }
                                 }
-                                if (index)
+                                if (variantUnlocked)
                                 {
                                     return partId;
                                 }
@@ -1071,7 +1071,7 @@ public class BladeManager
 						BladePart bladePart = blade.Part;
 						BladePartId partId = blade.GetPartIdWithVariantIndex(0);
 
-						bool unlock = bladePart.TimeLocked;
+						bool timeLocked = bladePart.TimeLocked;
                         bool lockTL = !PlayerSaveDataManager.Instance.TimeUnlocked;
 
                         if (!bladePart.ContestPart && !bladePart.RC)
@@ -1081,22 +1081,22 @@ public class BladeManager
                                 return partId;
                             }
 
-                            if (!unlock)
+                            if (!timeLocked)
                             {
                                 return partId;
                             }
                             else
                             {
-                                bool index = false;
+                                bool variantUnlocked = false;
                                 for (int j = 0; j < blade.NumVariants; ++j)
                                 {
                                     var variantId = blade.GetPartIdWithVariantIndex(j);
                                     if (PlayerSaveDataManager.Instance.IsPartUnlocked(variantId))
                                     {
-                                        index = true;
+                                        variantUnlocked = true;
                                     }
                                 }
-                                if (index)
+                                if (variantUnlocked)
                                 {
                                     return partId;
                                 }
@@ -1208,7 +1208,7 @@ public class BladeManager
 						BladePart bladePart = blade.Part;
 						BladePartId partId = blade.GetPartIdWithVariantIndex(0);
 
-						bool unlock = bladePart.TimeLocked;
+						bool timeLocked = bladePart.TimeLocked;
 						bool lockTL = !PlayerSaveDataManager.Instance.TimeUnlocked;
 
 						if (!bladePart.ContestPart && !bladePart.RC)
@@ -1218,23 +1218,23 @@ public class BladeManager
 								return partId;
 							}
 
-							if (!unlock)
+							if (!timeLocked)
 							{
 								return partId;
 							}
 							else 
 							{
-								bool index = false;
+								bool variantUnlocked = false;
 								for (int j = 0; j < blade.NumVariants; ++j)
 								{
 									var variantId = blade.GetPartIdWithVariantIndex(j);
 									if (PlayerSaveDataManager.Instance.IsPartUnlocked(variantId))
 									{
-										index = true;
+										variantUnlocked = true;
 									}
 								}
 
-								if (index)
+								if (variantUnlocked)
 								{
 									return partId;
 								}
@@ -1284,7 +1284,7 @@ public class BladeManager
 						BladePart bladePart = blade.Part;
 						BladePartId partId = blade.GetPartIdWithVariantIndex(0);
 
-						bool unlock = bladePart.TimeLocked;
+						bool timeLocked = bladePart.TimeLocked;
 						bool lockTL = !PlayerSaveDataManager.Instance.TimeUnlocked;
 
 						if (!bladePart.ContestPart && !bladePart.RC)
@@ -1294,23 +1294,23 @@ public class BladeManager
 								return partId;
 							}
 
-							if (!unlock)
+							if (!timeLocked)
 							{
 								return partId;
 							}
 							else 
 							{
-								bool index = false;
+								bool variantUnlocked = false;
 								for (int j = 0; j < blade.NumVariants; ++j)
 								{
 									var variantId = blade.GetPartIdWithVariantIndex(j);
 									if (PlayerSaveDataManager.Instance.IsPartUnlocked(variantId))
 									{
-										index = true;
+										variantUnlocked = true;
 									}
 								}
 
-								if (index)
+								if (variantUnlocked)
 								{
 									return partId;
 								}
@@ -1390,10 +1390,10 @@ public class BladeManager
     public void GetRandomParts(ref BladePartId top, ref BladePartId middle, ref BladePartId bottom)
     {
         // Random parts are always picked at level 1.
-        var blad = GetRandomBlade(1);
-        top = blad.Top;
-        middle =blad.Middle;
-        bottom = blad.Bottom;
+        var description = GetRandomBlade(1);
+        top = description.Top;
+        middle =description.Middle;
+        bottom = description.Bottom;
 
     }
 
