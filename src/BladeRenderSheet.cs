@@ -241,27 +241,27 @@ public class BladeRenderSheet : MonoBehaviour
     /// </summary>
     void AddWholeBlade()
     {
-        float mbottom = mBottom.BottomBound * mBottom.transform.localScale.y;
-        float mtop = mBottom.TopBound * mBottom.transform.localScale.y;
-        float dbottom = mMiddle.BottomBound * mMiddle.transform.localScale.y;
-        float dtop = mMiddle.TopBound * mMiddle.transform.localScale.y;
-        float rbottom = mTop.BottomBound * mTop.transform.localScale.y;
+        float driverBottom = mBottom.BottomBound * mBottom.transform.localScale.y;
+        float driverTop = mBottom.TopBound * mBottom.transform.localScale.y;
+        float diskBottom = mMiddle.BottomBound * mMiddle.transform.localScale.y;
+        float diskTop = mMiddle.TopBound * mMiddle.transform.localScale.y;
+        float layerBottom = mTop.BottomBound * mTop.transform.localScale.y;
 
         float height = 0;
 
-        float mlbottom = height - mbottom;
-        height += mtop - mbottom;
+        float driverY = height - driverBottom;
+        height += driverTop - driverBottom;
 
-        float ldbottom = height - dbottom;
-        height += dtop - dbottom;
+        float diskY = height - diskBottom;
+        height += diskTop - diskBottom;
 
-        float lrbottom = height - rbottom;
+        float layerY = height - layerBottom;
 
-        float adjst = (height + (mTop.TopBound * mTop.transform.localScale.y - rbottom)) * 0.6f;
+        float adjst = (height + (mTop.TopBound * mTop.transform.localScale.y - layerBottom)) * 0.6f;
 
-        mTop.transform.localPosition    = new Vector3(0, lrbottom - adjst, 0);
-        mMiddle.transform.localPosition = new Vector3(0, ldbottom - adjst, 0);
-        mBottom.transform.localPosition = new Vector3(0, mlbottom - adjst, 0);
+        mTop.transform.localPosition    = new Vector3(0, layerY - adjst, 0);
+        mMiddle.transform.localPosition = new Vector3(0, diskY - adjst, 0);
+        mBottom.transform.localPosition = new Vector3(0, driverY - adjst, 0);
     }
 
     /// <summary>

@@ -151,11 +151,11 @@ public class BladeRoomColorPicker : MonoBehaviour
 			if (i > 0 && isPhysical && swatch.Digital) {
 				currentSwatchPosition -= SWATCH_SPACING;
 				
-				GameObject s = Instantiate(swatchDividerPrefab);
-				s.transform.SetParent(swatchContainer.transform);
-				s.transform.localScale = swatchContainer.transform.localScale;
-				s.transform.localPosition = new Vector3(0,0,0);
-				s.GetComponent<RectTransform>().anchoredPosition = new Vector2(currentSwatchPosition - BladeRoomColorPicker.SWATCH_DIVIDER_SPACING / 2, 0);
+				GameObject divider = Instantiate(swatchDividerPrefab);
+				divider.transform.SetParent(swatchContainer.transform);
+				divider.transform.localScale = swatchContainer.transform.localScale;
+				divider.transform.localPosition = new Vector3(0,0,0);
+				divider.GetComponent<RectTransform>().anchoredPosition = new Vector2(currentSwatchPosition - BladeRoomColorPicker.SWATCH_DIVIDER_SPACING / 2, 0);
 				currentSwatchPosition += BladeRoomColorPicker.SWATCH_DIVIDER_SPACING;
 				dividerCount++;
 			}
@@ -186,8 +186,8 @@ public class BladeRoomColorPicker : MonoBehaviour
 			float finalSwatchPosition = 0;
 			foreach(Transform swatchTransform in swatchContainer.transform) {
 				RectTransform swatch = swatchTransform.GetComponent<RectTransform>();
-				float ssp = swatch.anchoredPosition.x;
-				swatch.anchoredPosition = new Vector2(ssp + swatchShift, 0);
+				float startX = swatch.anchoredPosition.x;
+				swatch.anchoredPosition = new Vector2(startX + swatchShift, 0);
 				finalSwatchPosition = Mathf.Max(swatch.anchoredPosition.x, finalSwatchPosition);
 			}
 			

@@ -661,14 +661,14 @@ public class ChooseBladeDialog : DialogController
   }
   
   /// <summary>
-  /// The parameter means "enter modify mode", so modifiable == true is the choose-blade branch.
+  /// The parameter means "enter modify mode", so choosing (its negation) is the choose-blade branch.
   /// mIsModifying is assigned only at the end, so the UpdateStatBars(false) call sees the new mode
   /// and snaps the bars without animating.
   /// </summary>
   private void SwitchToModifyBlade(bool modify)
   {    
-    bool modifiable = !modify;
-    if (modifiable)
+    bool choosing = !modify;
+    if (choosing)
     {
       stats.Open(0f);
       model.State = "chooseBlade";
