@@ -126,8 +126,8 @@ public class StorePartOverlayDisplay : MonoBehaviour {
 		// Both tweens are created together in Purchase, so a set rotation tween implies a set
 		// scale tween.
 		if (purchaseRotationTween != null) {
-			float rotationSpeed = purchaseRotationTween.Update();
-			product.transform.localEulerAngles = new Vector3(product.transform.localEulerAngles.x, rotationSpeed, 0f);
+			float rotation = purchaseRotationTween.Update();
+			product.transform.localEulerAngles = new Vector3(product.transform.localEulerAngles.x, rotation, 0f);
 			float scale = purchaseScaleTween.Update();
 			productContainer.transform.localScale = new Vector3(scale, scale, 1f);
 			glowContainer.transform.localScale = new Vector3(scale, scale, 1f);

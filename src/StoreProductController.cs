@@ -319,11 +319,11 @@ public class StoreProductController : MonoBehaviour {
 
 		// Disabled (purchased) tiles stop spinning. Counter-spin layers turn the opposite way.
 		if (mainPart != null && !_disabled) {
-			float counterSpin = -1f;
+			float spinDirection = -1f;
 			if (mainPart is BladeLayer && ((BladeLayer)mainPart).CounterSpin) {
-				counterSpin = 1f;
+				spinDirection = 1f;
 			}
-			bladeHolder.transform.Rotate(Vector3.down * Time.deltaTime * 10f * counterSpin);
+			bladeHolder.transform.Rotate(Vector3.down * Time.deltaTime * 10f * spinDirection);
 		}
 	}
 
