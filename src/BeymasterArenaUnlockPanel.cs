@@ -15,7 +15,7 @@ public class BeymasterArenaUnlockPanel : MonoBehaviour
 	{
 		// Only the first unlock id is used. It is unlocked, made the current arena and saved
 		// straight away.
-		int arenaId = (unlock.UnlockIdList[0]);
+		int arenaId = unlock.UnlockIdList[0];
 		LoadArena(arenaId);
 		PlayerSaveDataManager.Instance.UnlockArena(arenaId);
 		PlayerSaveDataManager.Instance.CurrentArena = arenaId;

@@ -20,18 +20,18 @@ public class BeymasterBladeSkinUnlockPanel : MonoBehaviour
 	{
 		// Only the first unlock id is used. The three parts are built from its configuration with
 		// their variants applied.
-		BladeConfiguration instance = BladeManager.Instance.GetBladeConfiguration(unlock.UnlockIdList[0]);
-		bladeLayer = BladeManager.Instance.GetBladeTopObj(instance.GetTopPartId()).GetComponent<BladeLayer>();
-		bladeLayer.SetVariant(instance.GetTopPartId().VariantId);
-		bladeDisk = BladeManager.Instance.GetBladeMiddleObj(instance.GetMiddlePartId()).GetComponent<BladeDisk>();
-		bladeDisk.SetVariant(instance.GetMiddlePartId().VariantId);
-		bladeDriver = BladeManager.Instance.GetBladeBottomObj(instance.GetBottomPartId()).GetComponent<BladeDriver>();
-		bladeDriver.SetVariant(instance.GetBottomPartId().VariantId);
-		Vector3 newLocalPosition = Vector3.zero;
-		Vector3 newLocalPosition2 = Vector3.zero;
-		Vector3 newLocalPosition3 = Vector3.zero;
+		BladeConfiguration configuration = BladeManager.Instance.GetBladeConfiguration(unlock.UnlockIdList[0]);
+		bladeLayer = BladeManager.Instance.GetBladeTopObj(configuration.GetTopPartId()).GetComponent<BladeLayer>();
+		bladeLayer.SetVariant(configuration.GetTopPartId().VariantId);
+		bladeDisk = BladeManager.Instance.GetBladeMiddleObj(configuration.GetMiddlePartId()).GetComponent<BladeDisk>();
+		bladeDisk.SetVariant(configuration.GetMiddlePartId().VariantId);
+		bladeDriver = BladeManager.Instance.GetBladeBottomObj(configuration.GetBottomPartId()).GetComponent<BladeDriver>();
+		bladeDriver.SetVariant(configuration.GetBottomPartId().VariantId);
+		Vector3 layerPosition = Vector3.zero;
+		Vector3 diskPosition = Vector3.zero;
+		Vector3 driverPosition = Vector3.zero;
 		// This fills the three local positions that stack the parts together inside the holder.
-		ModelComponent.GetPositions(bladeLayer.transform, bladeDisk.transform, bladeDriver.transform, ref newLocalPosition, ref newLocalPosition2, ref newLocalPosition3);
+		ModelComponent.GetPositions(bladeLayer.transform, bladeDisk.transform, bladeDriver.transform, ref layerPosition, ref diskPosition, ref driverPosition);
 		// Each part takes the holder's layer before being reparented, so it renders with the
 		// holder.
 		Utility.SetLayer(bladeLayer.gameObject.transform, BladeHolder.gameObject.layer);
@@ -39,15 +39,15 @@ public class BeymasterBladeSkinUnlockPanel : MonoBehaviour
 		// Scale is reset to one after reparenting. The holder's own scale then sizes the whole
 		// model.
 		bladeLayer.transform.localScale = Vector3.one;
-		bladeLayer.transform.localPosition = newLocalPosition;
+		bladeLayer.transform.localPosition = layerPosition;
 		Utility.SetLayer(bladeDisk.gameObject.transform, BladeHolder.gameObject.layer);
 		bladeDisk.transform.SetParent(BladeHolder.transform);
 		bladeDisk.transform.localScale = Vector3.one;
-		bladeDisk.transform.localPosition = newLocalPosition2;
+		bladeDisk.transform.localPosition = diskPosition;
 		Utility.SetLayer(bladeDriver.gameObject.transform, BladeHolder.gameObject.layer);
 		bladeDriver.transform.SetParent(BladeHolder.transform);
 		bladeDriver.transform.localScale = Vector3.one;
-		bladeDriver.transform.localPosition = newLocalPosition3;
+		bladeDriver.transform.localPosition = driverPosition;
 		BladeHolder.transform.localPosition = new Vector3(0f, 0f, -100f);
 		BladeHolder.transform.localScale = new Vector3(800f, 800f, 800f);
 		bladeLayer.transform.localEulerAngles = new Vector3(0f, 180f - bladeLayer.GeoRotation, 0f);
@@ -59,9 +59,9 @@ public class BeymasterBladeSkinUnlockPanel : MonoBehaviour
 		PlayerSaveDataManager.Instance.AddBlade(blade);
 		PlayerSaveDataManager.Instance.SavePlayerData();
 		HeadlineText.text = bladeLayer.PartName.ToUpper();
-		string text = Translator.Instance.Token("beymaster_unlock_skin");
-		Debug.Log(text);
-		SubheadlineText.text = text;
+		string subheadline = Translator.Instance.Token("beymaster_unlock_skin");
+		Debug.Log(subheadline);
+		SubheadlineText.text = subheadline;
 	}
 	
 	public void Open()

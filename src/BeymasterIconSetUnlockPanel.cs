@@ -18,9 +18,9 @@ public class BeymasterIconSetUnlockPanel : MonoBehaviour
 		// UnlockIdList.
 		for (int i = 0; i < unlock.UnlockIdList.Count; i++)
 		{
-			int num = (unlock.UnlockIdList[i]);
-			Icons[i].sprite = PlayerProfileModel.Instance.GetIconById(num);
-			PlayerSaveDataManager.Instance.UnlockPlayerIcon(num);
+			int iconId = unlock.UnlockIdList[i];
+			Icons[i].sprite = PlayerProfileModel.Instance.GetIconById(iconId);
+			PlayerSaveDataManager.Instance.UnlockPlayerIcon(iconId);
 		}
 		// Saves once, after every icon has been unlocked.
 		PlayerSaveDataManager.Instance.SavePlayerData(true);
