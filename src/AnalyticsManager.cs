@@ -116,15 +116,15 @@ public class AnalyticsManager
 
     public void RecordTournament(int slot, Tournament tournament, int place)
     {
-        BladeDescription top = PlayerSaveDataManager.Instance.GetBladeDescription(slot);
+        BladeDescription blade = PlayerSaveDataManager.Instance.GetBladeDescription(slot);
 
         Dictionary<string, string> attributes = new Dictionary<string, string>();
-        attributes["PlayerTop"] = BladeManager.Instance.GetTopPartName(top.Top.ObjectName);
-        attributes["PlayerTopLvl"] = top.TopLevel.ToString();
-        attributes["PlayerMiddle"] = BladeManager.Instance.GetMiddleObjectName(top.Middle.ObjectName);
-        attributes["PlayerMiddleLvl"] = top.MiddleLevel.ToString();
-        attributes["PlayerBottom"] = BladeManager.Instance.GetBottomObjectName(top.Bottom.ObjectName);
-        attributes["PlayerBottomLvl"] = top.BottomLevel.ToString();
+        attributes["PlayerTop"] = BladeManager.Instance.GetTopPartName(blade.Top.ObjectName);
+        attributes["PlayerTopLvl"] = blade.TopLevel.ToString();
+        attributes["PlayerMiddle"] = BladeManager.Instance.GetMiddleObjectName(blade.Middle.ObjectName);
+        attributes["PlayerMiddleLvl"] = blade.MiddleLevel.ToString();
+        attributes["PlayerBottom"] = BladeManager.Instance.GetBottomObjectName(blade.Bottom.ObjectName);
+        attributes["PlayerBottomLvl"] = blade.BottomLevel.ToString();
         attributes["Place"] = place.ToString();
         // Only first place counts as a tournament win.
         attributes["WonTournament"] = (place == 1).ToString();
@@ -381,8 +381,8 @@ public class AnalyticsManager
     {
         Dictionary<string, string> attributes = new Dictionary<string, string>();
         // Describes the blade in the currently selected slot.
-        var top = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
-        attributes["PlayerTop"] = BladeManager.Instance.GetTopPartName(top.Top.ObjectName);
+        var blade = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
+        attributes["PlayerTop"] = BladeManager.Instance.GetTopPartName(blade.Top.ObjectName);
         
         TagEvent("RCBattle", attributes);
     }
@@ -390,8 +390,8 @@ public class AnalyticsManager
     public void RecordRCAvatarAttack()
     {
         Dictionary<string, string> attributes = new Dictionary<string, string>();
-        var top = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
-        attributes["PlayerTop"] = BladeManager.Instance.GetTopPartName(top.Top.ObjectName);
+        var blade = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
+        attributes["PlayerTop"] = BladeManager.Instance.GetTopPartName(blade.Top.ObjectName);
         
         TagEvent("RCAvatarAttack", attributes);
     }
