@@ -65,13 +65,13 @@ public class BattleMenuDialog : DialogController
         // The observer is added before this assignment so a change event from it reaches
         // OnMenuChange. A Parameter of -1 opens the main menu; any other value is cast straight to
         // MenuType and must be a valid member.
-        if ((int)Parameter == -1)
+        if (Parameter == -1)
         {
             model.Menu = BattleMenuModel.MenuType.MENU_MAIN;
         }
         else
         {
-            model.Menu = (BattleMenuModel.MenuType)((int)Parameter);
+            model.Menu = (BattleMenuModel.MenuType)Parameter;
         }
         
         // Setup the Battle Mode

@@ -285,7 +285,7 @@ public class BladeSelectDialog : DialogController
         panels = new List<BladeSelectPanel>();
         for (int i = 0; i < bladeSlots.Count; i++)
         {
-            GameObject panelContainer = Instantiate(BladeSelectPanelPrefab) as GameObject;
+            GameObject panelContainer = Instantiate(BladeSelectPanelPrefab);
             BladeSelectPanel panel = panelContainer.GetComponent<BladeSelectPanel>();
             panel.Init(bladeSlots[i], BladeThumbManager.Instance.LoadSlotThumb(bladeSlots[i], Parameter == 1));
             panel.OnPanelClick += OnPanelClick;
