@@ -50,8 +50,8 @@ public class ArenaSelectDialog : DialogController
         UIManager.Instance.FadeOut(true, true, 0.25f, delegate()
         {
             MatchManager.Instance.SetLocalPlayerBladeSlot(PlayerSaveDataManager.Instance.CurrentBlade);
-            NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, BattleMenuModel.Instance.PlayerBladeDescription), true);
-            NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, BattleMenuModel.Instance.OpponentBladeDescription), true);
+            NetworkMessageManager.Instance.SendMessage(NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(0, BattleMenuModel.Instance.PlayerBladeDescription), true);
+            NetworkMessageManager.Instance.SendMessage(NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(1, BattleMenuModel.Instance.OpponentBladeDescription), true);
         });
     }
 }

@@ -115,7 +115,7 @@ public class BattleMenuDialog : DialogController
         switch(model.Menu)
         {
             case BattleMenuModel.MenuType.MENU_MAIN:
-                if(GameStateManager.Instance.PreviousState == 0)
+                if(GameStateManager.Instance.PreviousState == BaseState.StateType.BLADESELECTOR)
                 {
                     GameStateManager.Instance.GoBack();
                 }
@@ -148,7 +148,7 @@ public class BattleMenuDialog : DialogController
                 NetworkConnectionManager.Instance.Disconnect();
                 if(BattleMenuModel.Instance.Mode == BattleMenuModel.BattleMode.LEAGUE_CHALLENGER)
                 {
-                    GameStateManager.Instance.SwitchToState(BaseState.StateType.BATTLE_LEAGUE, 64);
+                    GameStateManager.Instance.SwitchToState(BaseState.StateType.BATTLE_LEAGUE, (int)BattleLeagueDialog.State.SelectDigitalGame);
                 }
                 else
                 {

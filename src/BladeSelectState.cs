@@ -66,7 +66,7 @@ public class BladeSelectState : BaseState
         }
         else
         {
-            GameStateManager.Instance.SwitchToState(StateType.BATTLE_MENU, 8);
+            GameStateManager.Instance.SwitchToState(StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_MULTIPLAYER_LOUNGE);
         }
     }
 
@@ -79,15 +79,15 @@ public class BladeSelectState : BaseState
         MatchManager.Instance.SetLocalPlayerBladeSlot(PlayerSaveDataManager.Instance.CurrentBlade);
         // No state switch happens here. The player blade is sent for slot 0 and the opponent for
         // slot 1.
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, playerBladeDescription), true);
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, cpuBladeDescription), true);
+        NetworkMessageManager.Instance.SendMessage(NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(0, playerBladeDescription), true);
+        NetworkMessageManager.Instance.SendMessage(NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(1, cpuBladeDescription), true);
     }
 
     void OnFadeOutForWBBA()
     {
         DialogManager.Instance.Hide("BladeSelectDialog", null);
         DialogManager.Instance.Hide("EnterWBBATournamentDialog", null);
-        GameStateManager.Instance.SwitchToState(StateType.BATTLE_MENU, 7);
+        GameStateManager.Instance.SwitchToState(StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_WBBA_OVERVIEW);
     }
 
     /// <summary>
@@ -114,33 +114,33 @@ public class BladeSelectState : BaseState
                 NextState(BaseState.StateType.CHOOSEOPPONENT, -1);
                 break;
             case BattleMenuModel.BattleMode.EXHIBITION_RECENT:
-                NextState(BaseState.StateType.BATTLE_MENU, 2);
+                NextState(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_EXHIBITION);
                 break;
             case BattleMenuModel.BattleMode.EXHIBITION_RANDOM:
-                NextState(BaseState.StateType.BATTLE_MENU, 2);
+                NextState(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_EXHIBITION);
                 break;
             case BattleMenuModel.BattleMode.CHALLENGE:
-                NextState(BaseState.StateType.BATTLE_MENU, 4);
+                NextState(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_CHALLENGES);
                 break;
             case BattleMenuModel.BattleMode.TRAINING:
-                NextState(BaseState.StateType.BATTLE_MENU, 5);
+                NextState(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_TRAINING);
                 break;
             case BattleMenuModel.BattleMode.MULTIPLAYER_HOST:
-                NextState(BaseState.StateType.BATTLE_MENU, 3);
+                NextState(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_HEAD_TO_HEAD);
                 break;
             case BattleMenuModel.BattleMode.MULTIPLAYER_RANDOM:
-                NextState(BaseState.StateType.BATTLE_MENU, 3);
+                NextState(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_HEAD_TO_HEAD);
                 break;
             case BattleMenuModel.BattleMode.MULTIPLAYER_GUEST:
                 // Modes that were answering a request refuse it before leaving.
                 ChatServer.Instance.RefuseRequest();
-                NextState(BaseState.StateType.BATTLE_MENU, 3);
+                NextState(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_HEAD_TO_HEAD);
                 break;
             case BattleMenuModel.BattleMode.WBBA:
-                NextState(BaseState.StateType.BATTLE_MENU, 6);
+                NextState(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_WBBA);
                 break;
             case BattleMenuModel.BattleMode.LEAGUE_EXHIBITION:
-                NextState(StateType.BATTLE_LEAGUE, 2048);
+                NextState(StateType.BATTLE_LEAGUE, (int)BattleLeagueDialog.State.SelectDigitalExhibition);
                 break;
             case BattleMenuModel.BattleMode.LEAGUE_CHALLENGED:
                 ChatServer.Instance.RefuseRequest();
@@ -148,7 +148,7 @@ public class BladeSelectState : BaseState
                 break;
             case BattleMenuModel.BattleMode.LEAGUE_CHALLENGER:
                 ChatServer.Instance.SetCurrentStatus(FriendStatus.Online);
-                NextState(StateType.BATTLE_LEAGUE, 64);
+                NextState(StateType.BATTLE_LEAGUE, (int)BattleLeagueDialog.State.SelectDigitalGame);
                 break;
             default:
                 break;
