@@ -40,8 +40,8 @@ public class AvatarTrackResultsDetails : MonoBehaviour {
 		xpRewardText.text = "+" + results.experience.ToString("#,##0");
 
 
-        int multiplayerPointReward = BeymasterManager.Instance.GetBattlePointReward(true);
-        int exhibitionPointReward = BeymasterManager.Instance.GetBattlePointReward(false);
+        int winPointReward = BeymasterManager.Instance.GetBattlePointReward(true);
+        int lossPointReward = BeymasterManager.Instance.GetBattlePointReward(false);
 
         int numWins = results.wins;
         // Every battle not won counts as a loss out of a fixed 10, the same count the results
@@ -50,7 +50,7 @@ public class AvatarTrackResultsDetails : MonoBehaviour {
 
         // Wins earn GetBattlePointReward(true) and losses GetBattlePointReward(false). For
         // example, 7 wins at 30 and 3 losses at 10 give 210 + 30 = 240.
-        beymasterPointReward = (multiplayerPointReward * results.wins) + (exhibitionPointReward * numLosses);
+        beymasterPointReward = (winPointReward * results.wins) + (lossPointReward * numLosses);
 
         beymasterPointsRewardText.text = "+" + (beymasterPointReward).ToString("#,##0");
 
