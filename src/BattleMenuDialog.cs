@@ -65,13 +65,13 @@ public class BattleMenuDialog : DialogController
         // The observer is added before this assignment so a change event from it reaches
         // OnMenuChange. A Parameter of -1 opens the main menu; any other value is cast straight to
         // MenuType and must be a valid member.
-        if ((int)Parameter == -1)
+        if (Parameter == -1)
         {
             model.Menu = BattleMenuModel.MenuType.MENU_MAIN;
         }
         else
         {
-            model.Menu = (BattleMenuModel.MenuType)((int)Parameter);
+            model.Menu = (BattleMenuModel.MenuType)Parameter;
         }
         
         // Setup the Battle Mode
@@ -115,7 +115,7 @@ public class BattleMenuDialog : DialogController
         switch(model.Menu)
         {
             case BattleMenuModel.MenuType.MENU_MAIN:
-                if(GameStateManager.Instance.PreviousState == 0)
+                if(GameStateManager.Instance.PreviousState == BaseState.StateType.BLADESELECTOR)
                 {
                     GameStateManager.Instance.GoBack();
                 }
@@ -148,7 +148,7 @@ public class BattleMenuDialog : DialogController
                 NetworkConnectionManager.Instance.Disconnect();
                 if(BattleMenuModel.Instance.Mode == BattleMenuModel.BattleMode.LEAGUE_CHALLENGER)
                 {
-                    GameStateManager.Instance.SwitchToState(BaseState.StateType.BATTLE_LEAGUE, 64);
+                    GameStateManager.Instance.SwitchToState(BaseState.StateType.BATTLE_LEAGUE, (int)BattleLeagueDialog.State.SelectDigitalGame);
                 }
                 else
                 {
