@@ -59,46 +59,46 @@ public class SinglePlayerSetupState : BaseState
         // The title has cleared its blades, so the levels come from the saved current blade.
         BladeDescription blade = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
         // Opponent part levels start from the local blade's own part levels.
-        int num = blade.TopLevel;
-        int num2 = blade.MiddleLevel;
-        int num3 = blade.BottomLevel;
+        int topLevel = blade.TopLevel;
+        int middleLevel = blade.MiddleLevel;
+        int bottomLevel = blade.BottomLevel;
         // Each part is rolled on its own: 0.9 or more adds 2 (10%), 0.75 to 0.9 adds 1 (15%),
         // otherwise unchanged. Example: local level 3 gives 3, 4 or 5 at 75/15/10%. No upper cap
         // is applied here.
         float value = UnityEngine.Random.value;
         if (value >= 0.9F)
         {
-            num += 2;
+            topLevel += 2;
         }
         else
         {
             if (value >= 0.75F)
             {
-                num++;
+                topLevel++;
             }
         }
         value = UnityEngine.Random.value;
         if (value >= 0.9F)
         {
-            num2 += 2;
+            middleLevel += 2;
         }
         else
         {
             if (value >= 0.75F)
             {
-                num2++;
+                middleLevel++;
             }
         }
         value = UnityEngine.Random.value;
         if (value >= 0.9F)
         {
-            num3 += 2;
+            bottomLevel += 2;
         }
         else
         {
             if (value >= 0.75F)
             {
-                num3++;
+                bottomLevel++;
             }
         }
         Resources.UnloadUnusedAssets();
@@ -107,7 +107,7 @@ public class SinglePlayerSetupState : BaseState
         // battle once both exist, so no state switch happens here.
         MatchManager.Instance.SetLocalPlayerBladeSlot(PlayerSaveDataManager.Instance.CurrentBlade);
         NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, blade), true);
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, randomTopId, randomMiddleId, randomBottomId, num, num2, num3), true);
+        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, randomTopId, randomMiddleId, randomBottomId, topLevel, middleLevel, bottomLevel), true);
     }
 
     public void FadeOutForGoBack()
