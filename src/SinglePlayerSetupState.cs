@@ -106,8 +106,8 @@ public class SinglePlayerSetupState : BaseState
         // The player's blade is sent as slot 0 and the opponent as slot 1; BladeManager starts the
         // battle once both exist, so no state switch happens here.
         MatchManager.Instance.SetLocalPlayerBladeSlot(PlayerSaveDataManager.Instance.CurrentBlade);
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, blade), true);
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, randomTopId, randomMiddleId, randomBottomId, topLevel, middleLevel, bottomLevel), true);
+        NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.CREATE_BLADE, new CreateBladeMessage(0, blade), true);
+        NetworkMessageManager.Instance.SendMessage((int)NetworkMessageType.CREATE_BLADE, new CreateBladeMessage(1, randomTopId, randomMiddleId, randomBottomId, topLevel, middleLevel, bottomLevel), true);
     }
 
     public void FadeOutForGoBack()
