@@ -37,7 +37,7 @@ public class GameStateManager
     {
         // There are 30 slots indexed by StateType, so every value stored here must be below 30.
         // Slots left unfilled stay null and are rejected by HandleStateChangeMessage.
-        mStates = new BaseState[30];
+        mStates = new BaseState[(int)BaseState.StateType.NUMSTATES];
         mStates[(int)BaseState.StateType.BLADESELECTOR] = new BladeSelectorState();
         // Each state is told its own enum value, which is read back as Type for duplicate checks
         // and PreviousState.
