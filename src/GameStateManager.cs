@@ -235,7 +235,7 @@ public class GameStateManager
     {
         var scm = (StateChangeMessage)message;
 
-        int stateIndex = (int)scm.mState;
+        int stateIndex = scm.mState;
         // Values outside the array, or naming an empty slot, are dropped, so a bad index from a
         // peer cannot throw here.
         if (mStates == null || stateIndex < 0 || stateIndex >= mStates.Length || mStates[stateIndex] == null)
