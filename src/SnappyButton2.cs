@@ -291,7 +291,7 @@ public class SnappyButton2 : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 			return;
 		}
 
-		_clickDelay = 0.5f;		
+		_clickDelay = CLICK_DELAY;		
 
 		if(OnClick != null)
 		{
