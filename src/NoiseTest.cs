@@ -34,12 +34,12 @@ public class NoiseTest : MonoBehaviour
     /// </summary>
     void CalcNoise()
     {
-        for (float width = 0.0F; width < noiseTex.height; width++)
+        for (float row = 0.0F; row < noiseTex.height; row++)
         {
-            for (float height = 0.0F; height < noiseTex.width; height++)
+            for (float column = 0.0F; column < noiseTex.width; column++)
             {
-                var sample = FractionalBrownianMotion.Sample(height, width, scale, octaves, 0.5f, 2f, absoluteValue, false, power);
-                pix[(int)(width * noiseTex.width + height)] = new Color(sample, sample, sample);
+                var sample = FractionalBrownianMotion.Sample(column, row, scale, octaves, 0.5f, 2f, absoluteValue, false, power);
+                pix[(int)(row * noiseTex.width + column)] = new Color(sample, sample, sample);
             }
         }
 
