@@ -1,5 +1,5 @@
 /// <summary>
-/// Per-platform start-up and per-step hook. The stand-in platform has no services of its own, so
+/// Per-platform start-up and per-step hook. This platform has no services of its own, so
 /// both do nothing.
 /// </summary>
 public static class PlatformCore
