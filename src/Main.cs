@@ -222,8 +222,8 @@ public class Main : MonoBehaviour {
 
 				// Timing and network always advance by the fixed 0.02. The systems below take
 				// whatever delta TimingManager reports.
-				TimingManager.Instance.Update(0.02f);
-				NetworkConnectionManager.Instance.Update(0.02f);
+				TimingManager.Instance.Update(TimingManager.kFixedUpdateTime);
+				NetworkConnectionManager.Instance.Update(TimingManager.kFixedUpdateTime);
 				GameStateManager.Instance.Update(TimingManager.Instance.GetFixedUpdateDeltaTime());
 				AIBrain.Instance.Update(TimingManager.Instance.GetFixedUpdateDeltaTime());
 				BladeManager.Instance.Update(TimingManager.Instance.GetFixedUpdateDeltaTime());
@@ -236,15 +236,15 @@ public class Main : MonoBehaviour {
 				ProjectileManager.Instance.EndUpdate();
 				PowerUpManager.Instance.EndUpdate();
 
-				mFixedUpdateTime -= 0.02f;
+				mFixedUpdateTime -= TimingManager.kFixedUpdateTime;
 
-				PlatformCore.UpdateCore(0.02f);
-				CameraManager.Instance.Update(0.02f);
+				PlatformCore.UpdateCore(TimingManager.kFixedUpdateTime);
+				CameraManager.Instance.Update(TimingManager.kFixedUpdateTime);
 
 				NetworkVariableManager.Instance.CleanOldFrames();
 			}
 			// Gives a value in (0, 1]. With -0.007 left over, it is (0.02 - 0.007) / 0.02 = 0.65.
-			var interpolationPercent = (0.02f + mFixedUpdateTime) / 0.02f;
+			var interpolationPercent = (TimingManager.kFixedUpdateTime + mFixedUpdateTime) / TimingManager.kFixedUpdateTime;
 			BladeManager.Instance.SetInterpolatedPos(interpolationPercent);
 			ProjectileManager.Instance.SetInterpolatedPos(interpolationPercent);
 			PowerUpManager.Instance.SetInterpolatedPos(interpolationPercent);
