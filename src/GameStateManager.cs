@@ -37,7 +37,7 @@ public class GameStateManager
     {
         // There are 30 slots indexed by StateType, so every value stored here must be below 30.
         // Slots left unfilled stay null and are rejected by HandleStateChangeMessage.
-        mStates = new BaseState[30];
+        mStates = new BaseState[(int)BaseState.StateType.NUMSTATES];
         mStates[(int)BaseState.StateType.BLADESELECTOR] = new BladeSelectorState();
         // Each state is told its own enum value, which is read back as Type for duplicate checks
         // and PreviousState.
@@ -235,7 +235,7 @@ public class GameStateManager
     {
         var scm = (StateChangeMessage)message;
 
-        int stateIndex = (int)scm.mState;
+        int stateIndex = scm.mState;
         // Values outside the array, or naming an empty slot, are dropped, so a bad index from a
         // peer cannot throw here.
         if (mStates == null || stateIndex < 0 || stateIndex >= mStates.Length || mStates[stateIndex] == null)
