@@ -61,10 +61,10 @@ public class Tournament
     /// </summary>
     public int GetExperience(int place)
     {
-        int num = GetRawExperience(place);
-        int num2 = num / 20;
-        int num3 = 5 - PlayerSaveDataManager.Instance.GetBladeSlotTopPartLevel(PlayerSaveDataManager.Instance.CurrentBlade);
-        return num - num3 * num2;
+        int rawExperience = GetRawExperience(place);
+        int step = rawExperience / 20;
+        int levelsBelowFive = 5 - PlayerSaveDataManager.Instance.GetBladeSlotTopPartLevel(PlayerSaveDataManager.Instance.CurrentBlade);
+        return rawExperience - levelsBelowFive * step;
     }
 
     /// <summary>
@@ -105,10 +105,10 @@ public class Tournament
     /// </summary>
     public int GetPoints(int place)
     {
-        int num = GetRawPoints(place);
-        int num2 = num / 20;
-        int num3 = 5 - PlayerSaveDataManager.Instance.GetBladeSlotTopPartLevel(PlayerSaveDataManager.Instance.CurrentBlade);
-        return num - num3 * num2;
+        int rawPoints = GetRawPoints(place);
+        int step = rawPoints / 20;
+        int levelsBelowFive = 5 - PlayerSaveDataManager.Instance.GetBladeSlotTopPartLevel(PlayerSaveDataManager.Instance.CurrentBlade);
+        return rawPoints - levelsBelowFive * step;
     }
 
     private int GetRawPoints(int place)
@@ -144,32 +144,32 @@ public class Tournament
     {
         // The title leads with the boss's top-part name. Restrictions other than Level and
         // BladeType add no middle segment.
-        string text = BladeManager.Instance.GetTopPartName(boss.Top.ObjectName).ToUpper();
+        string title = BladeManager.Instance.GetTopPartName(boss.Top.ObjectName).ToUpper();
         switch (restriction)
         {
             case TournamentManager.RestrictionType.Level:
-                text = text + separator + "LEVEL " + requiredLevel;
+                title = title + separator + "LEVEL " + requiredLevel;
                 break;
             case TournamentManager.RestrictionType.BladeType:
                 switch (requiredType)
                 {
                     case Ability.AbilityType.ATTACK:
-                        text = text + separator + "ATTACK";
+                        title = title + separator + "ATTACK";
                         break;
                     case Ability.AbilityType.DEFEND:
-                        text = text + separator + "DEFENSE";
+                        title = title + separator + "DEFENSE";
                         break;
                     case Ability.AbilityType.STAMINA:
-                        text = text + separator + "STAMINA";
+                        title = title + separator + "STAMINA";
                         break;
                     default:
-                        text = text + separator + "BALANCE";
+                        title = title + separator + "BALANCE";
                         break;
                 }
                 break;
         }
-        text = text + separator + TournamentManager.Instance.GetNameVariant(nameVariant);
-        return text;
+        title = title + separator + TournamentManager.Instance.GetNameVariant(nameVariant);
+        return title;
     }
 
     public string GenerateRequirementDescription()
@@ -238,24 +238,24 @@ public class Tournament
     /// </summary>
     public BladeDescription[] GetOpponents(int level)
     {
-        BladeDescription[] array = new BladeDescription[opponents.Length + 1];
+        BladeDescription[] leveled = new BladeDescription[opponents.Length + 1];
         for (int i = 0; i < opponents.Length; i++)
         {
-            int num = level;
+            int opponentLevel = level;
             if (i == 0)
             {
-                num--;
+                opponentLevel--;
             }
             if (i >= 3)
             {
-                num++;
+                opponentLevel++;
             }
-            num = Mathf.Max(1, num);
-            array[i] = opponents[i].ChangeLevel(num, level);
+            opponentLevel = Mathf.Max(1, opponentLevel);
+            leveled[i] = opponents[i].ChangeLevel(opponentLevel, level);
         }
         // The boss's second level argument moves to level + 1 only with 5 or more opponents.
-        array[opponents.Length] = boss.ChangeLevel(level + 1, (opponents.Length < 5) ? level : (level + 1));
-        return array;
+        leveled[opponents.Length] = boss.ChangeLevel(level + 1, (opponents.Length < 5) ? level : (level + 1));
+        return leveled;
     }
 
     public void Save(SaveLoadManager.SaveLoadRecord record)
@@ -287,10 +287,10 @@ public class Tournament
 
     public void Load(SaveLoadManager.SaveLoadRecord record)
     {
-        SaveLoadManager.SaveLoadField saveLoadField = record.GetSaveLoadField("Id", true);
-        if (saveLoadField != null)
+        SaveLoadManager.SaveLoadField idField = record.GetSaveLoadField("Id", true);
+        if (idField != null)
         {
-            id = saveLoadField.Integer;
+            id = idField.Integer;
         }
         completed = record.GetSaveLoadField("Completed", true).Boolean;
         nameVariant = record.GetSaveLoadField("NameVariant", true).Integer;

@@ -85,28 +85,28 @@ public class TournamentManager
             // The integer max is exclusive, so this yields Level, BladeType or Spirit.
             tournament.restriction = (RestrictionType)UnityEngine.Random.Range(1, 4);
         }
-        List<string> list = new List<string>();
-        int num = 0;
+        List<string> ownedSpirits = new List<string>();
+        int bestLevel = 0;
         // Collects the spirits the player owns and the highest top-part level across all slots.
         // With no slots the level stays 0, and the later range of 1 to 1 yields 1.
         for (int i = 0; i < PlayerSaveDataManager.Instance.mBladeSlots.Count; i++)
         {
             string partName = BladeManager.Instance.GetBladeTop(PlayerSaveDataManager.Instance.GetBladeSlot(i).mTop).PartName;
-            list.Add(partName);
-            num = Mathf.Max(PlayerSaveDataManager.Instance.GetBladeSlotTopPartLevel(i), num);
+            ownedSpirits.Add(partName);
+            bestLevel = Mathf.Max(PlayerSaveDataManager.Instance.GetBladeSlotTopPartLevel(i), bestLevel);
         }
-        List<string> list2 = new List<string>();
+        List<string> unownedSpirits = new List<string>();
         for (int j = 0; j < BladeManager.Instance.GetNumBladeTops(); j++)
         {
-            string partName2 = BladeManager.Instance.GetBladeTop(j).PartName;
-            if (!list.Contains(partName2))
+            string partName = BladeManager.Instance.GetBladeTop(j).PartName;
+            if (!ownedSpirits.Contains(partName))
             {
-                list2.Add(partName2);
+                unownedSpirits.Add(partName);
             }
         }
-        int num2 = UnityEngine.Random.Range(1, num + 1);
+        int level = UnityEngine.Random.Range(1, bestLevel + 1);
         // When the best owned level is 1, an available Level restriction is swapped for BladeType.
-        if (available && num == 1 && tournament.restriction == RestrictionType.Level)
+        if (available && bestLevel == 1 && tournament.restriction == RestrictionType.Level)
         {
             tournament.restriction = RestrictionType.BladeType;
         }
@@ -115,8 +115,8 @@ public class TournamentManager
             case RestrictionType.Level:
                 // Available: a random level the player already has. Otherwise one above the best
                 // owned, capped at 5.
-                num2 = ((!available) ? Mathf.Min(5, num + 1) : num2);
-                tournament.requiredLevel = num2;
+                level = ((!available) ? Mathf.Min(5, bestLevel + 1) : level);
+                tournament.requiredLevel = level;
                 break;
             case RestrictionType.BladeType:
                 tournament.requiredType = (Ability.AbilityType)UnityEngine.Random.Range(1, 5);
@@ -124,18 +124,18 @@ public class TournamentManager
             case RestrictionType.Spirit:
                 // An unavailable spirit challenge names a spirit the player does not own, falling
                 // back to owned ones when none are left; with none owned, any spirit is named.
-                List<string> list3 = ((!available && list2.Count > 0) || list.Count == 0) ? list2 : list;
-                tournament.requiredSpirit = list3[UnityEngine.Random.Range(0, list3.Count)];
+                List<string> candidates = ((!available && unownedSpirits.Count > 0) || ownedSpirits.Count == 0) ? unownedSpirits : ownedSpirits;
+                tournament.requiredSpirit = candidates[UnityEngine.Random.Range(0, candidates.Count)];
                 break;
         }
         // The boss and all opponents are generated at this level.
-        tournament.boss = BladeManager.Instance.GetRandomBlade(num2);
+        tournament.boss = BladeManager.Instance.GetRandomBlade(level);
         // Weekly has 4 opponents; others get 2 or 3 because the max is exclusive.
         tournament.opponents = new BladeDescription[(!weekly) ? UnityEngine.Random.Range(2, 4) : 4];
         tournament.nameVariant = UnityEngine.Random.Range(0, namePool.Length);
         for (int k = 0; k < tournament.opponents.Length; k++)
         {
-            tournament.opponents[k] = BladeManager.Instance.GetRandomBlade(num2);
+            tournament.opponents[k] = BladeManager.Instance.GetRandomBlade(level);
         }
         return tournament;
     }
@@ -171,12 +171,12 @@ public class TournamentManager
     public void MarkTournamentComplete(int id)
     {
         // Id 0 refers to the weekly tournament; any other id refers to a challenge slot.
-        string text = (id != 0) ? ("Challenge" + id) : "WeeklyTournament";
-        Tournament tournament = PlayerSaveDataManager.Instance.LoadTournament(text);
+        string recordName = (id != 0) ? ("Challenge" + id) : "WeeklyTournament";
+        Tournament tournament = PlayerSaveDataManager.Instance.LoadTournament(recordName);
         if (tournament != null)
         {
             tournament.completed = true;
-            PlayerSaveDataManager.Instance.SaveTournament(text, tournament);
+            PlayerSaveDataManager.Instance.SaveTournament(recordName, tournament);
             PlayerSaveDataManager.Instance.SavePlayerData(false);
         }
     }

@@ -41,11 +41,11 @@ public class TournamentProgressState : BaseState
         BladeManager.Instance.ClearBlades();
         AIBrain.Instance.StopMatch();
         MatchManager.Instance.NewMatch();
-        BladeDescription bladeDescription = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
-        BladeDescription bladeDescription2 = MatchManager.Instance.GetTournamentOpponent();
+        BladeDescription playerBlade = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
+        BladeDescription opponentBlade = MatchManager.Instance.GetTournamentOpponent();
         // The local blade goes to slot 0 and the tournament opponent to slot 1.
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, bladeDescription), true);
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, bladeDescription2), true);
+        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, playerBlade), true);
+        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, opponentBlade), true);
     }
 
     public override void EndState()

@@ -36,10 +36,10 @@ public class TournamentResultsState : BaseState
         localBlade.Attributes.SetHitPoints(0.05F);
         CameraManager.Instance.SetCamera(BaseCamera.CameraType.LOOKAT, null, null, 0F, new Vector3(0F, 0F, 0F), new Vector3(0F, 0F, 0F));
         DialogManager.Instance.Show("TournamentResultsDialog", null, -1);
-        GameObject gameObject = Resources.Load("Scenes/TournamentResultsScene") as GameObject;
+        GameObject trophyScenePrefab = Resources.Load("Scenes/TournamentResultsScene") as GameObject;
         MusicManager.Instance.Play("Theme_General", true);
-        GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-        trophyScene = gameObject2.GetComponent<TournamentResultsScene>();
+        GameObject trophySceneObject = UnityEngine.Object.Instantiate<GameObject>(trophyScenePrefab);
+        trophyScene = trophySceneObject.GetComponent<TournamentResultsScene>();
         trophyScene.Init();
         trophyScene.Open();
     }
@@ -50,9 +50,9 @@ public class TournamentResultsState : BaseState
         BeyBlade localBlade = BladeManager.Instance.GetLocalBlade();
         localBlade.gameObject.SetActive(true);
         MatchResultModel.Instance.Init(false);
-        GameObject gameObject = Resources.Load("Scenes/MatchResults") as GameObject;
-        GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-        scene = gameObject2.GetComponent<MatchResultsScreen>();
+        GameObject resultsPrefab = Resources.Load("Scenes/MatchResults") as GameObject;
+        GameObject resultsObject = UnityEngine.Object.Instantiate<GameObject>(resultsPrefab);
+        scene = resultsObject.GetComponent<MatchResultsScreen>();
         MatchResultModel.Instance.results = scene;
         scene.Init();
         scene.Open();
