@@ -213,8 +213,8 @@ public class BattleLeagueToyBattler : MonoBehaviour
 		{
 			_finalScores.gameObject.SetActive(true);
 			// One result per placed player.
-			BattleLeagueScoreboard.CustomResult[] arr = new BattleLeagueScoreboard.CustomResult[_tournament.PlayerPlacement.Count];
-			for (int i = 0; i < arr.Length; i++)
+			BattleLeagueScoreboard.CustomResult[] results = new BattleLeagueScoreboard.CustomResult[_tournament.PlayerPlacement.Count];
+			for (int i = 0; i < results.Length; i++)
 			{
 				int place = -1;
 				// Points scale with bracket size. With 8 players, maxScore is 1600: first gets
@@ -238,10 +238,10 @@ public class BattleLeagueToyBattler : MonoBehaviour
 					place = 3;
 					break;
 				}
-				arr[i] = new BattleLeagueScoreboard.CustomResult(_tournament.PlayerPlacement[i], score, place);
+				results[i] = new BattleLeagueScoreboard.CustomResult(_tournament.PlayerPlacement[i], score, place);
 			}
-			BuildNewScores(arr);
-			_finalScores.LoadResults(arr);
+			BuildNewScores(results);
+			_finalScores.LoadResults(results);
 			AnalyticsManager.Instance.RecordLeagueToyTournament(BattleLeagueDialog.CurrentLeagueSlotId, _tournament.PlayerPlacement.Count);
 		}
 		else
@@ -434,37 +434,37 @@ public class BattleLeagueToyBattler : MonoBehaviour
 			}
 			// These counts tally finishes from both sides across the rounds still on the stack.
 			// Undone rounds have already been popped, and empty finishes match no case.
-			int aCount = 0;
-			int dCount = 0;
-			int bCount = 0;
+			int survivorFinishes = 0;
+			int ringOuts = 0;
+			int bursts = 0;
 			foreach (Round round in _rounds)
 			{
 				switch (round.LeftFinish)
 				{
 				case "Survivor":
-					aCount++;
+					survivorFinishes++;
 					break;
 				case "RingOut":
-					dCount++;
+					ringOuts++;
 					break;
 				case "Burst":
-					bCount++;
+					bursts++;
 					break;
 				}
 				switch (round.RightFinish)
 				{
 				case "Survivor":
-					aCount++;
+					survivorFinishes++;
 					break;
 				case "RingOut":
-					dCount++;
+					ringOuts++;
 					break;
 				case "Burst":
-					bCount++;
+					bursts++;
 					break;
 				}
 			}
-			AnalyticsManager.Instance.RecordLeagueToyHeadToHead(BattleLeagueDialog.CurrentLeagueSlotId, _isTournament, _rounds.Count, aCount, dCount, bCount);
+			AnalyticsManager.Instance.RecordLeagueToyHeadToHead(BattleLeagueDialog.CurrentLeagueSlotId, _isTournament, _rounds.Count, survivorFinishes, ringOuts, bursts);
 			return true;
 		}
 		return false;
