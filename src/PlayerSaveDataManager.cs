@@ -3248,9 +3248,9 @@ public class PlayerSaveDataManager
 
 			if (!forBackup)
 			{
-				SaveLoadManager.SaveLoadField field2 = record.GetSaveLoadField("BattleRecords", true);
+				SaveLoadManager.SaveLoadField battlesField = record.GetSaveLoadField("BattleRecords", true);
 				
-				System.IO.BinaryWriter writer = field2.BeginStreamWrite();
+				System.IO.BinaryWriter writer = battlesField.BeginStreamWrite();
 				
 				if (mBattles != null && mBattles.Count > 0)
 				{
@@ -3267,11 +3267,11 @@ public class PlayerSaveDataManager
 					writer.Write((byte)0);
 				}
 				
-				field2.EndStreamWrite(writer);
+				battlesField.EndStreamWrite(writer);
 				
-				field2 = record.GetSaveLoadField("SpiritBattleRecords", true);
+				battlesField = record.GetSaveLoadField("SpiritBattleRecords", true);
 				
-				writer = field2.BeginStreamWrite();
+				writer = battlesField.BeginStreamWrite();
 				
 				if (mSpiritBattles != null && mSpiritBattles.Count > 0)
 				{
@@ -3286,7 +3286,7 @@ public class PlayerSaveDataManager
 					writer.Write((byte)0);
 				}
 				
-				field2.EndStreamWrite(writer);
+				battlesField.EndStreamWrite(writer);
 			}
         }
 
@@ -3397,11 +3397,11 @@ public class PlayerSaveDataManager
 				mWasScanned = field.Boolean;
 			}
 			
-			SaveLoadManager.SaveLoadField field2 = record.GetSaveLoadField("BattleRecords", false);
+			SaveLoadManager.SaveLoadField battlesField = record.GetSaveLoadField("BattleRecords", false);
 			
-			if (field2 != null)
+			if (battlesField != null)
 			{
-				System.IO.BinaryReader reader = field2.BeginStreamRead();
+				System.IO.BinaryReader reader = battlesField.BeginStreamRead();
 
 				int count = reader.ReadByte();
 
@@ -3416,11 +3416,11 @@ public class PlayerSaveDataManager
                 }
 			}
 			
-			field2 = record.GetSaveLoadField("SpiritBattleRecords", false);
+			battlesField = record.GetSaveLoadField("SpiritBattleRecords", false);
 			
-			if (field2 != null)
+			if (battlesField != null)
 			{
-				System.IO.BinaryReader reader = field2.BeginStreamRead();
+				System.IO.BinaryReader reader = battlesField.BeginStreamRead();
 				
 				int count = reader.ReadByte();
 				
