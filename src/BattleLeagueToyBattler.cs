@@ -108,15 +108,13 @@ public class BattleLeagueToyBattler : MonoBehaviour
 	public void BeginMatch(ProfileInfo left, ProfileInfo right)
 	{
 		_newScores = null;
-		GameObject[] tournamentItems = _tournamentItems;
-		for (int i = 0; i < tournamentItems.Length; i++)
+		for (int i = 0; i < _tournamentItems.Length; i++)
 		{
-			tournamentItems[i].SetActive(false);
+			_tournamentItems[i].SetActive(false);
 		}
-		GameObject[] singleMatchItems = _singleMatchItems;
-		for (int j = 0; j < singleMatchItems.Length; j++)
+		for (int j = 0; j < _singleMatchItems.Length; j++)
 		{
-			singleMatchItems[j].SetActive(true);
+			_singleMatchItems[j].SetActive(true);
 		}
 		_vs.SetActive(false);
 		_battle.SetActive(false);
@@ -135,15 +133,13 @@ public class BattleLeagueToyBattler : MonoBehaviour
 	{
 		_newScores = null;
 
-		GameObject[] tournamentItems = _tournamentItems;
-		for (int i = 0; i < tournamentItems.Length; i++)
+		for (int i = 0; i < _tournamentItems.Length; i++)
 		{
-			tournamentItems[i].SetActive(true);
+			_tournamentItems[i].SetActive(true);
 		}
-		GameObject[] singleMatchItems = _singleMatchItems;
-		for (int j = 0; j < singleMatchItems.Length; j++)
+		for (int j = 0; j < _singleMatchItems.Length; j++)
 		{
-			singleMatchItems[j].SetActive(false);
+			_singleMatchItems[j].SetActive(false);
 		}
 		_isTournament = true;
 		_players = players;
@@ -561,8 +557,7 @@ public class BattleLeagueToyBattler : MonoBehaviour
 	private void BuildNewScores(BattleLeagueScoreboard.CustomResult[] results)
 	{
 		_newScores = new Dictionary<string, int>();
-		BattleLeagueScoreboard.CustomResult[] array = results;
-		foreach (BattleLeagueScoreboard.CustomResult result in array)
+		foreach (BattleLeagueScoreboard.CustomResult result in results)
 		{
 			// Zero scores are left out. Entries are keyed by built user name, so a repeated name
 			// keeps the later score.
