@@ -77,7 +77,7 @@ public class TournamentManager
         {
             // Expires at local midnight starting the next Sunday. Example: made on Wednesday (3),
             // it adds 4 days; made on Sunday (0), it adds 7, so it lasts a full week.
-            tournament.expires = new DateTime?(DateTime.Now.Date.AddDays((double)(7 - (int)DateTime.Now.DayOfWeek)));
+            tournament.expires = new DateTime?(DateTime.Now.Date.AddDays(7 - (int)DateTime.Now.DayOfWeek));
         }
         tournament.restriction = restrictionType;
         if (tournament.restriction == RestrictionType.None)

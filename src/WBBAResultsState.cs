@@ -13,7 +13,7 @@ public class WBBAResultsState : BaseState {
 
     MusicManager.Instance.Play("Theme_General", true);
 
-    GameObject backgroundSceneAsset = (GameObject)GameObject.Instantiate(ResultsScenePrefab);
+    GameObject backgroundSceneAsset = GameObject.Instantiate(ResultsScenePrefab);
     backgroundScene = backgroundSceneAsset.GetComponent<TournamentResultsScene>();
     backgroundScene.Init();
     backgroundScene.Open();
