@@ -76,8 +76,8 @@ public class BattleMenuWBBAOverview : BattleMenu {
             AIBrain.Instance.StopMatch();
             MatchManager.Instance.NewMatch();
             MatchManager.Instance.SetLocalPlayerBladeSlot(save.CurrentBlade);
-            NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, model.PlayerBladeDescription), true);
-            NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, model.OpponentBladeDescription), true);
+            NetworkMessageManager.Instance.SendMessage(NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(0, model.PlayerBladeDescription), true);
+            NetworkMessageManager.Instance.SendMessage(NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(1, model.OpponentBladeDescription), true);
         });
     }
 }

@@ -44,8 +44,8 @@ public class TournamentProgressState : BaseState
         BladeDescription playerBlade = PlayerSaveDataManager.Instance.GetBladeDescription(PlayerSaveDataManager.Instance.CurrentBlade);
         BladeDescription opponentBlade = MatchManager.Instance.GetTournamentOpponent();
         // The local blade goes to slot 0 and the tournament opponent to slot 1.
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, playerBlade), true);
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, opponentBlade), true);
+        NetworkMessageManager.Instance.SendMessage(NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(0, playerBlade), true);
+        NetworkMessageManager.Instance.SendMessage(NetworkMessageIDs.ID.CREATE_BLADE, new CreateBladeMessage(1, opponentBlade), true);
     }
 
     public override void EndState()
