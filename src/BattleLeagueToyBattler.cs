@@ -537,16 +537,16 @@ public class BattleLeagueToyBattler : MonoBehaviour
 				// players 150 and place 1.
 				results = new BattleLeagueScoreboard.CustomResult[2]
 				{
-					new BattleLeagueScoreboard.CustomResult(profile, 300, 1),
-					new BattleLeagueScoreboard.CustomResult(loser, 60, 2)
+					new BattleLeagueScoreboard.CustomResult(profile, BattleLeagueDigitalResults.kWinPoints, 1),
+					new BattleLeagueScoreboard.CustomResult(loser, BattleLeagueDigitalResults.kLossPoints, 2)
 				};
 			}
 			else
 			{
 				results = new BattleLeagueScoreboard.CustomResult[2]
 				{
-					new BattleLeagueScoreboard.CustomResult(_leftPlayer, 150, 1),
-					new BattleLeagueScoreboard.CustomResult(_rightPlayer, 150, 1)
+					new BattleLeagueScoreboard.CustomResult(_leftPlayer, BattleLeagueDigitalResults.kDrawPoints, 1),
+					new BattleLeagueScoreboard.CustomResult(_rightPlayer, BattleLeagueDigitalResults.kDrawPoints, 1)
 				};
 			}
 			BuildNewScores(results);
