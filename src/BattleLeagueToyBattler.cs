@@ -108,15 +108,13 @@ public class BattleLeagueToyBattler : MonoBehaviour
 	public void BeginMatch(ProfileInfo left, ProfileInfo right)
 	{
 		_newScores = null;
-		GameObject[] tournamentItems = _tournamentItems;
-		for (int i = 0; i < tournamentItems.Length; i++)
+		for (int i = 0; i < _tournamentItems.Length; i++)
 		{
-			tournamentItems[i].SetActive(false);
+			_tournamentItems[i].SetActive(false);
 		}
-		GameObject[] singleMatchItems = _singleMatchItems;
-		for (int j = 0; j < singleMatchItems.Length; j++)
+		for (int j = 0; j < _singleMatchItems.Length; j++)
 		{
-			singleMatchItems[j].SetActive(true);
+			_singleMatchItems[j].SetActive(true);
 		}
 		_vs.SetActive(false);
 		_battle.SetActive(false);
@@ -135,15 +133,13 @@ public class BattleLeagueToyBattler : MonoBehaviour
 	{
 		_newScores = null;
 
-		GameObject[] tournamentItems = _tournamentItems;
-		for (int i = 0; i < tournamentItems.Length; i++)
+		for (int i = 0; i < _tournamentItems.Length; i++)
 		{
-			tournamentItems[i].SetActive(true);
+			_tournamentItems[i].SetActive(true);
 		}
-		GameObject[] singleMatchItems = _singleMatchItems;
-		for (int j = 0; j < singleMatchItems.Length; j++)
+		for (int j = 0; j < _singleMatchItems.Length; j++)
 		{
-			singleMatchItems[j].SetActive(false);
+			_singleMatchItems[j].SetActive(false);
 		}
 		_isTournament = true;
 		_players = players;
@@ -213,8 +209,8 @@ public class BattleLeagueToyBattler : MonoBehaviour
 		{
 			_finalScores.gameObject.SetActive(true);
 			// One result per placed player.
-			BattleLeagueScoreboard.CustomResult[] arr = new BattleLeagueScoreboard.CustomResult[_tournament.PlayerPlacement.Count];
-			for (int i = 0; i < arr.Length; i++)
+			BattleLeagueScoreboard.CustomResult[] results = new BattleLeagueScoreboard.CustomResult[_tournament.PlayerPlacement.Count];
+			for (int i = 0; i < results.Length; i++)
 			{
 				int place = -1;
 				// Points scale with bracket size. With 8 players, maxScore is 1600: first gets
@@ -238,10 +234,10 @@ public class BattleLeagueToyBattler : MonoBehaviour
 					place = 3;
 					break;
 				}
-				arr[i] = new BattleLeagueScoreboard.CustomResult(_tournament.PlayerPlacement[i], score, place);
+				results[i] = new BattleLeagueScoreboard.CustomResult(_tournament.PlayerPlacement[i], score, place);
 			}
-			BuildNewScores(arr);
-			_finalScores.LoadResults(arr);
+			BuildNewScores(results);
+			_finalScores.LoadResults(results);
 			AnalyticsManager.Instance.RecordLeagueToyTournament(BattleLeagueDialog.CurrentLeagueSlotId, _tournament.PlayerPlacement.Count);
 		}
 		else
@@ -434,37 +430,37 @@ public class BattleLeagueToyBattler : MonoBehaviour
 			}
 			// These counts tally finishes from both sides across the rounds still on the stack.
 			// Undone rounds have already been popped, and empty finishes match no case.
-			int aCount = 0;
-			int dCount = 0;
-			int bCount = 0;
+			int survivorFinishes = 0;
+			int ringOuts = 0;
+			int bursts = 0;
 			foreach (Round round in _rounds)
 			{
 				switch (round.LeftFinish)
 				{
 				case "Survivor":
-					aCount++;
+					survivorFinishes++;
 					break;
 				case "RingOut":
-					dCount++;
+					ringOuts++;
 					break;
 				case "Burst":
-					bCount++;
+					bursts++;
 					break;
 				}
 				switch (round.RightFinish)
 				{
 				case "Survivor":
-					aCount++;
+					survivorFinishes++;
 					break;
 				case "RingOut":
-					dCount++;
+					ringOuts++;
 					break;
 				case "Burst":
-					bCount++;
+					bursts++;
 					break;
 				}
 			}
-			AnalyticsManager.Instance.RecordLeagueToyHeadToHead(BattleLeagueDialog.CurrentLeagueSlotId, _isTournament, _rounds.Count, aCount, dCount, bCount);
+			AnalyticsManager.Instance.RecordLeagueToyHeadToHead(BattleLeagueDialog.CurrentLeagueSlotId, _isTournament, _rounds.Count, survivorFinishes, ringOuts, bursts);
 			return true;
 		}
 		return false;
@@ -541,16 +537,16 @@ public class BattleLeagueToyBattler : MonoBehaviour
 				// players 150 and place 1.
 				results = new BattleLeagueScoreboard.CustomResult[2]
 				{
-					new BattleLeagueScoreboard.CustomResult(profile, 300, 1),
-					new BattleLeagueScoreboard.CustomResult(loser, 60, 2)
+					new BattleLeagueScoreboard.CustomResult(profile, BattleLeagueDigitalResults.kWinPoints, 1),
+					new BattleLeagueScoreboard.CustomResult(loser, BattleLeagueDigitalResults.kLossPoints, 2)
 				};
 			}
 			else
 			{
 				results = new BattleLeagueScoreboard.CustomResult[2]
 				{
-					new BattleLeagueScoreboard.CustomResult(_leftPlayer, 150, 1),
-					new BattleLeagueScoreboard.CustomResult(_rightPlayer, 150, 1)
+					new BattleLeagueScoreboard.CustomResult(_leftPlayer, BattleLeagueDigitalResults.kDrawPoints, 1),
+					new BattleLeagueScoreboard.CustomResult(_rightPlayer, BattleLeagueDigitalResults.kDrawPoints, 1)
 				};
 			}
 			BuildNewScores(results);
@@ -561,8 +557,7 @@ public class BattleLeagueToyBattler : MonoBehaviour
 	private void BuildNewScores(BattleLeagueScoreboard.CustomResult[] results)
 	{
 		_newScores = new Dictionary<string, int>();
-		BattleLeagueScoreboard.CustomResult[] array = results;
-		foreach (BattleLeagueScoreboard.CustomResult result in array)
+		foreach (BattleLeagueScoreboard.CustomResult result in results)
 		{
 			// Zero scores are left out. Entries are keyed by built user name, so a repeated name
 			// keeps the later score.
