@@ -512,7 +512,7 @@ public class ChooseBladeDialog : DialogController
     if (_tutorialEnabled) {
       return;
     }
-    GameStateManager.Instance.GetCurrentState().NextState(BaseState.StateType.BATTLE_MENU, 1);
+    GameStateManager.Instance.GetCurrentState().NextState(BaseState.StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_MAIN);
   }
   
   public void ScanBlade()

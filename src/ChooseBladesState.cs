@@ -83,7 +83,7 @@ public class ChooseBladesState : BaseState
     /// </summary>
     public void Play()
     {
-        NextState(StateType.BATTLE_MENU, 1);
+        NextState(StateType.BATTLE_MENU, (int)BattleMenuModel.MenuType.MENU_MAIN);
     }
 
     /// <summary>
