@@ -1,8 +1,7 @@
 /// <summary>
 /// The id of every network message the game sends, one set for the whole game:
 /// NetworkMessageIDs.ID and NetworkMessageManager.MessageType give the same values as ints.
-/// CREATE_BLADE is 100, the literal the states send. NetworkConnectionManager keeps -1000 and -2000
-/// for its own messages, so none is used here.
+/// NetworkConnectionManager keeps -1000 and -2000 for its own messages, so none is used here.
 /// </summary>
 public enum NetworkMessageType
 {
