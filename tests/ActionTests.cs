@@ -172,9 +172,10 @@ public class ActionTests
         Assert.Equal(spiritUses, Uses("spiritUses"));
         Assert.Equal(abilityUses, Uses("abilityUses"));
 
-        // Its spirit's shot reaches the player, and its encounters run it at the player's blade.
+        // Its spirit's shot reaches the player, and its encounters run it at the player's blade. The
+        // next encounter can come up to 6 s of game time later, slowed by the spirit attack.
         bool ran = false;
-        for (int i = 0; i < 60 * 10 && (player.Attributes.GetSpiritDamage() == 0 || !ran); i++)
+        for (int i = 0; i < 60 * 20 && (player.Attributes.GetSpiritDamage() == 0 || !ran); i++)
         {
             mGame.Frames(GameScene.FrameTime);
             ran |= opponent.MoveComponent.IsCharging;
