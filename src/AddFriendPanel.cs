@@ -60,12 +60,12 @@ public class AddFriendPanel : MonoBehaviour
 		// Clears the red placeholder left by an earlier empty Confirm.
 		PlayerIdInput.placeholder.color = Color.white;
 
-		base.gameObject.SetActive (true);
+		gameObject.SetActive (true);
 	}
 
 	public void Close()
 	{
-		base.gameObject.SetActive (false);
+		gameObject.SetActive (false);
 		NameRolladex.OnNameSelected -= OnNameChange;
 		
 		if (OnAddFriendPanelClose != null)
