@@ -73,9 +73,14 @@ public class Utility
 		while( n > 1 )
 		{
 			byte[] box = new byte[4];
-			do provider.GetBytes( box );
-			while( System.BitConverter.ToUInt32( box, 0 ) >= n * ( uint.MaxValue / n ) );
-			int k = ( int )( System.BitConverter.ToUInt32( box, 0 ) % n );
+			uint draw;
+			do
+			{
+				provider.GetBytes( box );
+				draw = System.BitConverter.ToUInt32( box, 0 );
+			}
+			while( draw >= n * ( uint.MaxValue / n ) );
+			int k = ( int )( draw % n );
 			n--;
 			T value = list[k];
 			list[k] = list[n];
